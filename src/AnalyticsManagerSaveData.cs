@@ -1,0 +1,9 @@
+/*
+ * Saved list of strings kept under Unique; holds no logic.
+ */
+using System.Collections.Generic;
+
+public class AnalyticsManagerSaveData
+{
+    public List<string> Unique;
+}

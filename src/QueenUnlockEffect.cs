@@ -1,0 +1,26 @@
+using System;
+using DG.Tweening;
+using UnityEngine;
+
+public class QueenUnlockEffect : VisualEffect
+{
+  public tk2dSlicedSprite sprite;
+
+  public override void PlayEffect(Action onCompleteHandler, Action onTriggerHandler)
+  {
+    base.PlayEffect(onCompleteHandler, onTriggerHandler);
+    // This starts 1800 above the current position, and the relative move below drops it by exactly
+    // 1800. It lands where it started only if it was at rest when called.
+    this.gameObject.transform.SetLocalPositionY(this.gameObject.transform.localPosition.y + 1800f);
+    this.sprite.SetDimensionX(280f);
+    this.sprite.SetAlpha(1f);
+    this.gameObject.SetActive(true);
+    // On landing, the trigger fires with a camera shake, then the sprite narrows from 280 to 80
+    // while fading out over 0.3s.
+    DOTween.Sequence().Append((Tween) this.gameObject.transform.DOLocalMoveY(-1800f, 0.3f).SetRelative<Tweener>()).AppendCallback((TweenCallback) (() =>
+    {
+      this.InvokeTriggerEvent();
+      MonoSingleton<GameManager>.Instance.ShakeCamera(0.2f, 15f, 20, 40f, 2);
+    })).Append((Tween) DOTween.To((DOGetter<float>) (() => this.sprite.dimensions.x), (DOSetter<float>) (x => this.sprite.dimensions = new Vector2(x, this.sprite.dimensions.y)), 80f, 0.3f)).Join((Tween) this.sprite.DOToAlpha(0.0f, 0.3f)).AppendInterval(1f).AppendCallback((TweenCallback) (() => this.gameObject.SetActive(false)));
+  }
+}
