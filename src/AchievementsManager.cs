@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SgLib;
 using Newtonsoft.Json;
 
 /// <summary>

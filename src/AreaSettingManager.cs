@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 
-using ExtensionMethods;
 
 public class AreaSettingManager : MonoSingleton<AreaSettingManager>
 {

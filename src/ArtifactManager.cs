@@ -290,7 +290,7 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
     /// <summary>
     /// Keeps owned sets grouped by family. A set joins after the last set of its family. Otherwise
     /// FamilyA goes first, FamilyB after the last A, FamilyC after the last B (else the last A),
-    /// and FamilyX last. A set already listed is left where it is.
+    /// and General last. A set already listed is left where it is.
     /// </summary>
     public void AddArtifactSetToOrder(ArtifactSet artifactSet)
     {
@@ -308,7 +308,7 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
             {
                 orderedOwnedArtifactSetsList.Insert(0, artifactSet);
             }
-            else if (artifactSet.data.family == ArtifactSetData.ArtifactFamily.FamilyX)
+            else if (artifactSet.data.family == ArtifactSetData.ArtifactFamily.General)
             {
                 orderedOwnedArtifactSetsList.Add(artifactSet);
             }

@@ -112,7 +112,7 @@ public class BossObstacle : MonoBehaviour
 		}
 		Sequence s = DOTween.Sequence();
 		// Damage only lands while the monster is idle. Flowers animate either way.
-		if (activeMonster.CurrentState == Monster.State.Idle)
+		if (activeMonster.CurrentState == Monster.State.Alive)
 		{
 			// Damage is average player damage × SpikyVines; for example, 3 vines give 3× average
 			// damage.

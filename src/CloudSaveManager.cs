@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using CMAntiCheat;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Parse;

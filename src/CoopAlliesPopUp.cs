@@ -44,7 +44,7 @@ public class CoopAlliesPopUp : PopUp
 	protected override void PrepareBeforeShowPopUp()
 	{
 		base.PrepareBeforeShowPopUp();
-		totalThanksText.SetLanguageFormatText("ui_popup_coopallies_textformat_totalthanks_colored", MonoSingleton<CoopManager>.Instance.LastRetrievedThanksTotalAmount, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor, Color.white);
+		totalThanksText.SetLanguageFormatText("ui_popup_coopallies_textformat_totalthanks_colored", "Game", MonoSingleton<CoopManager>.Instance.LastRetrievedThanksTotalAmount, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor, Color.white);
 		UpdateList();
 		int newThanksAmount = MonoSingleton<CoopManager>.Instance.NewThanksAmount;
 		// The exp shown is derived only from the new thanks count.

@@ -185,7 +185,7 @@ public class CoopBattleWinPopUp : PopUp
                 // reptile type only if at least one normal reptile was killed; for example, 250
                 // gives 250 * 20 / 100 = 50.
                 var contribution = FormulaCalculations.CalculateMonsterExp(MonoSingleton<CoopManager>.Instance.SelectedDifficulty,
-                    MonoSingleton<CoopManager>.Instance.NormalReptileKillCount == 0 ? Monster.Type.UNKNOWN : Monster.Type.REPTILE)
+                    MonoSingleton<CoopManager>.Instance.NormalReptileKillCount == 0 ? Monster.Type.CoopBoss : Monster.Type.CoopNormal)
                     * 20 / 100; // 20% of its max exp
 
                 if (EventsManager.Instance.CheckIsEventActive("2XEXP", true))
@@ -335,7 +335,7 @@ public class CoopBattleWinPopUp : PopUp
                         // locks the watch-ad button on the next victory screen.
                         MonoSingleton<CoopGameManager>.Instance.TriggerAdFight();
                         MonoSingleton<CoopGameManager>.Instance.RestartCoopMode();
-                        AnalyticsManager.SendDesignEvent(string.Format("Coop:Start:{0}", GameMode.Ads));
+                        AnalyticsManager.SendDesignEvent(string.Format("Coop:Start:{0}", "Ads"));
 
                         this.HidePopUp(true);
                         break;

@@ -876,7 +876,7 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 	/// for a missing tongue. RollAttack receives the count.
 	/// </summary>
 	public void StartBossAttack( Monster monster ) {
-		if ( monster.CurrentState == Monster.MonsterState.Normal ) {
+		if ( monster.CurrentState == Monster.State.Alive ) {
 			// Do attack check here...
 			attackCount++;
 			switch ( monster.attackType ) {
@@ -988,7 +988,7 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 			if ( EventsManager.Instance.CheckIsEventActive("EASTER2018_COOPMONSTER") ) {
 				bool isEventComplete = false;
 				if ( EventsManager.Instance.CheckIsEventActive("EASTER2018_COOP") && !MissionManager.Instance.CoopEventMission.IsMissionComplete ) {
-					EffectsManager.Effects bossEffect = (monster.type == Monster.Type.CoopBoss) ? EffectsManager.Effects.EasterCoopBossTrigger_1 : EffectsManager.Effects.EasterCoopTrigger_2;
+					EffectsManager.Effects bossEffect = (monster.type == Monster.Type.CoopBoss) ? EffectsManager.Effects.CoopEventTriggerDouble : EffectsManager.Effects.CoopEventTrigger;
 					EffectsManager.Instance.PlayEffect(bossEffect, null, null, null, null, false, showBattleWinPopUpCallback, null);
 				} else if ( EventsManager.Instance.CheckIsEventActive("CNY2018_COOP2") && !MissionManager.Instance.Coop2EventMission.IsMissionComplete ) {
 					// Check if event mission is complete
@@ -996,7 +996,7 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 						EventsManager.Instance.CompleteEvent("EASTER2018_COOPMONSTER");
 						isEventComplete = true;
 					}
-					EffectsManager.Effects bossEffect = (monster.type == Monster.Type.CoopBoss) ? EffectsManager.Effects.Coop2EventCoopBossTrigger : EffectsManager.Effects.Coop2EventCoopTrigger;
+					EffectsManager.Effects bossEffect = (monster.type == Monster.Type.CoopBoss) ? EffectsManager.Effects.Coop2EventTriggerDouble : EffectsManager.Effects.Coop2EventTrigger;
 					EffectsManager.Instance.PlayEffect(bossEffect, null, null, null, null, false, () => {
 						if ( isEventComplete ) {
 							EffectsManager.Instance.PlayEffect(EffectsManager.Effects.Coop2EventComplete, null, null, null, null, false, showBattleWinPopUpCallback, null);
@@ -1249,7 +1249,7 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 				EffectsManager.Instance.PlayEffect(EffectsManager.Effects.GunnerCrabHit, destinationPosition);
 
 				Monster monster = activeMonster;
-				if (monster != null && monster.CurrentState == Monster.MonsterState.Normal) {
+				if (monster != null && monster.CurrentState == Monster.State.Alive) {
 					// CustomCreatureDodgeDamage is a percent of player creature damage, so 150
 					// gives 1.5×.
 					BigNumber damage = CustomCreatureManager.Instance.PlayerCustomCreatureDamage * (BigNumber) (GlobalStatSystem.Instance.CustomCreatureDodgeDamage / 100f);
@@ -1279,7 +1279,7 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 				EffectsManager.Instance.PlayEffect(EffectsManager.Effects.GunnerCrabHit, destinationPosition);
 
 				Monster monster = activeMonster;
-				if (monster != null && monster.CurrentState == Monster.MonsterState.Normal) {
+				if (monster != null && monster.CurrentState == Monster.State.Alive) {
 					BigNumber damage = CustomCreatureManager.Instance.PlayerCustomCreatureDamage * (BigNumber) (GlobalStatSystem.Instance.CustomCreatureDodgeDamage / 100f);
 					// Do criticals
 					bool isCritical = RandomEx.Chance(OriginCreatureSlot.FinalCriticalChance, 100);

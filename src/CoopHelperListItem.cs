@@ -41,7 +41,7 @@ public class CoopHelperListItem : MonoBehaviour {
         this.thankToken = thankToken;
 
         nameText.text = coopHelper.PlayerName;
-        this.rankText.SetLanguageFormatText("ui_textformat_rank_colored", coopHelper.Rank, ColorSettingManager.Instance.uiStatHighlightColor, Color.white);
+        this.rankText.SetLanguageFormatText("ui_textformat_rank_colored", "Game", coopHelper.Rank, ColorSettingManager.Instance.uiStatHighlightColor, Color.white);
         this.customCreatureUI.AssembleCustomCreatureUI(coopHelper.CustomCreatureData);
 
         this.loveIcon.IsEnabled = true;

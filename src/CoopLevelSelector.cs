@@ -71,11 +71,11 @@ public class CoopLevelSelector : SpriteButton
 
     public void UpdateMonster(bool isBoss)
     {
-		this.monsterHealthText.SetLanguageFormatText("ui_textformat_hp", NumberUtils.ToGameDisplayString(FormulaCalculations.CalculateMonsterHealth(this.selectorLevel, isBoss ? Monster.Type.CoopBoss : Monster.Type.CoopMonster)));
+		this.monsterHealthText.SetLanguageFormatText("ui_textformat_hp", "Game", NumberUtils.ToGameDisplayString(FormulaCalculations.CalculateMonsterHealth(this.selectorLevel, isBoss ? Monster.Type.CoopBoss : Monster.Type.CoopNormal)));
 
-		int monsterExp = FormulaCalculations.CalculateMonsterExp(this.selectorLevel, isBoss ? Monster.Type.CoopBoss : Monster.Type.CoopMonster);
+		int monsterExp = FormulaCalculations.CalculateMonsterExp(this.selectorLevel, isBoss ? Monster.Type.CoopBoss : Monster.Type.CoopNormal);
 		string monsterExpString = monsterExp.ToString ();
-		this.expText.SetLanguageFormatText("ui_textformat_exp", monsterExpString);
+		this.expText.SetLanguageFormatText("ui_textformat_exp", "Game", monsterExpString);
     }
 
     public void SetRecommended(bool isRecommended)

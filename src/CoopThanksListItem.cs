@@ -16,7 +16,7 @@ public class CoopThanksListItem : MonoBehaviour
     public void UpdateItem(CoopManager.CoopHelper coopHelper)
     {
         this.nameText.text = coopHelper.PlayerName;
-        this.rankText.SetLanguageFormatText("ui_textformat_rank_colored", coopHelper.Rank, ColorSettingManager.Instance.uiStatHighlightColor, Color.white);
+        this.rankText.SetLanguageFormatText("ui_textformat_rank_colored", "Game", coopHelper.Rank, ColorSettingManager.Instance.uiStatHighlightColor, Color.white);
         this.customCreatureUI.AssembleCustomCreatureUI(coopHelper.CustomCreatureData);
     }
 }

@@ -76,7 +76,7 @@ public class CrackerBomb : MonoBehaviour
                         bloodScale = Vector3.one * UnityEngine.Random.Range(0.6f, 0.8f);
 
                     }
-                    else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.ManualCreature)
+                    else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                     {
                         bloodEffects = EffectsManager.Effects.Creature_BloodStain;
                         bloodScale = Vector3.one * UnityEngine.Random.Range(0.3f, 0.5f);

@@ -482,10 +482,10 @@ public class Creature : MonoBehaviour
 		{
 			return;
 		}
-		if (OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Crab || OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.AutoCreature)
+		if (OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature || OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.AutoCreature)
 		{
 			isMutated = true;
-			if (OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Crab)
+			if (OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
 			{
 				GameObject gameObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("Smokescreen_Mutated").RequestObject();
 				AttachEffect("Smokescreen_Mutated", gameObject.GetComponent<AttachedEffect>(), followRotation: true);

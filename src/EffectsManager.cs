@@ -426,7 +426,7 @@ public class EffectsManager : MonoSingleton<EffectsManager>
     /// earlier queued effects complete. With a parent given, the effect is scheduled for
     /// ResetParent once it completes.
     /// </summary>
-    public VisualEffect PlayEffect(Effects effectType, Vector3? position = null, Quaternion? rotation = null, Vector3? scale = null, Transform parent = null, bool queue = false, Action onCompleteHandler = null, Action onTriggerHandler = null)
+    public VisualEffect PlayEffect(Effects effectType, Vector3? position = null, Quaternion? rotation = null, Vector3? scale = null, Transform parent = null, bool queue = false, Action onComplete = null, Action onAnimationWaypointReachedCallback = null)
     {
         if (effectSettingsList.ContainsKey(effectType))
         {
@@ -450,14 +450,14 @@ public class EffectsManager : MonoSingleton<EffectsManager>
             }
             if (!queue)
             {
-                visualEffect.PlayEffect(onCompleteHandler, onTriggerHandler);
+                visualEffect.PlayEffect(onComplete, onAnimationWaypointReachedCallback);
             }
             else
             {
                 QueuedEffect item = default(QueuedEffect);
                 item.effect = visualEffect;
-                item.onCompleteHandler = onCompleteHandler;
-                item.onTriggerHandler = onTriggerHandler;
+                item.onCompleteHandler = onComplete;
+                item.onTriggerHandler = onAnimationWaypointReachedCallback;
                 AddEffectToQueue(item);
             }
             return visualEffect;

@@ -435,7 +435,7 @@ public class EventBugManager : MonoSingleton<EventBugManager>, ISaveGameDataHand
 
         // The monster is struck only when it is alive and the mode is not Special_Charge.
         // Otherwise the lightning goes to a fixed point above the camera.
-        if (monster != null && monster.CurrentState == Monster.States.ALIVE && MonoSingleton<GameManager>.Instance.CurrentGameMode != GameManager.GameMode.Special_Charge) {
+        if (monster != null && monster.CurrentState == Monster.State.Alive && MonoSingleton<GameManager>.Instance.CurrentGameMode != GameManager.GameMode.Special_Charge) {
             damagePosition = monster.GetBodyPosition();
             // The integer Range excludes its maximum, so x shifts by -150..149 and y by
             // -150..-101.

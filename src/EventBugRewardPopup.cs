@@ -69,11 +69,11 @@ public class EventBugRewardPopup : PopUp
 
 	private void ShowVideoAdCallback(AdManager.VideoAdResult result)
 	{
-		// TIMEOUT and INVALID_AD grant the ad reward just like SUCCESS. Any other result counts as
+		// TIMEOUT and NO_ADS grant the ad reward just like SUCCESS. Any other result counts as
 		// a failure and restores the watch-ad choice.
-		if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.INVALID_AD) 
+		if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.NO_ADS) 
 		{        
-			if (result == AdManager.VideoAdResult.INVALID_AD) 
+			if (result == AdManager.VideoAdResult.NO_ADS) 
 			{
 				UIManager.Instance.DisplayGeneralMessagePopUp(Language.Get("ui_text_noads_title", "Game"),
 				                                              Language.Get("ui_text_noads_desc", "Game"),

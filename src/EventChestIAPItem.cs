@@ -105,7 +105,7 @@ public class EventChestIAPItem : ChestIAPItem
                 purchasedObject.SetActiveWithCheck(true);
                 buyButtonObject.SetActiveWithCheck(false);
             }
-            else if (promoComplete != null && promoComplete.status == PromotionManager.Promotion.Status.Incomplete && promoComplete.completedCount >= promoIndex)
+            else if (promoComplete != null && promoComplete.status == PromotionManager.Promotion.Status.Active && promoComplete.completedCount >= promoIndex)
             {
                 // Reached only while the promotion is incomplete and completedCount is at least
                 // promoIndex, so this pack and all packs before it are unlocked.

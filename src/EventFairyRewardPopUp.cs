@@ -62,15 +62,15 @@ public class EventFairyRewardPopUp : PopUp
 
     private void ShowVideoAdCallback(AdManager.VideoAdResult result)
     {
-		if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.INVALID_AD) 
+		if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.NO_ADS) 
 		{        
-			if (result == AdManager.VideoAdResult.INVALID_AD) 
+			if (result == AdManager.VideoAdResult.NO_ADS) 
 			{
 				UIManager.Instance.DisplayGeneralMessagePopUp(Language.Get("ui_text_noads_title", "Game"),
 				                                              Language.Get("ui_text_noads_desc", "Game"),
 				                                              SpriteSettingManager.Instance.internetRequiredSprite);
 
-                // The objective is credited once for SUCCESS, TIMEOUT and INVALID_AD alike.
+                // The objective is credited once for SUCCESS, TIMEOUT and NO_ADS alike.
                 MissionManager.Instance.TriggerMissionObjective(MissionManager.Objective.FairyFragments, 1);
                 ShowAdRewardsUI();
 			}

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using TranslationUtils;
 
 public class EvolutionPopUp : PopUp
 {

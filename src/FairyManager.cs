@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using GR;
 using GameAnalyticsSDK;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -385,11 +384,11 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 					{
 						MonoSingleton<AdManager>.Instance.ShowVideoAds("fairy", delegate(AdManager.VideoAdResult result)
 						{
-							// TIMEOUT and NO_NETWORK still grant the bonus. NO_NETWORK also shows
+							// TIMEOUT and NO_ADS still grant the bonus. NO_ADS also shows
 							// the no-ads message.
-							if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.NO_NETWORK)
+							if (result == AdManager.VideoAdResult.SUCCESS || result == AdManager.VideoAdResult.TIMEOUT || result == AdManager.VideoAdResult.NO_ADS)
 							{
-								if (result == AdManager.VideoAdResult.NO_NETWORK)
+								if (result == AdManager.VideoAdResult.NO_ADS)
 								{
 									MonoSingleton<UIManager>.Instance.DisplayGeneralMessagePopUp(Language.Get("ui_text_noads_title", "Game"), Language.Get("ui_text_noads_desc", "Game"), MonoSingleton<SpriteSettingManager>.Instance.internetRequiredSprite);
 								}
@@ -541,7 +540,7 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.goldenMonsterBoostPowerUp.DurationRemaining);
 			// A normal monster is swapped immediately. In that case arg stays empty, so the format
 			// receives an empty string.
-			if (MonsterSystem.Instance.ActiveMonster.type == MonsterType.Normal)
+			if (MonsterSystem.Instance.ActiveMonster.type == Monster.Type.Normal)
 			{
 				MonoSingleton<GameManager>.Instance.SwapGoldenMonster();
 			}

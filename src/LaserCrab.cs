@@ -56,7 +56,7 @@ public class LaserCrab : MonoBehaviour {
 			if (this.previousAttackTime + this.attackCooldown <= Time.time) {
 				Monster monster = MonsterSystem.Instance.ActiveMonster;
 
-				if (monster != null && monster.CurrentState == Monster.State.Resting) {
+				if (monster != null && monster.CurrentState == Monster.State.Alive) {
 					Attack(monster);
 					this.previousAttackTime = Time.time;			
 				}

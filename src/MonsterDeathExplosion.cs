@@ -39,7 +39,7 @@ public class MonsterDeathExplosion : MonoBehaviour
                 // outcome.
                 Creature.HitResult hitResult = creature.CheckHitResult();
 
-                if (hitResult != Creature.HitResult.Killed)
+                if (hitResult != Creature.HitResult.Hit)
                 {
                     //Creature 撤離動畫
                     Vector3 creaturePos = creature.transform.position;
@@ -111,7 +111,7 @@ public class MonsterDeathExplosion : MonoBehaviour
                         effect = EffectsManager.Effects.AutoCreature_BloodStain;
                         bloodsplashScale = Vector3.one * UnityEngine.Random.Range(0.6f, 0.8f);
                     }
-                    else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                    else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                     {
                         effect = EffectsManager.Effects.Creature_BloodStain;
                         bloodsplashScale = Vector3.one * UnityEngine.Random.Range(0.3f, 0.5f);

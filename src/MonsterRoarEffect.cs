@@ -102,7 +102,7 @@ public class MonsterRoarEffect : VisualEffect
             bloodstain = EffectsManager.Effects.AutoCreature_BloodStain;
             bloodstainScale = Vector3.one * Random.Range(0.6f, 0.8f);
         }
-        else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.TapCreature)
+        else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
         {
             bloodstain = EffectsManager.Effects.Creature_BloodStain;
             bloodstainScale = Vector3.one * Random.Range(0.3f, 0.5f);

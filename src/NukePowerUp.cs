@@ -144,7 +144,7 @@ public class NukePowerUp : PowerUp
                 if (!creature.hasBubbleShield)
                 {
                     creature.hasBubbleShield = true;
-                    if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                    if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                     {
                         var obj = MonoSingleton<ObjectPoolManager>.Instance.GetPool("GeneticSplit_BubbleShield").RequestObject();
                         creature.AttachEffect("GeneticSplit_BubbleShield", obj.GetComponent<AttachedEffect>(), false);
@@ -168,7 +168,7 @@ public class NukePowerUp : PowerUp
             // creature by this single key.
             foreach (Creature creature in MonoSingleton<CreatureSpawnManager>.Instance.allActiveCreatures)
             {
-                if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                 {
                     var obj = MonoSingleton<ObjectPoolManager>.Instance.GetPool("ColossalCrab_CommanderAura").RequestObject();
                     creature.AttachEffect("ColossalCrab_CommanderAura", obj.GetComponent<AttachedEffect>(), true);

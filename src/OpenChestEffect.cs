@@ -10,7 +10,7 @@ public class OpenChestEffect : VisualEffect {
     public ChestCustomCreaturePartUI[] parts;
     public Transform[] partPositions;
     
-    public override void PlayEffect(System.Action onCompleteHandler, System.Action onTriggerHandler) {
+    public override void PlayEffect(System.Action onCompleteHandler, System.Action onTriggerHandler = null) {
         base.PlayEffect(onCompleteHandler, onTriggerHandler);
 
         for (int i = 0; i < parts.Length; i++) {

@@ -205,7 +205,7 @@ public class PopUpManager : MonoSingleton<PopUpManager>
         }
     }
 
-    public void HidePopUp(PopUpType popUpType, bool isSilent = false)
+    public void HidePopUp(PopUpType popUpType, bool _animateDown = false)
     {
         if (popUpList.ContainsKey(popUpType))
         {
@@ -213,7 +213,7 @@ public class PopUpManager : MonoSingleton<PopUpManager>
             // but when the pop-up raises OnPopUpHidden.
             if (popUpStack.Contains(popUpList[popUpType]))
             {
-                popUpList[popUpType].HidePopUp(isSilent);
+                popUpList[popUpType].HidePopUp(_animateDown);
             }
         }
         else

@@ -10,7 +10,7 @@ public class PrestigeEffect : VisualEffect
   public GameObject explodeEffectPrefab;
   public bool tuneDownVolume;
 
-  public override void PlayEffect(Action onCompleteHandler, Action onTriggerHandler)
+  public override void PlayEffect(Action onCompleteHandler = null, Action onTriggerHandler = null)
   {
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
     this.gameObject.SetActive(true);

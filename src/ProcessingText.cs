@@ -22,7 +22,7 @@ public class ProcessingText : MonoBehaviour {
         dot = localizedDotData.GetText();
         // Reserves room for the text plus dotsAmount dots plus three more characters.
         textMesh.maxChars = text.Length + dotsAmount + 3;
-        textMesh.SetText(text, dontResetScale: false);
+        textMesh.SetText(text, false);
 
         // The method is found by its name string, so renaming UpdateTextRepeating breaks the loop.
         InvokeRepeating("UpdateTextRepeating", interval, interval);
@@ -40,6 +40,6 @@ public class ProcessingText : MonoBehaviour {
         for (int i = 0; i < dotsCount; i++) {
             tempDots += dot;
         }
-        textMesh.SetText(text + tempDots, dontResetScale: false);
+        textMesh.SetText(text + tempDots, false);
     }
 }

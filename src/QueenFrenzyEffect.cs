@@ -17,7 +17,7 @@ public class QueenFrenzyEffect : VisualEffect
 
   private void OnDisable() => this.StopEffect();
 
-  public override void PlayEffect(Action onCompleteHandler, Action onTriggerHandler)
+  public override void PlayEffect(Action onCompleteHandler = null, Action onTriggerHandler = null)
   {
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
     // Tweens tagged with this id are removed first, so repeated enables don't stack looping

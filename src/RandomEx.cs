@@ -47,7 +47,7 @@ public static class RandomEx
     /// <returns><c>true</c>, if successs, <c>false</c> otherwise.</returns>
     /// <param name="nProbabilityFactor">N probability factor.</param>
     /// <param name="nProbabilitySpace">N probability space.</param>
-    public static bool Chance (int nProbabilityFactor, int nProbabilitySpace)
+    public static bool Chance (int nProbabilityFactor, int nProbabilitySpace = 100)
     {
         // Succeeds with odds factor/space. For example, Chance(3, 10) is true when the roll 0..9
         // is below 3, which is 30%. A factor of 0 never succeeds, and a factor at or above space
@@ -61,7 +61,7 @@ public static class RandomEx
     /// <returns>The choice.</returns>
     /// <param name="array">Array.</param>
     /// <typeparam name="T"></typeparam>
-    public static T Choice<T> (T[] array)
+    public static T Choice<T> (this T[] array)
     {
         // An empty array gives Range(0, 0), which returns 0, and indexing then throws.
         return array [Random.Range (0, array.Length)];
@@ -73,7 +73,7 @@ public static class RandomEx
     /// <returns>The choice.</returns>
     /// <param name="list">List.</param>
     /// <typeparam name="T"></typeparam>
-    public static T Choice<T>(List<T> list)
+    public static T Choice<T>(this List<T> list)
     {
         return list [Random.Range (0, list.Count)];
     }
@@ -210,7 +210,7 @@ public static class RandomEx
     /// <returns>The shuffle.</returns>
     /// <param name="array">Array.</param>
     /// <typeparam name="T"></typeparam>
-    public static T[] Shuffle<T>(T[] array)
+    public static T[] Shuffle<T>(this T[] array)
     {
         // Fills a new array, so the input keeps its original order.
         T[] output = new T[array.Length];
@@ -234,7 +234,7 @@ public static class RandomEx
     /// <returns>The shuffle.</returns>
     /// <param name="list">List.</param>
     /// <typeparam name="T"></typeparam>
-    public static List<T> Shuffle<T>(List<T> list)
+    public static List<T> Shuffle<T>(this List<T> list)
     {
         // Works on a copy, so the RemoveAt calls below leave the caller's list untouched.
         list = new List<T> (list);

@@ -27,7 +27,7 @@ public class ReceiveGemEffect : VisualEffect
     this.particlePool = MonoSingleton<ObjectPoolManager>.Instance.GetPool("GemParticle");
   }
 
-  public override void PlayEffect(System.Action onCompleteHandler, System.Action onTriggerHandler)
+  public override void PlayEffect(System.Action onCompleteHandler = null, System.Action onTriggerHandler = null)
   {
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
     this.sprite.SetSprite(this.spriteData1);

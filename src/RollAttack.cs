@@ -69,7 +69,7 @@ public class RollAttack : LaunchAttack
                     effect = EffectsManager.Effects.AutoCreature_BloodStain;
                     bloodsplashScale = Vector3.one * UnityEngine.Random.Range(0.6f, 0.8f);
                 }
-                else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.Creature)
+                else if (creature.OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
                 {
                     effect = EffectsManager.Effects.Creature_BloodStain;
                     bloodsplashScale = Vector3.one * UnityEngine.Random.Range(0.3f, 0.5f);

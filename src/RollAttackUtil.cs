@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DG.Tweening;
 
 /// <summary>
 /// Not a MonoBehaviour. The sound routine runs on the monster passed to DoRollAttack, so disabling

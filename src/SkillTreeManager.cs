@@ -9,7 +9,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using DialogSystemV2;
 using DG.Tweening;
 
 public class SkillTreeManager : MonoSingleton<SkillTreeManager>

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SgLib;
 
 /// <summary>
 /// Handles all of the runtime statistics generated during the update loop, and ensures
@@ -98,7 +97,7 @@ public class StatisticsManager : MonoSingleton<StatisticsManager>, ISaveGameData
     /// For Cumulative statistics, progress is an increment, not a total. The call returns false
     /// when a Highest or Record value is not taken.
     /// </summary>
-    public bool UpdateStatistic(AllTimeStatisticsType type, double progress)
+    public bool UpdateStatistic(AllTimeStatisticsType type, double progress = 1)
     {
         return allTimeStatistics.UpdateProgress(type, progress);
     }

@@ -257,7 +257,7 @@ public static class Tk2dExtensions
 
     #region Language
 
-    public static void SetLanguageText(this tk2dTextMesh textMesh, string key, string sheetTitle)
+    public static void SetLanguageText(this tk2dTextMesh textMesh, string key, string sheetTitle = "Game")
     {
         textMesh.SetText(Language.Get(key, sheetTitle));
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.GameLogic.Mission.RewardItemDatas;
 using UnityEngine;
 
 /// <summary>

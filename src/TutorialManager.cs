@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using Newtonsoft.Json;
-using tk2dRuntime.Animation;
 using UnityEngine;
 
 /// <summary>

@@ -1393,7 +1393,7 @@ public class UIManager : MonoSingleton<UIManager> {
 	/// Critical hits use their own pool. The position is a world position set before activation,
 	/// and the value is formatted through NumberUtils.
 	/// </summary>
-	public void DisplayDamageNumber (BigNumber damage, Vector3 position, bool isCriticalHit) {
+	public void DisplayDamageNumber (BigNumber damage, Vector3 position, bool isCriticalHit = false) {
         
 		if (!showFloatingText)
 			return;
@@ -1651,7 +1651,7 @@ public class UIManager : MonoSingleton<UIManager> {
     /// Splitting set and play lets a caller load the tournament rewards now and start the effect
     /// later through PlayReceiveTournamentRewardEffect.
     /// </summary>
-    public void ShowReceiveTournamentRewardEffect (int gemAmount, int gemCount, List<CrystalData> crystalDataList, int skillPointAmount, int trophies, System.Action onCompleteCallback = null) {
+    public void ShowReceiveTournamentRewardEffect (int gemAmount, int gemCount, List<CrystalData> crystalDataList, int skillPointAmount = 0, int trophies = 0, System.Action onCompleteCallback = null) {
         SetReceiveTournamentRewardEffect (gemAmount, gemCount, crystalDataList, skillPointAmount, trophies);
         PlayReceiveTournamentRewardEffect (onCompleteCallback);
     }
@@ -1672,7 +1672,7 @@ public class UIManager : MonoSingleton<UIManager> {
     /// default(Vector3) is (0, 0, 0) and stands for no position. Any other pos plays the variant
     /// without a sprite at that point, so an explicit (0, 0, 0) behaves the same as omitting pos.
     /// </summary>
-    public void ShowReceiveRewardGravityEffect (int gemAmount, int gemCount, List<CrystalData> crystalDataList, int skillPointAmount, int trophies, int chestAmount, System.Action onCompleteCallback = null, Vector3 pos = default(Vector3)) {
+    public void ShowReceiveRewardGravityEffect (int gemAmount, int gemCount, List<CrystalData> crystalDataList = null, int skillPointAmount = 0, int trophies = 0, int chestAmount = 0, System.Action onCompleteCallback = null, Vector3 pos = default(Vector3)) {
         receiveRewardGravityEffect.gemAmount = gemAmount;
         receiveRewardGravityEffect.gemCount = gemCount;
         receiveRewardGravityEffect.crystalDataList = crystalDataList;

@@ -6,7 +6,7 @@ public class WaitForTapEffect : VisualEffect
 {
 	private int tapCount;
 
-	public override void PlayEffect(Action onCompleteHandler, Action onTriggerHandler)
+	public override void PlayEffect(Action onCompleteHandler = null, Action onTriggerHandler = null)
 	{
 		base.PlayEffect(onCompleteHandler, onTriggerHandler);
 		base.gameObject.SetActive(true);

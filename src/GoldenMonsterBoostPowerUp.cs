@@ -1,0 +1,6 @@
+/// <summary>
+/// While active every normal monster comes golden; a fairy grants it (GameManager reads IsActive).
+/// </summary>
+public class GoldenMonsterBoostPowerUp : PowerUp
+{
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// One entry of MonthlyEventChestRewardDataSet.
+/// </summary>
+[Serializable]
+public class MonthlyEventChestRewardData
+{
+}

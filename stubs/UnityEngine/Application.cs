@@ -1,0 +1,36 @@
+// Stand-in for Unity's Application: save folder, platform facts, URL opening and quitting.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Portuguese = 28, Russian = 30, Spanish = 34, Thai = 36, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41 }
+
+	public static class Application
+	{
+		internal static bool quitting;
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				var dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+				dir = Path.GetFullPath(string.IsNullOrEmpty(dir) ? "save" : dir);
+				Directory.CreateDirectory(dir);
+				return dir;
+			}
+		}
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static string version { get { return "1.0"; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static void OpenURL(string url) { Console.WriteLine("open URL: " + url); }
+		public static void Quit() { quitting = true; }
+	}
+}

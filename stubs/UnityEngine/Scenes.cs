@@ -1,0 +1,121 @@
+// Stand-in for the game's scene files: the root components of each scene and the serialized values
+// (array sizes, resource paths, plain values) that the scenes give. Game types are named by string.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Scenes
+	{
+		public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
+		{
+			["Loading"] = new[] { "LoadingManager", "ParseServerInitializer" },
+			["Main"] = new[] { "GameManager", "TimeManager", "UIManager", "PopUpManager", "ObjectPoolManager", "EffectsManager", "InputManager",
+				"CreatureSpawnManager", "DropsManager", "CoinManager", "BackgroundManager", "FairyManager", "PowerUpManager", "TutorialManager",
+				"AreaSettingManager", "AntiCheatHelper", "GameServiceAchievementsHelper", "CoopGameManager", "DailyDungeonGameManager" },
+			["Blank"] = new string[0],
+		};
+
+		// Marks a field whose component sits on the holder's own object rather than on a child.
+		public static readonly object Self = new object();
+
+		// The pop-up kinds the pop-up manager holds, each with the class of its prefab.
+		static readonly string[] PopUpKinds = ("MENU SETTINGS ACHIEVEMENTS EVOLUTIONS CRYSTAL STATISTICS CREDITS HELP FOLLOW_US "
+				+ "PLAYER_CREATURE_DETAILS AUTO_CREATURE_DETAILS POWERUP_DETAILS ARTIFACT_DETAILS PRESTIGE "
+				+ "DAILY_DUNGEON NOT_ENOUGH_GEM DAILY_DUNGEON_REWARD OFFLINE_GOLD MONSTER_GOLD_BOOST FAIRY_AD "
+				+ "GENERAL_MESSAGE WELCOME_MESSAGE RATE_APP RESTART CHANGE_ACCOUNT ERROR FAIRY_OFFER INTERNET_REQUIRED "
+				+ "TOURNAMENT FAIRY_OFFER_SPECIAL FAIRY_OFFER_CHARGER_CRAB FAIRY_OFFER_IAP_DISCOUNT "
+				+ "FAIRY_OFFER_IAP_BUNDLE FAIRY_OFFER_CLAW_OF_MIDAS SPECIAL_CREATURE_DETAILS RESTORE_SUCCESSFUL GIFT "
+				+ "LOGIN_EXIST_ERROR CHANGE_NAME AUTOSIZE_MESSAGE TOURNAMENT_PRESTIGE TOURNAMENT_INTERNET_REQUIRED "
+				+ "TOURNAMENT_LEAVE_CONFIRM PEARL_VALUE_PACK_LIMITED_OFFER LANGUAGES ERROR_CODE "
+				+ "GARNET_GEMS_PACK_LIMITED_OFFER SERVER_GIFT BUY_SKIN ENTRY_GIFT EASTER_EVENT COOP_BATTLE_START "
+				+ "COOP_BATTLE_WIN COOP_BATTLE_FAIL COOP_MAIN CUSTOM_CREATURE_DETAILS COOP_REPTILE COOP_ALLIES "
+				+ "COOP_CHEST TOURNAMENT_CLAIM_OLD CHEATER CUSTOM_CREATURE_UNLOCKED COOP_EVENTCHEST "
+				+ "GEMS_PACK_LIMITED_OFFER COOP_EVENTCHEST_ENDED COMPENSATION COOP2_EVENT SNOWFLAKE_AD "
+				+ "EVENTINSTANTCHEST DYNAMIC_REWARD IDOLQUEST DAILY_DUNGEON_FAIL DAILY_DUNGEON_WIN EVENTBUG_BURSTSPAWN "
+				+ "EVENTBUG_REWARDS KINGMOUNT_PREMIUM_SKILL ANCIENT_SCARAB_POPUP OFFLINE_PROGRESS "
+				+ "EVMEVAN_CRAB_LIMITED_OFFER EVMEVAN_CRAB_LIMITED_OFFER_PROMO VIP_PACK_OFFER VIP_PACK_CLAIM "
+				+ "VIP_PACK_OFFER_PROMO TOURNAMENT_TIER_INFO TOURNAMENT_TIER_PROMOTION TOURNAMENT_TIER_UPDATE "
+				+ "TOURNAMENT_TIER_UPDATE_REWARDS").Split(' ');
+		static readonly string[] PopUpClasses = ("MenuPopUp PopUp PopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp PopUp FollowUsPopUp "
+				+ "PlayerCreatureDetailsPopUp AutoCreatureDetailsPopUp PowerUpDetailsPopUp ArtifactPopUp PrestigePopUp "
+				+ "DailyDungeonPopUp NotEnoughGemPopUp DailyDungeonRewardsPopUp OfflineGoldPopUp MonsterGoldBoostPopUp "
+				+ "FairyAdPopUp GeneralMessagePopUp PopUp RateAppPopUp RestartPopUp ChangeAccountPopUp PopUp "
+				+ "FairyOfferPopUp PopUp TournamentPopUp FairyOfferPopUp FairyOfferPopUp FairyOfferPopUp "
+				+ "FairyBundleOfferPopUp FairyOfferPopUp SpecialCreatureDetailsPopUp PopUp GiftPopUp PopUp "
+				+ "ChangeNamePopUp AutoSizeMessagePopUp PopUp PopUp TournamentLeaveConfirmPopUp "
+				+ "PearlValuePackOfferPopUp LanguagesPopUp ErrorCodePopUp GarnetGemsPackOfferPopUp ServerGiftPopUp "
+				+ "BuySkinPopUp EntryGiftPopUp EasterEventPopUp CoopBattleStartPopUp CoopBattleWinPopUp "
+				+ "CoopBattleFailPopUp CoopMainPopUp CustomCreatureDetailsPopUp CoopReptilePopUp CoopAlliesPopUp "
+				+ "CoopChestPopUp TournamentClaimOldPopUp PopUp CustomCreatureUnlockedPopUp CoopEventChestPopUp "
+				+ "GemsPackOfferPopUp PopUp CompensationPopUp Coop2EventPopUp EventFairyRewardPopUp "
+				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
+				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
+				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp").Split(' ');
+
+		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
+		// JSON (string) for a data field, Self, a value of the field's own type, or names (string[])
+		// for the items of an array: enum values, component classes or resource paths.
+		public static readonly Dictionary<string, object> Fields = new Dictionary<string, object>
+		{
+			["ParseServerInitializer.serverSettings"] = "[{'server': 'http://localhost/parse', 'applicationId': 'local', 'dotNetKey': 'local'}]",
+			["PopUpManager.popUpListKeys"] = PopUpKinds,
+			["PopUpManager.initOrderList"] = PopUpKinds,
+			["PopUpManager.popUpListValues"] = PopUpClasses,
+			["SpriteButton.uiItem"] = Self,
+			["UIManager.uiMenuTabButtons"] = 5,
+			["EvolutionPopUp.tabButtons"] = 3,
+			["EvolutionPopUp.tabs"] = 3,
+			["NotEnoughGemPopUp.items"] = 2,
+			["DailyDungeonRewardsPopUp.crystalParticles"] = 2,
+			["AncientScarabPopup.shadowRenderers"] = 2,
+			["CoopGameManager.coopModeCameras"] = 1,
+			["KingMount.legTransforms"] = 6,
+			["KingMount.handsTransforms"] = 2,
+			["KingMount.lightningPoints"] = 3,
+			["KingMount.shellSprites"] = 2,
+			["KingMount.wingAnimators"] = 2,
+			["KingMount.bodyAnimators"] = 1,
+			["KingMountKingCrab.clawTransforms"] = 2,
+			["KingMountKingCrab.legTransforms"] = 2,
+			["GunnerCrab.bodyAnimators"] = 1,
+			["GunnerCrab.handsTransform"] = 2,
+			["LaserCrab.bodyAnimators"] = 1,
+			["LaserCrab.handsTransforms"] = 2,
+			["NewArtifactEffect.glowSprites"] = 1,
+			["PrestigeEffect.crabSprite"] = 1,
+			["VoltronCrabEffect.crabContainers"] = 1,
+			["VoltronCrabEffect.crabSpawnVisualEffects"] = 1,
+			["MonsterAnimationController.eyesHitSpriteAnimation"] = 2,
+			["CrystalManager.amethystCrystalSprites"] = 10,
+			["CrystalManager.emeraldCrystalSprites"] = 10,
+			["CrystalManager.garnetCrystalSprites"] = 10,
+			["CoinManager.randomCoinSprite"] = 1,
+		};
+
+		// The concrete kind a scene holds for a field of an abstract component type.
+		public static readonly Dictionary<string, string> Concrete = new Dictionary<string, string>
+		{
+			["tk2dBaseSprite"] = "tk2dSprite",
+			["Renderer"] = "MeshRenderer",
+			["Collider2D"] = "BoxCollider2D",
+			["Collider"] = "BoxCollider",
+		};
+
+		// Fields named so hold a prefab: an inactive template outside the scene, not a child.
+		public static readonly string[] PrefabSuffixes = { "Prefab", "prefab", "Template" };
+
+		// Components of these types (or kinds of them) start on an inactive object, as the scenes hold them.
+		public static readonly string[] InactiveTypes = { "PopUp" };
+
+		// Resource path of a prefab = the components its template carries.
+		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>();
+
+		internal static object Rule(Type type, string field)
+		{
+			for (var t = type; t != null; t = t.BaseType)
+				if (Fields.TryGetValue(t.Name + "." + field, out var v)) return v;
+			return null;
+		}
+	}
+}
