@@ -60,6 +60,15 @@ public class GameManager : MonoSingleton<GameManager>
     /// </summary>
     public IEnumerator StartLoad(Action<float> onProgress)
     {
+        yield return StartCoroutine(MonoSingleton<ObjectPoolManager>.Instance.LoadAsyncCoroutine());
+        onProgress(0.45f);
+
+        int progress = PlayerSystem.Instance.Progress;
+        AreaSettingManager areaSettingManager = MonoSingleton<AreaSettingManager>.Instance;
+        yield return StartCoroutine(areaSettingManager.LoadAsyncCoroutine(areaSettingManager.GetAreaSettingByProgress(progress, false, true),
+            areaSettingManager.GetAreaSettingByProgress(progress + AREA_PROGRESS_INTERVAL)));
+        onProgress(0.55f);
+
         AutoCreatureSystem.Init();
         PlayerCreatureSystem.Init();
         SpecialCreatureSystem.Init();
@@ -79,19 +88,11 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<AntiCheatHelper>.Instance.Load();
         MonoSingleton<EventsManager>.Instance.Load();
         MonoSingleton<PromotionManager>.Instance.Load();
-        onProgress(0.45f);
-
-        yield return StartCoroutine(MonoSingleton<ObjectPoolManager>.Instance.LoadAsyncCoroutine());
-        onProgress(0.55f);
-        yield return StartCoroutine(MonoSingleton<EffectsManager>.Instance.LoadAsyncCoroutine());
         onProgress(0.65f);
-        yield return StartCoroutine(MonoSingleton<PopUpManager>.Instance.LoadAsyncCoroutine());
-        onProgress(0.75f);
 
-        int progress = PlayerSystem.Instance.Progress;
-        AreaSettingManager areaSettingManager = MonoSingleton<AreaSettingManager>.Instance;
-        yield return StartCoroutine(areaSettingManager.LoadAsyncCoroutine(areaSettingManager.GetAreaSettingByProgress(progress, false, true),
-            areaSettingManager.GetAreaSettingByProgress(progress + AREA_PROGRESS_INTERVAL)));
+        yield return StartCoroutine(MonoSingleton<EffectsManager>.Instance.LoadAsyncCoroutine());
+        onProgress(0.75f);
+        yield return StartCoroutine(MonoSingleton<PopUpManager>.Instance.LoadAsyncCoroutine());
         onProgress(0.85f);
         yield return StartCoroutine(MonoSingleton<UIManager>.Instance.LoadAsyncCoroutine());
         MonoSingleton<KingMountManager>.Instance.Init();
@@ -127,19 +128,22 @@ public class GameManager : MonoSingleton<GameManager>
             MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.COMPENSATION);
         }
 
-        if (MonoSingleton<TutorialManager>.Instance.HasStartedGame)
-        {
-            RaiseIntroComplete();
-        }
-        else
-        {
-            introductionController.Init();
-            introductionController.Play(RaiseIntroComplete);
-        }
+        StartCoroutine(IntroCoroutine());
     }
 
-    void RaiseIntroComplete()
+    /// <summary>
+    /// A new player sees the intro once the loading screen has gone, the frame after the tap.
+    /// </summary>
+    IEnumerator IntroCoroutine()
     {
+        yield return null;
+        if (!MonoSingleton<TutorialManager>.Instance.HasStartedGame)
+        {
+            bool isIntroComplete = false;
+            introductionController.Init();
+            introductionController.Play(() => isIntroComplete = true);
+            yield return new WaitUntil(() => isIntroComplete);
+        }
         if (OnIntroComplete != null)
         {
             OnIntroComplete();

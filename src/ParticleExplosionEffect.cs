@@ -71,7 +71,7 @@ public class ParticleExplosionEffect : VisualEffect {
 		InvokeCompleteEvent();
 	}
 
-	public override void PlayEffect(System.Action onCompleteHandler, System.Action onTriggerHandler) {
+	public override void PlayEffect(System.Action onCompleteHandler = null, System.Action onTriggerHandler = null) {
 		base.PlayEffect(onCompleteHandler, onTriggerHandler);
 
 		gameObject.SetActive(true);

@@ -144,6 +144,7 @@ namespace UnityEngine
 			{
 				fixedTime -= Time.fixedDeltaTime;
 				Each("FixedUpdate");
+				Physics2D.Simulate(Time.fixedDeltaTime);
 				Coroutines.Step(Coroutines.Phase.Fixed);
 			}
 			Each("Update");

@@ -53,6 +53,8 @@ namespace UnityEngine
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
 				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp").Split(' ');
 
+		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
+
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
 		// JSON (string) for a data field, Self, a value of the field's own type, or names (string[])
 		// for the items of an array: enum values, component classes or resource paths.
@@ -91,6 +93,46 @@ namespace UnityEngine
 			["CrystalManager.emeraldCrystalSprites"] = 10,
 			["CrystalManager.garnetCrystalSprites"] = 10,
 			["CoinManager.randomCoinSprite"] = 1,
+			["PowerUpManager.powerUps"] = new[] { "NukePowerUp", "AutoSpawnPowerUp", "CriticalPowerUp", "ExtraAutoCreaturePowerUp", "ExtraPlayerCreaturePowerUp", "GoldPowerUp" },
+			["PowerUpManager.skillButtons"] = 6,
+			["GameVersion.versionNumber"] = "1.0.0",
+			["GameVersion.versionCode"] = 1,
+			["GameVersion.saveVersionNumber"] = 18,
+			["AreaSettingManager.startingAreaSettings"] = new[] { "Areas/Beach", "Areas/Reef", "Areas/Cave", "Areas/Trench" },
+			["AreaSettingManager.allAreaSettings"] = "Areas",
+			["BackgroundManager.tileSize"] = 1024f,
+			["BackgroundManager.tournamentBackgroundTileSize"] = 1024f,
+			["BackgroundManager.backgroundTilePrefab"] = "Backgrounds/Tile",
+			["BackgroundManager.tournamentBackgroundTilePrefab"] = "Backgrounds/Tile",
+			["AchievementsManager.achievementDataList"] = "Achievements",
+			["AchievementsManager.specialTournamentsJoinedAchievementData"] = "Achievements/Special/TournamentsJoined",
+			["EventsManager.eventDataList"] = "Events",
+			["MissionManager.watchAdMissionData"] = "Missions/WatchAd",
+			["MissionManager.eventMissionData"] = "Missions/Event",
+			["MissionManager.coopEventMissionData"] = "Missions/CoopEvent",
+			["MissionManager.coop2EventMissionData"] = "Missions/Coop2Event",
+			["MissionManager.tournamentMissionDataList"] = "Missions/Tournament",
+			["MissionManager.goldenRayIdolQuest"] = "{'mainMissionData': 'Missions/GoldenRayIdol', 'subMissionData': " + IdolSubMissions + "}",
+			["MissionManager.burrowerCrabIdolQuest"] = "{'mainMissionData': 'Missions/BurrowerIdol', 'subMissionData': " + IdolSubMissions + "}",
+			["MissionManager.evmevanMiniCrabIdolQuest"] = "{'mainMissionData': 'Missions/MiniCrabIdol', 'subMissionData': " + IdolSubMissions + "}",
+			["NukePowerUp.powerUpData"] = "PowerUps/Nuke",
+			["AutoSpawnPowerUp.powerUpData"] = "PowerUps/AutoSpawn",
+			["CriticalPowerUp.powerUpData"] = "PowerUps/Critical",
+			["ExtraAutoCreaturePowerUp.powerUpData"] = "PowerUps/ExtraAutoCreature",
+			["ExtraPlayerCreaturePowerUp.powerUpData"] = "PowerUps/ExtraPlayerCreature",
+			["GoldPowerUp.powerUpData"] = "PowerUps/Gold",
+			["SkillManager.skillList"] = "[{'id': 0, 'learned': true, 'settings': 'Skills/Root'}, {'id': 1, 'settings': 'Skills/Damage'}, "
+				+ "{'id': 2, 'settings': 'Skills/Gold'}, {'id': 3, 'settings': 'Skills/Critical'}]",
+			["SkillManager.upgradeSkillList"] = "[{'id': 1, 'settings': 'Skills/Upgrade/Damage'}, {'id': 2, 'settings': 'Skills/Upgrade/Gold'}]",
+			["SkillManager.shopSkillList"] = "[{'id': 1, 'settings': 'Skills/Shop/Reset', 'skillCallback': {}}, {'id': 2, 'settings': 'Skills/Shop/Points', 'skillCallback': {}}]",
+			["SkillTreeManager.skillLabShopItems"] = 2,
+			["SkillTreeManager.skillLabUpgradeItems"] = 2,
+			["CustomCreatureManager.partSettingsList"] = "CustomCreatures",
+			["CustomCreatureManager.commonWeight"] = 6,
+			["CustomCreatureManager.rareWeight"] = 3,
+			["CustomCreatureManager.legendaryWeight"] = 1,
+			["TournamentManager.tierSettings"] = "Tournament",
+			["ProgressRuler.numberOfMetrics"] = 5,
 		};
 
 		// The concrete kind a scene holds for a field of an abstract component type.
@@ -109,7 +151,10 @@ namespace UnityEngine
 		public static readonly string[] InactiveTypes = { "PopUp" };
 
 		// Resource path of a prefab = the components its template carries.
-		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>();
+		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+		{
+			["Backgrounds/Tile"] = new[] { "SpriteRenderer" },
+		};
 
 		internal static object Rule(Type type, string field)
 		{
