@@ -118,7 +118,6 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<FairyManager>.Instance.StartGame();
         MonoSingleton<EventBugManager>.Instance.StartGame();
         MonoSingleton<TutorialManager>.Instance.StartGameCheck();
-        MonoSingleton<UIManager>.Instance.RefreshAllUI();
         CheckIdolQuestButton();
         CheckEvmevanPackPromotion();
         CheckOfflineGold();
@@ -129,6 +128,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
 
         StartCoroutine(IntroCoroutine());
+        MonoSingleton<UIManager>.Instance.RefreshAllUI();
     }
 
     /// <summary>

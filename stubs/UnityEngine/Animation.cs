@@ -28,7 +28,9 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationState this[string name] => states.Find(s => s.name == name);
-		public IEnumerator GetEnumerator() => states.GetEnumerator();
+		// The clip a scene's Animation holds by default.
+		public AnimationClip clip = new AnimationClip { name = "Default", length = 1f };
+		public IEnumerator GetEnumerator() { if (states.Count == 0 && clip != null) AddClip(clip, clip.name); return states.GetEnumerator(); }
 		public void AddClip(AnimationClip clip, string name) { if (this[name] == null) states.Add(new AnimationState { clip = clip, name = name }); }
 
 		public bool Play(string name)

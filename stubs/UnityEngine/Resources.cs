@@ -90,7 +90,8 @@ namespace UnityEngine
 			{
 				var go = new GameObject(name, true);
 				foreach (var c in Scenes.Prefabs.TryGetValue(path, out var list) ? list : new string[0])
-					if (FindType(c) != null) go.AddComponent(FindType(c));
+					if (c.StartsWith("tag:")) go.tag = c.Substring(4);
+					else if (FindType(c) != null) go.AddComponent(FindType(c));
 				o = type == typeof(GameObject) || type == typeof(Object) ? go : go.GetComponent(type) ?? go.AddComponent(type);
 			}
 			else if (!type.IsAbstract && !typeof(ScriptableObject).IsAssignableFrom(type)) o = Placeholder(type, name);

@@ -107,6 +107,7 @@ namespace UnityEngine
 			if (c != null) chain.Add(c);
 			try { FillData(target, target.GetType(), c?.gameObject, 0); }
 			finally { if (c != null) chain.Remove(c); }
+			if (c != null && c.GetType().Name == Scenes.PoolsOwner) Scenes.AddPools(c.gameObject);
 		}
 
 		static void FillData(object target, Type type, GameObject owner, int depth)
@@ -163,6 +164,8 @@ namespace UnityEngine
 				}
 				var go = new GameObject(name, Scenes.PrefabSuffixes.Any(name.EndsWith));
 				if (!go.isAsset) go.transform.SetParent(owner.transform, false);
+				foreach (var c in rule as string[] ?? new string[0]) if (go.AddComponent(Resources.FindType(c)) is Component k && t.IsInstanceOfType(k)) return k;
+				if (rule is Vector3 scale) go.transform.localScale = scale;
 				if (t == typeof(GameObject)) return go;
 				for (var b = t; b != null; b = b.BaseType) if (Scenes.InactiveTypes.Contains(b.Name)) go.SetActive(false);
 				return t == typeof(Transform) ? go.transform : go.AddComponent(t);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
 		{
@@ -43,7 +43,7 @@ namespace UnityEngine
 				+ "FairyAdPopUp GeneralMessagePopUp PopUp RateAppPopUp RestartPopUp ChangeAccountPopUp PopUp "
 				+ "FairyOfferPopUp PopUp TournamentPopUp FairyOfferPopUp FairyOfferPopUp FairyOfferPopUp "
 				+ "FairyBundleOfferPopUp FairyOfferPopUp SpecialCreatureDetailsPopUp PopUp GiftPopUp PopUp "
-				+ "ChangeNamePopUp AutoSizeMessagePopUp PopUp PopUp TournamentLeaveConfirmPopUp "
+				+ "ChangeNamePopUp AutoSizeMessagePopUp PrestigePopUp PopUp TournamentLeaveConfirmPopUp "
 				+ "PearlValuePackOfferPopUp LanguagesPopUp ErrorCodePopUp GarnetGemsPackOfferPopUp ServerGiftPopUp "
 				+ "BuySkinPopUp EntryGiftPopUp EasterEventPopUp CoopBattleStartPopUp CoopBattleWinPopUp "
 				+ "CoopBattleFailPopUp CoopMainPopUp CustomCreatureDetailsPopUp CoopReptilePopUp CoopAlliesPopUp "
@@ -131,8 +131,37 @@ namespace UnityEngine
 			["CustomCreatureManager.commonWeight"] = 6,
 			["CustomCreatureManager.rareWeight"] = 3,
 			["CustomCreatureManager.legendaryWeight"] = 1,
-			["TournamentManager.tierSettings"] = "Tournament",
 			["ProgressRuler.numberOfMetrics"] = 5,
+			["UIManager.uiPlayerCreatureList"] = new[] { "PlayerCreatureUpgradeList" },
+			["UIManager.uiAutoCreatureList"] = new[] { "AutoCreatureUpgradeList" },
+			["UIManager.uiPowerUpList"] = new[] { "PowerUpUpgradeList" },
+			["UIManager.uiArtifactList"] = new[] { "ArtifactUpgradeList" },
+			["UIManager.uiShop"] = new[] { "ShopMenuList" },
+			["LoadingManager.loadingText"] = new[] { "tk2dLocalizedFont" },
+			["UpgradeButton.upgradeLevels"] = 1,
+			["PlayerCreatureUpgradeListItem.evolutionChoices"] = 2,
+			["ArtifactPopUp.statsText"] = 2,
+			["SpecialCreatureDetailsPopUp.skinSelectionButtons"] = 3,
+			["AutoCreatureDetailsPopUp.skillTexts"] = 3,
+			["PlayerCreatureUpgradeListItem.uiLayout"] = Self,
+			["AutoCreatureUpgradeListItem.uiLayout"] = Self,
+			["SpecialCreatureUpgradeListItem.uiLayout"] = Self,
+			["ArtifactItem.uiLayout"] = Self,
+			["PowerUpUpgradeListItem.uiLayout"] = Self,
+			["Creature.thisTransform"] = Self,
+			["UIManager.idolQuestButton"] = new[] { "IdolQuestSpriteButton" },
+			["FloatingText.textMesh"] = Self,
+			["FloatingText.thisTransform"] = Self,
+			["IntroductionController.cameraTransform"] = new[] { "Camera" },
+			["KingMount.laserSpawnPoints"] = 6,
+			["KingMount.laserPrefab"] = new[] { "LaserWithMesh" },
+			["PowerUpDetailsPopUp.talentItemPrefab"] = new[] { "PowerUpDetailsPopUpTalentItem", "tk2dUIItem" },
+			["GunnerCrab.gunPointTransform"] = 2,
+			["LoadingManager.tongue"] = new[] { "Animation" },
+			["IntroductionController.tongue"] = new[] { "Animation" },
+			["CoopGameManager.tongue"] = new[] { "Animation" },
+			["InputManager.tapCollider"] = new Vector3(100000, 100000, 1),
+			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 		};
 
 		// The concrete kind a scene holds for a field of an abstract component type.
@@ -142,18 +171,28 @@ namespace UnityEngine
 			["Renderer"] = "MeshRenderer",
 			["Collider2D"] = "BoxCollider2D",
 			["Collider"] = "BoxCollider",
+			["Area"] = "RectangleArea",
 		};
 
 		// Fields named so hold a prefab: an inactive template outside the scene, not a child.
 		public static readonly string[] PrefabSuffixes = { "Prefab", "prefab", "Template" };
 
 		// Components of these types (or kinds of them) start on an inactive object, as the scenes hold them.
-		public static readonly string[] InactiveTypes = { "PopUp" };
+		public static readonly string[] InactiveTypes = { "PopUp", "ClaimAchievementGemEffect", "ReceiveGemEffect", "CrystalExplosionEffect" };
 
 		// Resource path of a prefab = the components its template carries.
 		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 		{
 			["Backgrounds/Tile"] = new[] { "SpriteRenderer" },
+			["Creatures/Crab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/Krill"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/Lobster"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/CrabQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/KrillQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/LobsterQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/SpecialCrab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/SpecialMiniCrab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/CustomCrab"] = new[] { "CustomCreature", "BoxCollider2D", "tag:Creature" },
 		};
 
 		internal static object Rule(Type type, string field)

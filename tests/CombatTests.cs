@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class CombatTests
+{
+	public CombatTests()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+		Player.Reset();
+		SaveGameSystem.DestroyInstance();
+		PlayerSystem.DestroyInstance();
+		MonsterSystem.DestroyInstance();
+		PlayerCreatureSystem.DestroyInstance();
+		AutoCreatureSystem.DestroyInstance();
+		SpecialCreatureSystem.DestroyInstance();
+	}
+
+	[Fact]
+	public void TappedCrabsHitTheActiveMonsterUntilItDiesAndItsGoldIsGiven()
+	{
+		SceneManager.LoadScene("Loading");
+		for (int i = 0; i < 60 && MonsterSystem.Instance.ActiveMonster == null; i++)
+		{
+			Player.Command("tap 540 960");
+			Player.RunSeconds(1f);
+		}
+		var player = PlayerSystem.Instance;
+		var monster = MonsterSystem.Instance.ActiveMonster;
+		BigNumber gold = player.Gold + FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(player.Progress), monster.type);
+
+		for (int i = 0; i < 300 && monster.CurrentHealth > BigNumber.ZERO; i++)
+		{
+			Player.Command("tap 540 1200");
+			Player.RunFrames(10);
+		}
+		Assert.Equal(gold, (BigNumber)player.Gold);
+	}
+
+	[Fact]
+	public void UpgradeAllCreaturesLevelsEveryCrabAndAveragesOnlyTheUnlockedOnes()
+	{
+		var crabs = PlayerCreatureSystem.Instance;
+		int upgraded = 0;
+		crabs.OnPlayerCrabUpgraded += levels => upgraded = levels;
+
+		crabs.UpgradeAllCreatures(4);
+		Assert.Equal(4, upgraded);
+		Assert.All(crabs.CreatureSlots, slot => Assert.Equal(5, (int)slot.Level));
+		var unlocked = crabs.CreatureSlots.Where(slot => !slot.IsLocked).ToArray();
+		Assert.InRange(unlocked.Length, 1, crabs.CreatureSlots.Length - 1);
+		Assert.Equal(unlocked.Sum(slot => slot.FinalCriticalDamage) / unlocked.Length, crabs.AverageCriticalDamage);
+		Assert.Equal(unlocked.Aggregate(BigNumber.ZERO, (sum, slot) => sum + slot.FinalDamage) / unlocked.Length, crabs.AverageDamage);
+	}
+}

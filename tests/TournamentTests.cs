@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Parse;
+using UnityEngine;
+using Xunit;
+
+public class TournamentTests
+{
+    readonly TournamentManager tournament;
+    readonly List<TournamentManager.ServerResult> results = new List<TournamentManager.ServerResult>();
+
+    public TournamentTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+        Player.Reset();
+        PlayerSystem.DestroyInstance();
+        SaveGameSystem.DestroyInstance();
+        tournament = MonoSingleton<TournamentManager>.Instance;
+        Player.RunFrames(2);
+    }
+
+    void Join(string name)
+    {
+        tournament.JoinTournament(1, name, 0, new List<string>(), results.Add);
+        Player.RunFrames(5);
+    }
+
+    [Fact]
+    public void JoinedTournamentRanksTheUploadedProgress()
+    {
+        Join("Tester");
+        PlayerSystem.Instance.IncreaseProgress(12);
+        tournament.RetryUpdateTournamentRoomPlayer(tournament.TournamentRoomId, "Tester", 1, results.Add);
+        Player.RunFrames(2);
+        tournament.RetrieveTournamentRoomPlayersRanking(tournament.TournamentRoomId, results.Add);
+        Player.RunFrames(2);
+        Assert.Equal(Enumerable.Repeat(TournamentManager.ServerResult.SUCCESS, 3), results);
+        Assert.Equal(TournamentManager.PlayerStatus.Joined, tournament.CurrentPlayerStatus);
+        Assert.False(tournament.HasPendingUploadProgress);
+        TournamentManager.TournamentRankingData me = tournament.RankingsList[tournament.PlayerCurrentRankingIndex];
+        Assert.True(me.isSamePlayer);
+        Assert.Equal(("Tester", 1, (int)PlayerSystem.Instance.Progress), (me.playerName, me.rank, me.progress));
+        Assert.True(tournament.IsTournamentAvailableForJoin);
+    }
+
+    [Fact]
+    public void CheaterIsRefused()
+    {
+        MonoSingleton<CloudSaveManager>.Instance.SignInAsAnonymous(r => { });
+        Player.RunFrames(2);
+        LocalServer.Rows("_User").Single()["isCheaterServer"] = true;
+        Join("Cheater");
+        Assert.Equal(new[] { TournamentManager.ServerResult.CHEATER }, results);
+        Assert.False(tournament.HasTournamentRoomId);
+    }
+
+    [Fact]
+    public void TrophiesPromoteAndRanksPickTheirBracket()
+    {
+        FormulaSettings.TournamentVariables vars = FormulaSettings.Instance.tournamentVars;
+        TournamentTierSettings top = vars.tiers.OrderBy(t => t.minimumTrophies).Last();
+        Assert.False(tournament.AddTrophy(top.minimumTrophies - 1));
+        Assert.True(tournament.AddTrophy(1));
+        Assert.Same(top, tournament.GetCurrentTierSettings());
+        Assert.Equal(top.prizes[0].gemRewardAmount, tournament.GetPrizeSetting(top.tier, top.prizes[1].rankLowerBound - 1).gemRewardAmount);
+        Assert.Equal(top.prizes.Last().gemRewardAmount, tournament.GetPrizeSetting(top.tier, 1000).gemRewardAmount);
+        Assert.Equal(vars.prizes[0].gemRewardAmount, tournament.GetPrizeSetting(0, 1).gemRewardAmount);
+    }
+
+    [Fact]
+    public void CoopBattleEntryBringsHelpersAndTheThanksReceived()
+    {
+        var coopResults = new List<CoopManager.ServerResult>();
+        CoopManager coop = MonoSingleton<CoopManager>.Instance;
+        LocalServer.Insert("_User", new JObject { ["playerName"] = "Ally", ["playerLevel"] = 4, ["customCrabData"] = "" });
+        coop.EnterCoopBattle(MonoSingleton<CustomCreatureManager>.Instance.InitNewCoopHelper, coopResults.Add);
+        Player.RunFrames(5);
+        CoopManager.CoopHelper ally = coop.CoopHelpersList.Single();
+        Assert.Equal(("Ally", 4, 1), (ally.PlayerName, ally.Rank, coop.ThankTokens.Length));
+        coop.SendContribution(coopResults.Add);
+        LocalServer.Rows("_User").Single(u => u["username"] != null)["thanksTotal"] = 2;
+        coop.GetRecentThanks(MonoSingleton<CustomCreatureManager>.Instance.InitNewCoopHelper, coopResults.Add);
+        Player.RunFrames(2);
+        Assert.Equal(Enumerable.Repeat(CoopManager.ServerResult.SUCCESS, 3), coopResults);
+        Assert.Equal(2, coop.NewThanksAmount);
+    }
+}
