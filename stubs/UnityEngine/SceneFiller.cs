@@ -90,7 +90,7 @@ namespace UnityEngine
 				if (r.TokenType == JsonToken.String) return Resources.Load((string)r.Value, t);
 				var token = JToken.ReadFrom(r);
 				if (token.Type != JTokenType.Object || !typeof(ScriptableObject).IsAssignableFrom(t)) return null;
-				var so = (ScriptableObject)Activator.CreateInstance(t, true);
+				var so = (ScriptableObject)Activator.CreateInstance(token["$type"] is JToken k ? Resources.FindType((string)k) : t, true);
 				s.Populate(token.CreateReader(), so);
 				return ScriptableObject.Ready(so);
 			}
