@@ -55,8 +55,44 @@ namespace UnityEngine
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
+		// A button in a list that takes presses from its children, as the first crab's upgrade button is.
+		static object ListButton()
+		{
+			var item = new GameObject("upgradeFirstCrabButton").AddComponent<tk2dUIItem>();
+			item.transform.SetParent(new GameObject("playerCreatureList").AddComponent<tk2dUIItem>().transform, false);
+			item.ParentUIItem.registerPressFromChildren = true;
+			return item;
+		}
+
+		// The transform of a button the UI manager holds, for a field that points at it.
+		static Func<object> UiButton(string field, int index = -1)
+		{
+			return () =>
+			{
+				var ui = Object.FindObjectOfType(Resources.FindType("UIManager"));
+				var v = ui == null ? null : ui.GetType().GetField(field).GetValue(ui);
+				return ((index < 0 ? v : (v as Array)?.GetValue(index)) as Component)?.transform;
+			};
+		}
+
+		// One idol sub-mission row per objective of the sub-missions above.
+		static readonly Func<object> IdolSubMissionRows = () =>
+		{
+			var t = Resources.FindType("IdolSubMissionUI");
+			var f = t.GetField("objective");
+			var rows = Array.CreateInstance(t, 5);
+			var objectives = "Clicks DepthAdvanced FairiesCollected AbilitiesUsed CrabLevelUpgraded".Split(' ');
+			for (int i = 0; i < rows.Length; i++)
+			{
+				var row = new GameObject("subMission" + objectives[i]).AddComponent(t);
+				f.SetValue(row, Enum.Parse(f.FieldType, objectives[i]));
+				rows.SetValue(row, i);
+			}
+			return rows;
+		};
+
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
-		// JSON (string) for a data field, Self, a value of the field's own type, or names (string[])
+		// JSON (string) for a data field, Self, a Func<object> that makes the value, a value of the field's own type, or names (string[])
 		// for the items of an array: enum values, component classes or resource paths.
 		public static readonly Dictionary<string, object> Fields = new Dictionary<string, object>
 		{
@@ -167,6 +203,23 @@ namespace UnityEngine
 			["CoopGameManager.tongue"] = new[] { "Animation" },
 			["AvatarTabUI.customCreaturePartsUiPrefab"] = new[] { "CustomCreaturePartUI" },
 			["AvatarTabUI.tabButtons"] = 4,
+			["CollectionTabUI.customCreaturePartsUiPrefab"] = new[] { "CollectionItemUI" },
+			["TutorialManager.upgradeFirstCrabButtonUiItem"] = (Func<object>)ListButton,
+			["IdolQuestPopup.goldenRayIdolPiecesUI"] = 5,
+			["IdolQuestPopup.burrowerCrabIdolPiecesUI"] = 5,
+			["IdolQuestPopup.evmevanMiniIdolPiecesUI"] = 5,
+			["IdolQuestPopup.goldenRaySubMissionUIList"] = IdolSubMissionRows,
+			["IdolQuestPopup.burrowerCrabSubMissionUIList"] = IdolSubMissionRows,
+			["IdolQuestPopup.evmevanMiniSubMissionUIList"] = IdolSubMissionRows,
+			["UIManager.upgradeMenuButton"] = new[] { "tk2dUILayout", "SpriteButton" },
+			["TutorialManager.openSettingsMenuButton"] = UiButton("settingsMenuButton"),
+			["TutorialManager.openUpgradeMenuButton"] = UiButton("upgradeMenuButton"),
+			["TutorialManager.openSkillTreeButton"] = UiButton("skillTreeButton"),
+			["TutorialManager.openQueenTabButton"] = UiButton("uiMenuTabButtons", 1),
+			["TutorialManager.openPowerUpTabButton"] = UiButton("uiMenuTabButtons", 2),
+			["TutorialManager.artifactsTabButton"] = UiButton("uiMenuTabButtons", 3),
+			["TutorialManager.openShopTabButton"] = UiButton("uiMenuTabButtons", 4),
+			["TutorialManager.tournamentSideButton"] = UiButton("joinTournamentButton"),
 			["InputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 		};
@@ -185,7 +238,7 @@ namespace UnityEngine
 		public static readonly string[] PrefabSuffixes = { "Prefab", "prefab", "Template" };
 
 		// Components of these types (or kinds of them) start on an inactive object, as the scenes hold them.
-		public static readonly string[] InactiveTypes = { "PopUp", "ClaimAchievementGemEffect", "ReceiveGemEffect", "CrystalExplosionEffect" };
+		public static readonly string[] InactiveTypes = { "PopUp", "ClaimAchievementGemEffect", "ReceiveGemEffect", "CrystalExplosionEffect", "AncientScarabButton" };
 
 		// Resource path of a prefab = the components its template carries.
 		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
@@ -205,7 +258,7 @@ namespace UnityEngine
 		internal static object Rule(Type type, string field)
 		{
 			for (var t = type; t != null; t = t.BaseType)
-				if (Fields.TryGetValue(t.Name + "." + field, out var v)) return v;
+				if (Fields.TryGetValue(t.Name + "." + field, out var v)) return v is Func<object> make ? make() : v;
 			return null;
 		}
 	}
