@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,10 +5,7 @@ public class AntiCheatTests
 {
 	public AntiCheatTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
+		TestGame.Fresh();
 	}
 
 	[Fact]

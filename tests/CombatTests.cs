@@ -1,33 +1,19 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class CombatTests
 {
 	public CombatTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		SaveGameSystem.DestroyInstance();
-		PlayerSystem.DestroyInstance();
-		MonsterSystem.DestroyInstance();
-		PlayerCreatureSystem.DestroyInstance();
-		AutoCreatureSystem.DestroyInstance();
-		SpecialCreatureSystem.DestroyInstance();
+		TestGame.Fresh();
 	}
 
 	[Fact]
 	public void TappedCrabsHitTheActiveMonsterUntilItDiesAndItsGoldIsGiven()
 	{
-		SceneManager.LoadScene("Loading");
-		for (int i = 0; i < 60 && MonsterSystem.Instance.ActiveMonster == null; i++)
-		{
-			Player.Command("tap 540 960");
-			Player.RunSeconds(1f);
-		}
+		TestGame.StartFromLoadingScreen();
 		var player = PlayerSystem.Instance;
 		var monster = MonsterSystem.Instance.ActiveMonster;
 		BigNumber gold = player.Gold + FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(player.Progress), monster.type);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -8,10 +7,7 @@ public class CoreDataTests
 {
 	public CoreDataTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
+		TestGame.Fresh();
 	}
 
 	[Fact]

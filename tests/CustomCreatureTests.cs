@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,9 +11,7 @@ public class CustomCreatureTests
 
 	public CustomCreatureTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		SaveGameSystem.DestroyInstance();
+		TestGame.Fresh();
 		manager = MonoSingleton<CustomCreatureManager>.Instance;
 	}
 

@@ -5,18 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class DataTests
 {
 	public DataTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		MonsterSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
+		TestGame.Fresh();
 		// The assets' own singletons outlive the scene: load them afresh, as a new start does.
 		foreach (var t in new[] { typeof(CreatureSettings), typeof(MonsterSettings), typeof(FormulaSettings), typeof(FBSettings) })
 			t.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -35,10 +30,7 @@ public class DataTests
 	[Fact]
 	public void TheGameLoadsEveryShippedAssetAndMovesThroughTheStartingAreas()
 	{
-		SceneManager.LoadScene("Loading");
-		Player.Command("wait 60");
-		Player.Command("tap 540 960");
-		Player.RunSeconds(1f);
+		TestGame.StartFromLoadingScreen();
 		Assert.Contains("public_profile", FBSettings.AppReadPermissions);
 		Assert.Equal(1, MonoSingleton<GameSettings>.Instance.CurrentVersion);
 		Assert.NotNull(PromotionManager.Instance.GetPromotionByProductId("gemset.promo"));

@@ -1,38 +1,17 @@
-using System;
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class GameFlowTests
 {
 	public GameFlowTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		MonsterSystem.DestroyInstance();
-		PlayerCreatureSystem.DestroyInstance();
-		AutoCreatureSystem.DestroyInstance();
-		SpecialCreatureSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
-	}
-
-	static GameManager StartFromLoadingScreen()
-	{
-		SceneManager.LoadScene("Loading");
-		Player.RunFrames(1);
-		var loading = LoadingManager.Instance;
-		for (int i = 0; i < 60 && loading.loadingBarSprite.clipTopRight.x < 1f; i++) Player.RunSeconds(1f);
-		Player.Command("tap 540 960");
-		Player.RunSeconds(1f);
-		return MonoSingleton<GameManager>.Instance;
+		TestGame.Fresh();
 	}
 
 	[Fact]
 	public void TapAfterLoadingStartsTheMainGameWithAMonsterAndTapCrabs()
 	{
-		var game = StartFromLoadingScreen();
+		var game = TestGame.StartFromLoadingScreen();
 		Assert.Equal(GameManager.GameState.Normal, game.CurrentGameState);
 		Assert.Equal(GameManager.GameMode.Normal, game.CurrentGameMode);
 		Assert.True(SaveGameSystem.Instance.IsSaveEnabled);
@@ -49,7 +28,7 @@ public class GameFlowTests
 	[Fact]
 	public void PrestigeGivesRelicsAndOnlyTheResetKindRestartsTheRun()
 	{
-		var game = StartFromLoadingScreen();
+		var game = TestGame.StartFromLoadingScreen();
 		var player = PlayerSystem.Instance;
 		player.IncreaseProgress(99);
 		int relics = FormulaCalculations.CalculateTotalRelicsAmount(AutoCreatureSystem.Instance.GetTotalLevels(), 100, MonoSingleton<ArtifactManager>.Instance.ArtifactsCount);

@@ -1,13 +1,10 @@
-using System;
-using System.IO;
 using Xunit;
 
 public class LanguageTests
 {
 	public LanguageTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		UnityEngine.Player.Reset();
+		TestGame.Fresh();
 	}
 
 	[Fact]

@@ -9,8 +9,7 @@ public class ParseTests
 {
     public ParseTests()
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Player.Reset();
+        TestGame.Fresh();
     }
 
     [Fact]

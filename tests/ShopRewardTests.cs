@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,10 +6,7 @@ public class ShopRewardTests
 {
 	public ShopRewardTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
+		TestGame.Fresh();
 		PlayerSystem.Instance.AddGems(100);
 	}
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Parse;
@@ -14,10 +12,7 @@ public class TournamentTests
 
     public TournamentTests()
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-        Player.Reset();
-        PlayerSystem.DestroyInstance();
-        SaveGameSystem.DestroyInstance();
+        TestGame.Fresh();
         tournament = MonoSingleton<TournamentManager>.Instance;
         Player.RunFrames(2);
     }

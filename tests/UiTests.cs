@@ -1,26 +1,13 @@
 using System;
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class UiTests
 {
 	public UiTests()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
-		Player.Reset();
-		PlayerSystem.DestroyInstance();
-		MonsterSystem.DestroyInstance();
-		PlayerCreatureSystem.DestroyInstance();
-		AutoCreatureSystem.DestroyInstance();
-		SpecialCreatureSystem.DestroyInstance();
-		SaveGameSystem.DestroyInstance();
-		SceneManager.LoadScene("Loading");
-		Player.RunFrames(1);
-		while (LoadingManager.Instance.loadingBarSprite.clipTopRight.x < 1f && Time.time < 60f) Player.RunSeconds(1f);
-		Player.Command("tap 540 960");
-		Player.RunSeconds(1f);
+		TestGame.Fresh();
+		TestGame.StartFromLoadingScreen();
 	}
 
 	[Fact]
