@@ -107,20 +107,8 @@ public class PlayerCreatureSystem : CreatureSystem {
         if (creaturePools.TryGetValue (slot, out pool)) {
             ObjectPoolManager.Instance.DestroyPool (pool);
         }
-        PrepareCreaturePrefab (slot.Creature);
         creaturePools [slot] = ObjectPoolManager.Instance.CreatePool (slot.CreaturePrefabName, slot.Creature, GameManager.Instance.creaturesContainer,
             CREATURE_POOL_INITIAL_SIZE, ObjectPool.GrowMode.AutoGrow, true, newCreatureObject => { newCreatureObject.GetComponent<Creature> ().OriginCreatureSlot = slot; });
-    }
-
-    /// <summary>
-    /// A creature prefab needs its Creature and a collider to meet the monster's trigger.
-    /// </summary>
-    static void PrepareCreaturePrefab(GameObject prefab) {
-        if (prefab.GetComponent<Creature> () == null) {
-            prefab.AddComponent<BoxCollider2D> ();
-            prefab.AddComponent<Creature> ().thisTransform = prefab.transform;
-            prefab.tag = "Creature";
-        }
     }
 
     public override void RecalculateCreatureSlotStats(CreatureSlot slot) {

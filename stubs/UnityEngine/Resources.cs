@@ -89,7 +89,7 @@ namespace UnityEngine
 			else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				var go = new GameObject(name, true);
-				foreach (var c in Scenes.Prefabs.TryGetValue(path, out var list) ? list : new string[0])
+				foreach (var c in Scenes.PrefabComponents(path))
 					if (c.StartsWith("tag:")) go.tag = c.Substring(4);
 					else if (FindType(c) != null) go.AddComponent(FindType(c));
 				o = type == typeof(GameObject) || type == typeof(Object) ? go : go.GetComponent(type) ?? go.AddComponent(type);

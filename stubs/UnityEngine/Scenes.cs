@@ -240,20 +240,20 @@ namespace UnityEngine
 		// Components of these types (or kinds of them) start on an inactive object, as the scenes hold them.
 		public static readonly string[] InactiveTypes = { "PopUp", "ClaimAchievementGemEffect", "ReceiveGemEffect", "CrystalExplosionEffect", "AncientScarabButton" };
 
-		// Resource path of a prefab = the components its template carries.
+		// Resource path of a prefab, or of its folder ("Creatures/"), = the components its template carries.
 		public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
 		{
 			["Backgrounds/Tile"] = new[] { "SpriteRenderer" },
-			["Creatures/Crab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/Krill"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/Lobster"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/CrabQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/KrillQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/LobsterQueen"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/SpecialCrab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
-			["Creatures/SpecialMiniCrab"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
+			["Creatures/"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
 			["Creatures/CustomCrab"] = new[] { "CustomCreature", "BoxCollider2D", "tag:Creature" },
 		};
+
+		internal static string[] PrefabComponents(string path)
+		{
+			if (Prefabs.TryGetValue(path, out var list)) return list;
+			int slash = path.LastIndexOf('/');
+			return slash >= 0 && Prefabs.TryGetValue(path.Substring(0, slash + 1), out list) ? list : new string[0];
+		}
 
 		internal static object Rule(Type type, string field)
 		{
