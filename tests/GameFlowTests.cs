@@ -35,13 +35,13 @@ public class GameFlowTests
 		Assert.True(relics > 0);
 
 		game.Prestige(false);
-		Player.RunSeconds(1f);
+		Player.RunSeconds(8f);
 		Assert.InRange((int)player.Progress, 100, 110);
 		Assert.Equal(relics, (int)player.Relics);
 		Assert.Equal(1, player.PrestigeCount);
 
 		game.Prestige(true);
-		Player.RunSeconds(1f);
+		Player.RunSeconds(8f);
 		Assert.Equal(1, (int)player.Progress);
 		Assert.Equal(2 * relics, (int)player.Relics);
 		Assert.Equal(2, player.PrestigeCount);

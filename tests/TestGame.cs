@@ -9,6 +9,12 @@ static class TestGame
 	public static void Fresh()
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory().FullName);
+		Restart();
+	}
+
+	// The app closed and opened again on the same save folder.
+	public static void Restart()
+	{
 		Player.Reset();
 		SaveGameSystem.DestroyInstance();
 		PlayerSystem.DestroyInstance();

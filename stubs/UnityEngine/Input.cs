@@ -40,6 +40,13 @@ namespace UnityEngine
 			touchList.Add(new Touch { position = new Vector2(x, y), phase = TouchPhase.Began });
 			mouseDown = mouseHeld = true;
 		}
+		// The held touch moves to the point this frame.
+		internal static void Move(float x, float y)
+		{
+			mousePosition = new Vector3(x, y, 0);
+			touchList.Clear();
+			touchList.Add(new Touch { position = new Vector2(x, y), phase = TouchPhase.Moved });
+		}
 		internal static void Release()
 		{
 			touchList.Clear();

@@ -10,7 +10,7 @@ namespace UnityEngine
 		public const string PoolsOwner = "ObjectPoolManager";
 		const int PoolSize = 5;
 
-		const string Text = "tk2dTextMesh FloatingText", Shot = "ExplosionParticle", Aura = "AttachedEffect";
+		const string Text = "tk2dTextMesh FloatingText", Shot = "ExplosionParticle", Aura = "AttachedEffect", Drops = " BoxCollider2D layer:Drops";
 
 		// Pool name = the components of its prefab.
 		public static readonly Dictionary<string, string> Pools = new Dictionary<string, string>
@@ -19,14 +19,14 @@ namespace UnityEngine
 			["DisplayText"] = "DisplayTextWithTimer",
 			["ProgressRulerText"] = "tk2dTextMesh",
 			["AncientMiniPopup"] = "MiniPopup",
-			["Coin"] = "Coin BoxCollider2D", ["Gem"] = "Gem BoxCollider2D", ["Relic"] = "Relic BoxCollider2D",
+			["Coin"] = "Coin" + Drops, ["Gem"] = "Gem" + Drops, ["Relic"] = "Relic" + Drops,
 			["CoinEffect"] = "tk2dSprite CoinParticle " + Shot,
 			["GemParticle"] = Shot + " GemParticle", ["CrystalParticle"] = Shot + " CrystalParticle",
 			["ChestParticle"] = Shot, ["EventChestParticle"] = Shot, ["SkillPointParticle"] = Shot, ["TrophyParticle"] = Shot,
 			["JadeParticle"] = Shot, ["JadeFragmentParticle"] = Shot, ["ExpParticle"] = Shot,
 			["JadeExplosionEffect"] = "ParticleExplosionEffect",
-			["Fairy"] = "Fairy BoxCollider2D", ["OfferFairy"] = "Fairy BoxCollider2D", ["EventFairy"] = "Fairy BoxCollider2D",
-			["Bug"] = "EventBug BoxCollider2D", ["BugSpecial"] = "EventBug BoxCollider2D", ["BugAd"] = "EventBug BoxCollider2D",
+			["Fairy"] = "Fairy" + Drops, ["OfferFairy"] = "Fairy" + Drops, ["EventFairy"] = "Fairy" + Drops,
+			["Bug"] = "EventBug" + Drops, ["BugSpecial"] = "EventBug" + Drops, ["BugAd"] = "EventBug" + Drops,
 			["LightningBug"] = "LightningBug", ["GoldenLightningBug"] = "LightningBug",
 			["LightningController"] = "LightningController", ["GoldenLightningController"] = "LightningController",
 			["GreenLightningController"] = "LightningController",
@@ -51,7 +51,8 @@ namespace UnityEngine
 			{
 				var prefab = new GameObject(p.Key, true);
 				foreach (var c in p.Value.Split(' '))
-					if (Resources.FindType(c) is System.Type t) prefab.AddComponent(t);
+					if (c.StartsWith("layer:")) prefab.layer = LayerMask.NameToLayer(c.Substring(6));
+					else if (Resources.FindType(c) is System.Type t) prefab.AddComponent(t);
 				var o = owner.AddComponent(pool);
 				pool.GetField("poolName").SetValue(o, p.Key);
 				pool.GetField("pooledObjectPrefab").SetValue(o, prefab);

@@ -134,7 +134,7 @@ namespace UnityEngine
 			["PowerUpManager.skillButtons"] = 6,
 			["GameVersion.versionNumber"] = "1.0.0",
 			["GameVersion.versionCode"] = 1,
-			["GameVersion.saveVersionNumber"] = 18,
+			["GameVersion.saveVersionNumber"] = 46,
 			["AreaSettingManager.startingAreaSettings"] = new[] { "Areas/Beach", "Areas/Reef", "Areas/Cave", "Areas/Trench" },
 			["AreaSettingManager.allAreaSettings"] = "Areas",
 			["BackgroundManager.tileSize"] = 1024f,
@@ -221,8 +221,87 @@ namespace UnityEngine
 			["TutorialManager.openShopTabButton"] = UiButton("uiMenuTabButtons", 4),
 			["TutorialManager.tournamentSideButton"] = UiButton("joinTournamentButton"),
 			["InputManager.tapCollider"] = new Vector3(100000, 100000, 1),
+			["EffectsManager.effectEditorSettings"] = (Func<object>)EffectList,
+			["MonsterRoarEffect.thisTransform"] = Self,
+			["MonsterRoarEffect.circleCollider"] = Self,
+			["DropsManager.dropsLayerMask"] = (LayerMask)(1 << 9),
+			["DropsManager.pickUpRadius"] = 80f,
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 		};
+
+		// The effect class the scene gives each EffectsManager.Effects value; any other value is a ParticleSystemEffect.
+		static readonly Dictionary<string, string> EffectClasses = new Dictionary<string, string>
+		{
+			["Prestige"] = "PrestigeEffect", ["Offline_Gold"] = "OfflineGoldEffect", ["Achievement_CollectGem"] = "ClaimAchievementGemEffect",
+			["Monster_Roar"] = "MonsterRoarEffect", ["Monster_FreezeWave"] = "MonsterFreezeWaveEffect",
+			["QueenUnlock_A"] = "QueenUnlockEffect", ["QueenUnlock_B"] = "QueenUnlockEffect", ["QueenUnlock_C"] = "QueenUnlockEffect",
+			["Evolve_A"] = "EvolveEffect", ["Evolve_B"] = "EvolveEffect", ["Evolve_C"] = "EvolveEffect",
+			["Creature_BloodStain"] = "BloodEffect", ["AutoCreature_BloodStain"] = "BloodEffect",
+			["ArtifactSet_Complete"] = "ArtifactSetCompleteEffect", ["BuyEvmevanCrab"] = "EvmevanCrabBuyEffect",
+			["ExplodingFairy"] = "ExplodingFairyEffect", ["PearlCrab"] = "PearlCrabEffect", ["GemReroll"] = "GemRerollEffect",
+			["EvolutionGild"] = "EvolutionGildEffect", ["LaunchBurrowCrab"] = "BurrowCrabEffect", ["BuyBurrowCrab"] = "BurrowCrabBuyEffect",
+			["FairyEventTrigger"] = "FairyEventTriggerEffect", ["FairyEventTriggerDouble"] = "FairyEventTriggerEffect",
+			["CoopEventTrigger"] = "FairyEventTriggerEffect", ["CoopEventTriggerDouble"] = "FairyEventTriggerEffect",
+			["Coop2EventTrigger"] = "FairyEventTriggerEffect", ["Coop2EventTriggerDouble"] = "FairyEventTriggerEffect",
+			["Coop2EventComplete"] = "CoopReptileEventCompleteEffect", ["EasterEventReward"] = "EasterEventRewardEffect",
+			["CoopSceneTransitionIn"] = "CoopSceneTransitionInEffect", ["CoopSceneTransitionOut"] = "CoopSceneTransitionOutEffect",
+			["CoopRankUp"] = "CoopRankUpEffect",
+			["IdolQuestObtain_GoldenRay"] = "ParticleExplosionEffect", ["IdolQuestObtain_BurrowerCrab"] = "ParticleExplosionEffect",
+			["IdolQuestObtain_MiniCrab"] = "ParticleExplosionEffect", ["IdolQuestComplete_GoldenRay"] = "ParticleExplosionEffect",
+			["IdolQuestComplete_BurrowerCrab"] = "ParticleExplosionEffect", ["IdolQuestComplete_MiniCrab"] = "ParticleExplosionEffect",
+			["NewBingoItem"] = "NewBingoItemEffect", ["BingoChestFly"] = "BingoChestParticleFlyEffect",
+			["BingoChestItem"] = "BingoChestRewardItemEffect", ["BingoLineComplete"] = "BingoLineCompleteEffect",
+		};
+
+		// One scene object a value of EffectsManager.Effects, inactive under the EffectsManager until played.
+		static object EffectList()
+		{
+			var manager = Resources.FindType("EffectsManager");
+			var setting = manager.GetNestedType("EffectEditorSetting");
+			var holder = Object.FindObjectOfType(manager) as Component;
+			var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setting));
+			var made = new Dictionary<string, Component>();
+			foreach (var name in Enum.GetNames(manager.GetNestedType("Effects")))
+			{
+				var go = new GameObject(name);
+				go.SetActive(false);
+				if (holder != null) go.transform.SetParent(holder.transform, false);
+				var effect = made[name] = go.AddComponent(Resources.FindType(EffectClasses.TryGetValue(name, out var kind) ? kind : "ParticleSystemEffect"));
+				var item = Activator.CreateInstance(setting);
+				setting.GetField("effectType").SetValue(item, Enum.Parse(setting.GetField("effectType").FieldType, name));
+				setting.GetField("effectObject").SetValue(item, effect);
+				list.Add(item);
+			}
+			// The transition out fades what the transition in showed.
+			foreach (var field in new[] { "effectObject", "sprite" })
+			{
+				var f = made["CoopSceneTransitionOut"].GetType().GetField(field);
+				f.SetValue(made["CoopSceneTransitionOut"], made["CoopSceneTransitionIn"].GetType().GetField(field).GetValue(made["CoopSceneTransitionIn"]));
+			}
+			return list;
+		}
+
+		// Buttons the scene wired to a method by name: the holder's type = the methods, one button each, named after its method.
+		public static readonly Dictionary<string, string[]> Buttons = new Dictionary<string, string[]>
+		{
+			["MenuPopUp"] = ("ShowSettingsPopUp ShowAchievementsPopUp ShowStatisticsPopUp ShowEvolutionPopUp ShowCrystalsPopUp ShowLanguagesPopUp "
+				+ "ShowFollowUsPopUp ShowCreditsPopUp ShowHelpPopUp ShowMoreGames OpenRateAppUrl ShowGameServiceAchievementUI").Split(' '),
+			["LanguagesPopUp"] = ("ChangeLanguageEN ChangeLanguageZHCN ChangeLanguageZHTW ChangeLanguageDE ChangeLanguageFR ChangeLanguageES "
+				+ "ChangeLanguageIT ChangeLanguagePT ChangeLanguageTH ChangeLanguageRU ChangeLanguageVI ChangeLanguageKO ChangeLanguageJA").Split(' '),
+			["FollowUsPopUp"] = "OpenFacebookUrl OpenTwitterUrl OpenYoutubeUrl OpenInstagramUrl".Split(' '),
+		};
+
+		internal static void AddButtons(Component holder)
+		{
+			if (!Buttons.TryGetValue(holder.GetType().Name, out var methods)) return;
+			foreach (var method in methods)
+			{
+				var button = new GameObject(method).AddComponent<tk2dUIItem>();
+				button.transform.SetParent(holder.transform, false);
+				button.sendMessageTarget = holder.gameObject;
+				button.SendMessageOnClickMethodName = method;
+			}
+		}
 
 		// The concrete kind a scene holds for a field of an abstract component type.
 		public static readonly Dictionary<string, string> Concrete = new Dictionary<string, string>

@@ -1,5 +1,7 @@
-// Stand-in for 2D Toolkit's UI button: raises its press events for a tap (through tk2dUIManager) or for SimulateClick.
+// Stand-in for 2D Toolkit's UI button: raises its press events for a tap (through tk2dUIManager) or for SimulateClick,
+// and on a click calls the method named in the scene on the target object.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public struct tk2dUITouch
@@ -12,6 +14,10 @@ public class tk2dUIItem : MonoBehaviour
 {
 	// When set, a press on a child item presses this one as well.
 	public bool registerPressFromChildren;
+
+	// The object whose components get the method of that name called on a click (with this item, if it takes one).
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = "";
 
 	public event Action OnDown, OnUp, OnClick, OnRelease;
 	public event Action<tk2dUIItem> OnDownUIItem, OnUpUIItem, OnClickUIItem, OnReleaseUIItem;
@@ -55,9 +61,21 @@ public class tk2dUIItem : MonoBehaviour
 		if (OnUpUIItem != null) OnUpUIItem(this);
 		if (click && OnClick != null) OnClick();
 		if (click && OnClickUIItem != null) OnClickUIItem(this);
+		if (click && sendMessageTarget != null && SendMessageOnClickMethodName != "") SendClickMessage();
 		if (OnRelease != null) OnRelease();
 		if (OnReleaseUIItem != null) OnReleaseUIItem(this);
 		var parent = ParentUIItem;
 		if (parent != null && parent.IsPressed) parent.Release(click);
+	}
+
+	void SendClickMessage()
+	{
+		foreach (var b in sendMessageTarget.GetComponents<MonoBehaviour>())
+		{
+			var m = b.GetType().GetMethod(SendMessageOnClickMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m == null) continue;
+			try { m.Invoke(b, m.GetParameters().Length == 1 ? new object[] { this } : null); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
 	}
 }
