@@ -226,6 +226,14 @@ namespace UnityEngine
 			["MonsterRoarEffect.circleCollider"] = Self,
 			["DropsManager.dropsLayerMask"] = (LayerMask)(1 << 9),
 			["DropsManager.pickUpRadius"] = 80f,
+
+			// Menu, settings, account, texts, gifts, achievements.
+
+			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
+
+			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+
+			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 		};
 
@@ -289,6 +297,14 @@ namespace UnityEngine
 			["LanguagesPopUp"] = ("ChangeLanguageEN ChangeLanguageZHCN ChangeLanguageZHTW ChangeLanguageDE ChangeLanguageFR ChangeLanguageES "
 				+ "ChangeLanguageIT ChangeLanguagePT ChangeLanguageTH ChangeLanguageRU ChangeLanguageVI ChangeLanguageKO ChangeLanguageJA").Split(' '),
 			["FollowUsPopUp"] = "OpenFacebookUrl OpenTwitterUrl OpenYoutubeUrl OpenInstagramUrl".Split(' '),
+
+			// Menu, settings, account, texts, gifts, achievements.
+
+			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
+
+			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+
+			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 		};
 
 		internal static void AddButtons(Component holder)
@@ -325,6 +341,14 @@ namespace UnityEngine
 			["Backgrounds/Tile"] = new[] { "SpriteRenderer" },
 			["Creatures/"] = new[] { "Creature", "BoxCollider2D", "tag:Creature" },
 			["Creatures/CustomCrab"] = new[] { "CustomCreature", "BoxCollider2D", "tag:Creature" },
+
+			// Menu, settings, account, texts, gifts, achievements.
+
+			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
+
+			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+
+			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 		};
 
 		internal static string[] PrefabComponents(string path)
