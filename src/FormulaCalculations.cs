@@ -266,20 +266,18 @@ public static class FormulaCalculations
 
     /// <summary>
     /// Health grows by y per level up to curveLvl and by z after it; bosses have bossMultiplier
-    /// times more. For the daily boss, level is the dungeon day: a boss of the player's level plus
-    /// dailyDungeonLevelBuff, times that day's dailyDungeonHealth.
+    /// times more. For the daily boss, level is the dungeon day and its health that day's
+    /// dailyDungeonHealth, as the fireflies that fight it hit for one (five when golden).
     /// </summary>
     public static BigNumber CalculateMonsterHealth(int level, Monster.Type type)
     {
         FormulaSettings.MonsterHealthVariables vars = Settings.monsterHealthVars;
-        BigNumber dayMultiplier = BigNumber.ONE;
         if (type == Monster.Type.DailyBoss)
         {
-            dayMultiplier = (int)vars.dailyDungeonHealth[Mathf.Clamp(level - 1, 0, vars.dailyDungeonHealth.Length - 1)];
-            level = GetLevelFromProgress(PlayerSystem.Instance.Progress) + vars.dailyDungeonLevelBuff;
+            return (int)vars.dailyDungeonHealth[Mathf.Clamp(level - 1, 0, vars.dailyDungeonHealth.Length - 1)];
         }
         int curveLevel = Mathf.Min(level, vars.curveLvl);
-        BigNumber health = vars.x * Pow(vars.y, curveLevel - 1) * Pow(vars.z, level - curveLevel) * dayMultiplier;
+        BigNumber health = vars.x * Pow(vars.y, curveLevel - 1) * Pow(vars.z, level - curveLevel);
         if (IsBoss(type))
         {
             health *= vars.bossMultiplier * Percent(-Stats.BossHealthReduce);

@@ -111,6 +111,14 @@ public class GameManager : MonoSingleton<GameManager>
 
         isInNormalGame = true;
         MonoSingleton<UIManager>.Instance.HideAllGameModeButton();
+        if (MonoSingleton<DailyDungeonManager>.Instance.IsUnlocked)
+        {
+            MonoSingleton<UIManager>.Instance.ShowDailyDungeonButton();
+        }
+        else
+        {
+            MonoSingleton<UIManager>.Instance.HideDailyDungeonButton();
+        }
         MonoSingleton<CreatureSpawnManager>.Instance.StartGame();
         SpawnNormalMonster();
         MonoSingleton<BackgroundManager>.Instance.StartGame();
@@ -549,6 +557,11 @@ public class GameManager : MonoSingleton<GameManager>
             if (isTournament)
             {
                 MonoSingleton<BackgroundManager>.Instance.ShowTournamentBackground();
+                // The entry gift of the tournaments joined is there to claim.
+                if (MonoSingleton<AchievementsManager>.Instance.TournamentsJoinedAchievement.IsTargetReached)
+                {
+                    MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.ENTRY_GIFT);
+                }
             }
             SaveGame(true, true);
             if (playerSystem.PrestigeCount == 1)

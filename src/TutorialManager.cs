@@ -1591,6 +1591,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
     public IEnumerator StartTutorial_DailyDungeonUnlocked()
     {
         HasDailyDungeonUnlocked = true;
+        UIManager.Instance.ShowDailyDungeonButton(true);
 
         UIManager.Instance.ShowSlidingMessage(Language.Get("tutorial_dailydungeon", LOCALIZATION_SHEET_NAME), tutorialBossTimerPopUpIcon);
 

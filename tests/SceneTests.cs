@@ -14,6 +14,7 @@ public class SceneTests
 	[Fact]
 	public void DailyDungeonFightBeginsOnceTheSceneTransitionHasPlayed()
 	{
+		PlayerSystem.Instance.IncreaseProgress(FormulaSettings.Instance.gameVars.dailyDungeonProgressRequirement);
 		Player.Command("click dailyDungeonButton");
 		Player.Command("click fightButton");
 		Assert.DoesNotContain(Object.FindObjectsOfType<Monster>(), m => m.type == Monster.Type.DailyBoss);

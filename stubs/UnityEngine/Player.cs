@@ -107,7 +107,7 @@ namespace UnityEngine
 					else if (c is UI.Text ui) text.AppendLine(Transform.Path(go.transform) + ": " + ui.text);
 			foreach (var go in Engine.objects.Where(g => g.activeInHierarchy))
 				foreach (var c in go.components)
-					if (Named(c.GetType(), "Drop") && Camera.main != null)
+					if ((Named(c.GetType(), "Drop") || Named(c.GetType(), "LightningBug")) && Camera.main != null)
 					{
 						var at = Camera.main.WorldToScreenPoint(go.transform.position);
 						text.AppendLine("drop " + c.GetType().Name + ": " + go.name + " at " + Math.Round(at.x) + " " + Math.Round(at.y));

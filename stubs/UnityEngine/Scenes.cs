@@ -51,7 +51,7 @@ namespace UnityEngine
 				+ "GemsPackOfferPopUp PopUp CompensationPopUp Coop2EventPopUp EventFairyRewardPopUp "
 				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
-				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp").Split(' ');
+				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
@@ -148,7 +148,6 @@ namespace UnityEngine
 			["MissionManager.eventMissionData"] = "Missions/Event",
 			["MissionManager.coopEventMissionData"] = "Missions/CoopEvent",
 			["MissionManager.coop2EventMissionData"] = "Missions/Coop2Event",
-			["MissionManager.tournamentMissionDataList"] = "Missions/Tournament",
 			["MissionManager.goldenRayIdolQuest"] = "{'mainMissionData': 'Missions/GoldenRayIdol', 'subMissionData': " + IdolSubMissions + "}",
 			["MissionManager.burrowerCrabIdolQuest"] = "{'mainMissionData': 'Missions/BurrowerIdol', 'subMissionData': " + IdolSubMissions + "}",
 			["MissionManager.evmevanMiniCrabIdolQuest"] = "{'mainMissionData': 'Missions/MiniCrabIdol', 'subMissionData': " + IdolSubMissions + "}",
@@ -235,6 +234,36 @@ namespace UnityEngine
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
+			["CoopInputManager.tapBlockLayer"] = (LayerMask)1,
+			["DailyDungeonPopUp.items"] = 7,
+			// A lightning bug moves as a whole; its tap receiver sits on its 150-unit tap collider, made just before it.
+			["LightningBug.thisTransform"] = Self,
+			["LightningBug.tapCollider"] = new Vector3(150, 150, 1),
+			["LightningBug.inputReceiver"] = (Func<object>)(() => Engine.objects.FindLast(g => g.name == "tapCollider").AddComponent(Resources.FindType("CoopInputReceiver"))),
+			["CoopInputReceiver.sourceCollider"] = Self,
+			// The tournament's missions are of the kind with an icon and a description.
+			["MissionManager.tournamentMissionDataList"] = (Func<object>)(() =>
+			{
+				var all = Resources.LoadAll("Missions/Tournament", Resources.FindType("TournamentMissionData"));
+				var items = Array.CreateInstance(Resources.FindType("MissionData"), all.Length);
+				all.CopyTo(items, 0);
+				return items;
+			}),
+			["TournamentPopUp.leaderboardItemPrefab"] = new[] { "TournamentLeaderboardItem" },
+			["TournamentPopUp.prizeItems"] = 2,
+			["TournamentPopUp.joinPrizeItems"] = 2,
+			["TournamentPopUp.tierIcons"] = 2,
+			["TournamentPopUp.tierNameTexts"] = 2,
+			["TournamentPopUp.trophiesTexts"] = 2,
+			["TournamentPopUp.tierInfoButtons"] = 2,
+			["TournamentTierInfoPopUp.tierIcons"] = 2,
+			["TournamentTierInfoPopUp.tierNameTexts"] = 2,
+			["TournamentTierInfoPopUp.trophiesTexts"] = 2,
+			["EntryGiftPopUp.items"] = 3,
+			// Every crystal has its item, as the prizes and rewards of these modes give crystals.
+			["CrystalsPopUp.set1Items"] = 10,
+			["CrystalsPopUp.set2Items"] = 10,
+			["CrystalsPopUp.set3Items"] = 10,
 		};
 
 		// The effect class the scene gives each EffectsManager.Effects value; any other value is a ParticleSystemEffect.
