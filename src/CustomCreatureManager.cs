@@ -274,22 +274,32 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
 	#region Player Custom Creature
 
 	/// <summary>
-	/// The first unlock gives a random creature of common parts, when there are parts to make one.
+	/// The first unlock gives the player the parts of their creature, a random one of common parts
+	/// (chosen already when the coop tutorial fights with it), when there are parts to make one.
 	/// </summary>
 	public void UnlockPlayerCustomCreature()
 	{
 		HasUnlockedCustomCreature = true;
 		PlayerCustomCreatureSlot.Unlock();
+		ChooseStarterCreature();
+		foreach (var slot in SLOTS)
+		{
+			var partSettings = PlayerCustomCreatureData == null ? null : PlayerCustomCreatureData.GetPartSettingsBySlot(slot);
+			if (partSettings != null && !PartDataDict[partSettings.shortKey].IsUnlocked)
+			{
+				AcquireNewPart(partSettings);
+			}
+		}
+		UpdatePlayerCustomCreature();
+	}
+
+	private void ChooseStarterCreature()
+	{
 		var starter = RandomCreatureData(Rarity.Common);
 		if (PlayerCustomCreatureData == null && IsComplete(starter))
 		{
-			foreach (var slot in SLOTS)
-			{
-				AcquireNewPart(starter.GetPartSettingsBySlot(slot));
-			}
 			PlayerCustomCreatureData = starter;
 		}
-		UpdatePlayerCustomCreature();
 	}
 
 	/// <summary>
@@ -438,6 +448,7 @@ public class CustomCreatureManager : MonoSingleton<CustomCreatureManager>, ISave
 
 	public IEnumerator CreatePlayerCustomCreaturePool()
 	{
+		ChooseStarterCreature();
 		playerPool = CreatePool("PlayerCustomCreature", PlayerCustomCreatureSlot, PlayerCustomCreatureData);
 		yield return StartCoroutine(playerPool.LoadAsyncCoroutine());
 	}

@@ -130,7 +130,10 @@ public class MonsterSystem {
         } else {
             monsterData = isEventMonster ? settings.coopEventNormalMonsterData : settings.coopNormalMonsterData;
         }
-        return Spawn (monsterData.monsterPrefabPath, position, type, level, false);
+        // The fight destroys its monster when it ends, so each is a new copy of the prefab.
+        var monsterObject = UnityEngine.Object.Instantiate (PrepareMonsterPrefab (Resources.Load<GameObject> (monsterData.monsterPrefabPath)));
+        MonsterInstantiatedHandler (monsterObject);
+        return Place (monsterObject.GetComponent<Monster> (), position, type, level, false);
     }
 
     /// <summary>
@@ -153,7 +156,10 @@ public class MonsterSystem {
     }
 
     Monster Spawn(string path, Vector3 position, Monster.Type type, int level, bool isInvulnerable) {
-        var monster = GetMonsterPool (path, false).RequestObject ().GetComponent<Monster> ();
+        return Place (GetMonsterPool (path, false).RequestObject ().GetComponent<Monster> (), position, type, level, isInvulnerable);
+    }
+
+    Monster Place(Monster monster, Vector3 position, Monster.Type type, int level, bool isInvulnerable) {
         monster.transform.position = position;
         monster.type = type;
         monster.level = level;

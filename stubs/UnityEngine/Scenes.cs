@@ -94,6 +94,8 @@ namespace UnityEngine
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
 		// JSON (string) for a data field, Self, a Func<object> that makes the value, a value of the field's own type, or names (string[])
 		// for the items of an array: enum values, component classes or resource paths.
+		const int TapBlockLayer = 10;
+
 		public static readonly Dictionary<string, object> Fields = new Dictionary<string, object>
 		{
 			["ParseServerInitializer.serverSettings"] = "[{'server': 'http://localhost/parse', 'applicationId': 'local', 'dotNetKey': 'local'}]",
@@ -234,14 +236,51 @@ namespace UnityEngine
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
-			["CoopInputManager.tapBlockLayer"] = (LayerMask)1,
+			["CoopInputManager.tapBlockLayer"] = (LayerMask)(1 << TapBlockLayer),
 			["DailyDungeonPopUp.items"] = 7,
-			// A lightning bug moves as a whole; its tap receiver sits on its 150-unit tap collider, made just before it.
+			// A lightning bug moves as a whole; its tap receiver sits on its 150-unit tap collider, made just before it, on the layer that takes taps.
 			["LightningBug.thisTransform"] = Self,
 			["LightningBug.tapCollider"] = new Vector3(150, 150, 1),
-			["LightningBug.inputReceiver"] = (Func<object>)(() => Engine.objects.FindLast(g => g.name == "tapCollider").AddComponent(Resources.FindType("CoopInputReceiver"))),
+			["LightningBug.inputReceiver"] = (Func<object>)(() =>
+			{
+				var tapCollider = Engine.objects.FindLast(g => g.name == "tapCollider");
+				tapCollider.layer = TapBlockLayer;
+				return tapCollider.AddComponent(Resources.FindType("CoopInputReceiver"));
+			}),
 			["CoopInputReceiver.sourceCollider"] = Self,
 			// The tournament's missions are of the kind with an icon and a description.
+			// The co-op tutorial's three helper crabs stand just below its monster, hidden until they join.
+			["CoopGameManager.tutorialHelperCreatures"] = (Func<object>)(() =>
+			{
+				var kind = Resources.FindType("CustomCreature");
+				var helpers = Array.CreateInstance(kind, 3);
+				for (int i = 0; i < helpers.Length; i++)
+				{
+					var helper = (Component)Object.Instantiate(Resources.Load("Creatures/CustomCrab", kind));
+					helper.transform.position = new Vector3(80 * (i - 1), i == 1 ? -160 : -140, 0);
+					helper.gameObject.SetActive(false);
+					helpers.SetValue(helper, i);
+				}
+				return helpers;
+			}),
+			// Where the crabs wait for a co-op fight: at the bottom of the screen, the player's in the middle.
+			["CoopGameManager.playerStartPosition"] = (Func<object>)(() => { var point = new GameObject("playerStartPosition").transform; point.position = new Vector3(0, -700, 0); return point; }),
+			["CoopGameManager.helperStartPositions"] = (Func<object>)(() => Array.ConvertAll(new[] { -300f, 300f, 0f }, x =>
+			{
+				var point = new GameObject("helperStartPosition").transform;
+				point.position = new Vector3(x, x == 0 ? -800 : -700, 0);
+				return point;
+			})),
+			["CustomCreatureManager.customCreaturePrefab"] = "Creatures/CustomCrab",
+			["CoopBattleStartPopUp.helperNameText"] = 3,
+			["CoopReptilePopUp.coopLevelSelector"] = 5,
+			["CoopReptilePopUp.reptileCountIndicator"] = 5,
+			["CoopChestPopUp.chestCustomCreatureParts"] = 3,
+			["CoopChestPopUp.chestIAPItemList"] = 3,
+			["CoopEventChestPopUp.eventChestIAPItems"] = 1,
+			["EventInstantChestPopUp.chestCustomCreatureParts"] = 3,
+			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
+			["CoopThanksListItem.uiLayout"] = Self,
 			["MissionManager.tournamentMissionDataList"] = (Func<object>)(() =>
 			{
 				var all = Resources.LoadAll("Missions/Tournament", Resources.FindType("TournamentMissionData"));
