@@ -127,6 +127,9 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<EventBugManager>.Instance.StartGame();
         MonoSingleton<TutorialManager>.Instance.StartGameCheck();
         CheckIdolQuestButton();
+        CheckMonthlyEventButton();
+        MonoSingleton<EventsManager>.Instance.OnEventLoaded += CheckMonthlyEventButton;
+        MonoSingleton<EventsManager>.Instance.OnEventUpdated += CheckMonthlyEventButton;
         CheckEvmevanPackPromotion();
         CheckOfflineGold();
         CheckGifts();
@@ -734,6 +737,22 @@ public class GameManager : MonoSingleton<GameManager>
         else
         {
             MonoSingleton<UIManager>.Instance.HideIdolQuestButton(true);
+        }
+    }
+
+    /// <summary>
+    /// The ancient scarab's button stays while the monthly event runs once its first tutorial has
+    /// shown it, and goes when the event ends.
+    /// </summary>
+    void CheckMonthlyEventButton()
+    {
+        if (!MonoSingleton<EventsManager>.Instance.CheckIsEventActive("MONTHLY", false))
+        {
+            MonoSingleton<UIManager>.Instance.HideJadeButton(true);
+        }
+        else if (MonoSingleton<TutorialManager>.Instance.HasFirstMonthlyEventAvailable)
+        {
+            MonoSingleton<UIManager>.Instance.ShowJadeButton(true);
         }
     }
 

@@ -31,7 +31,7 @@ public class ModesCoopTests
 	{
 		foreach (string eventCode in new[] { "EASTER2018_COOPMONSTER", code })
 			LocalServer.Insert("Events", new JObject { ["eventCode"] = eventCode, ["startDate"] = LocalServer.Date(DateTime.UtcNow.AddDays(-1)), ["endDate"] = LocalServer.Date(DateTime.UtcNow.AddDays(5)) });
-		GameManager.Instance.SaveGame(true);
+		GameManager.Instance.SaveGame(true, false, true);
 		TestGame.Restart();
 		TestGame.StartFromLoadingScreen();
 		ModesTests.AsHonestPlayer();

@@ -281,6 +281,15 @@ namespace UnityEngine
 			["EventInstantChestPopUp.chestCustomCreatureParts"] = 3,
 			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
 			["CoopThanksListItem.uiLayout"] = Self,
+			["AncientBingoUI.bingoItems"] = 9,
+			["KingMount.defaultCooldown"] = 1800f,
+			// The tutorial arrow holds its sprite as its first child, which the first monthly tutorial moves to the drops' layer.
+			["TutorialManager.tutorialArrowTransform"] = (Func<object>)(() =>
+			{
+				var arrow = new GameObject("tutorialArrowTransform").transform;
+				new GameObject("arrowSprite").AddComponent(Resources.FindType("tk2dSprite")).transform.SetParent(arrow, false);
+				return arrow;
+			}),
 			["MissionManager.tournamentMissionDataList"] = (Func<object>)(() =>
 			{
 				var all = Resources.LoadAll("Missions/Tournament", Resources.FindType("TournamentMissionData"));
