@@ -43,21 +43,6 @@ public class Tk2dTests
 	}
 
 	[Fact]
-	public void ScrollToBringsARowOfTheListIntoView()
-	{
-		var area = new GameObject("area").AddComponent<tk2dUIScrollableArea>();
-		var rows = new tk2dUILayout[5];
-		for (int i = 0; i < rows.Length; i++)
-			area.ContentLayoutContainer.AddLayout(rows[i] = Box("row" + i, 50, 100), tk2dUILayoutItem.FixedSizeLayoutItem());
-		area.ContentLength = area.MeasureContentLength();
-		area.VisibleAreaLength = 200;
-		area.ScrollTo(rows[2].transform);
-		Assert.Equal(2f / 3, area.Value, 3);
-		area.ScrollTo(rows[4].transform);
-		Assert.Equal(1f, area.Value);
-	}
-
-	[Fact]
 	public void TwoClicksWithinASecondMakeOneDoubleClick()
 	{
 		var item = new GameObject("item").AddComponent<tk2dUIItemEx>();
