@@ -1997,19 +1997,24 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
             }
             else
             {
-                MonoSingleton<CloudSaveManager>.Instance.IsCloudSaveEnabled = false;
-                MonoSingleton<CloudSaveManager>.Instance.Logout((logoutResult) => {
-                    if (logoutResult == CloudResult.SUCCESS)
-                    {
-                        MonoSingleton<CloudSaveManager>.Instance.LoginWithGameService((loginResult) => {
-                            if (loginResult == CloudResult.SUCCESS || loginResult == CloudResult.REQUIRE_RESTART)
-                            {
-								SaveGameSystem.Instance.IsSaveEnabled = false;
-                                SaveGameSystem.Instance.ClearSaveData();
-                                MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.RESTART, false);
-                            }
-                        });
-                    }
+                // The device is signed in to another account than the linked one: the player is
+                // asked before the game switches to that account and its save.
+                MonoSingleton<UIManager>.Instance.ShowChangeAccountPopUp(() => {
+                    MonoSingleton<PopUpManager>.Instance.HidePopUp(PopUpManager.PopUpType.CHANGE_ACCOUNT);
+                    MonoSingleton<CloudSaveManager>.Instance.IsCloudSaveEnabled = false;
+                    MonoSingleton<CloudSaveManager>.Instance.Logout((logoutResult) => {
+                        if (logoutResult == CloudResult.SUCCESS)
+                        {
+                            MonoSingleton<CloudSaveManager>.Instance.LoginWithGameService((loginResult) => {
+                                if (loginResult == CloudResult.SUCCESS || loginResult == CloudResult.REQUIRE_RESTART)
+                                {
+									SaveGameSystem.Instance.IsSaveEnabled = false;
+                                    SaveGameSystem.Instance.ClearSaveData();
+                                    MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.RESTART, false);
+                                }
+                            });
+                        }
+                    });
                 });
             }
         }

@@ -79,6 +79,7 @@ public class LoadingManager : MonoSingleton<LoadingManager>
 
         //P.S.no need to wait for this before connecting to gameservice, can do it in parallel
         Evmevan.APCP.APCPAgent.Instance.initClient();
+        MonoSingleton<FBAgent>.Instance.Init();
 
         // Consent has to finish before analytics is initialised and the agent connects.
         yield return StartCoroutine(LoadPrivacyCoroutine());

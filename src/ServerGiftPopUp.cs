@@ -81,6 +81,18 @@ public class ServerGiftPopUp : PopUp
         }
     }
 
+    protected override void CloseButtonClickHandler()
+    {
+        base.CloseButtonClickHandler();
+
+        // The gems were given with the gift; they fly to the gem count, which takes them in as
+        // they arrive.
+        if (claimGemAmount > 0)
+        {
+            MonoSingleton<UIManager>.Instance.ShowGemExplosionEffect(claimGemAmount, Mathf.FloorToInt(Mathf.Lerp(10, 50, claimGemAmount / 12000.0f)), null, -40);
+        }
+    }
+
     public void SetGift(int gemAmount, int crystalAmount, int skillPointAmount, string message)
     {
         claimGemAmount = gemAmount;

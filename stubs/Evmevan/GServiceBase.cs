@@ -21,7 +21,7 @@ public abstract class GServiceBase
 	public abstract void loadCloudData(string _key, Action<GSCode, string> _callback);
 	public abstract void saveCloudData(string _slotKey, string _data, Action<GSCode> _callback);
 
-	/// <summary>Signs in; a sign-in that is not forced by the player is refused (FAIL) past the attempt limit.</summary>
+	/// <summary>Signs in; a sign-in that is not forced by the player is silent, and refused (FAIL) past the attempt limit.</summary>
 	public void connect(Action<GSCode> _callback, bool _force)
 	{
 		if (isLogined)
@@ -35,7 +35,7 @@ public abstract class GServiceBase
 			return;
 		}
 		m_onLoginReturn = _callback;
-		NativeCallbacks.Instance.Later(() => PlayGamesPlatform.Instance.Authenticate(onLoginResult));
+		NativeCallbacks.Instance.Later(() => PlayGamesPlatform.Instance.Authenticate(onLoginResult, !_force));
 	}
 
 	protected virtual bool checkMaxAttemptLimit(bool _force) { return true; }

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): sign-in answers as the local player, and graph calls are answered
+// Stand-in for the Facebook SDK (Facebook.Unity): sign-in answers as the device's player (GAME_ACCOUNT names it), and graph calls are answered
 // by a small local graph, with no network. Callbacks come on the next frame, as the SDK's own answers do.
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,8 @@ namespace Facebook.Unity
 			else
 			{
 				var granted = IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions : new string[0];
-				string id = PlayerPrefs.GetString("FB.LocalUserId");
+				string account = Environment.GetEnvironmentVariable("GAME_ACCOUNT");
+				string id = string.IsNullOrEmpty(account) ? PlayerPrefs.GetString("FB.LocalUserId") : "fb-" + account;
 				if (id == "") PlayerPrefs.SetString("FB.LocalUserId", id = System.Random.Shared.NextInt64(100000000000000, 999999999999999).ToString());
 				AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), id, DateTime.Now.AddDays(60), granted.Union(permissions ?? new string[0]).ToList());
 				answer["user_id"] = id;

@@ -1,5 +1,5 @@
-// Stand-in for the Google Play Games plug-in: the platform signs in as the local player, and its saved games are files
-// in the save folder.
+// Stand-in for the Google Play Games plug-in: the platform signs in as the device's player, and its saved games are
+// files in the save folder.
 using System;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
@@ -21,16 +21,25 @@ namespace GooglePlayGames
 
 		public static PlayGamesPlatform Activate() { return Instance; }
 
-		public void Authenticate(Action<bool> callback)
+		/// <summary>Signs in with the device's account (GAME_ACCOUNT names it, else one made for the device). A silent
+		/// sign-in succeeds only once the player has signed in on this device, as on a phone.</summary>
+		public void Authenticate(Action<bool> callback, bool silent = false)
 		{
-			userId = PlayerPrefs.GetString("GPG.LocalUserId");
+			if (silent && PlayerPrefs.GetInt("GPG.SignedIn") == 0)
+			{
+				callback(false);
+				return;
+			}
+			string account = Environment.GetEnvironmentVariable("GAME_ACCOUNT");
+			userId = string.IsNullOrEmpty(account) ? PlayerPrefs.GetString("GPG.LocalUserId") : "g-" + account;
 			if (userId == "") PlayerPrefs.SetString("GPG.LocalUserId", userId = "g" + System.Random.Shared.NextInt64(10000000000, 99999999999));
+			PlayerPrefs.SetInt("GPG.SignedIn", 1);
 			if (DebugLogEnabled) Debug.Log("Signed in to the game service as " + userId);
 			callback(true);
 		}
 
 		public bool IsAuthenticated() { return userId != null; }
-		public void SignOut() { userId = null; }
+		public void SignOut() { userId = null; PlayerPrefs.DeleteKey("GPG.SignedIn"); }
 		public string GetUserId() { return userId ?? "0"; }
 
 		public string GetServerAuthCode()

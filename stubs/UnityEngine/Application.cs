@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application: save folder, platform facts, URL opening and quitting.
+// Stand-in for Unity's Application: save folder, platform facts, URL opening (the app pauses meanwhile) and quitting.
 using System;
 using System.IO;
 
@@ -30,7 +30,19 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static void OpenURL(string url) { Console.WriteLine("open URL: " + url); }
+		internal static bool onPage;
+
+		// The phone leaves the app for the page; the player comes back on the next frame.
+		public static void OpenURL(string url) { Console.WriteLine("open URL: " + url); onPage = true; }
+
+		// The app was paused while the page was open, and resumes now, as on a phone.
+		internal static void ReturnFromPage()
+		{
+			if (!onPage) return;
+			onPage = false;
+			foreach (var paused in new[] { true, false })
+				foreach (var b in Engine.behaviours.ToArray()) if (!b.destroyed) Engine.Call(b, "OnApplicationPause", paused);
+		}
 		public static void Quit() { quitting = true; }
 	}
 }

@@ -137,6 +137,7 @@ namespace UnityEngine
 		// One frame of the player loop, in Unity's order.
 		internal static void Frame()
 		{
+			Application.ReturnFromPage();
 			Time.Advance();
 			RunStarts();
 			fixedTime += Time.deltaTime;

@@ -32,7 +32,8 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			DG.Tweening.DOTween.KillAll();
-			Application.quitting = false;
+			Application.quitting = Application.onPage = false;
+			Facebook.Unity.AccessToken.CurrentAccessToken = null;
 		}
 
 		public static void RunFrames(int n) { for (int i = 0; i < n && !Application.quitting; i++) Engine.Frame(); }
@@ -73,6 +74,11 @@ namespace UnityEngine
 							RunFrames(1);
 						}
 						Input.Release();
+						break;
+					case "type":
+						var field = Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<UI.InputField>().FirstOrDefault(f => f.isFocused);
+						if (field == null) { Console.WriteLine("no focused input field"); return; }
+						field.text = line.Trim().Substring(4).Trim();
 						break;
 					case "key": Input.Key((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true)); break;
 					case "show": Console.Write(Show()); break;

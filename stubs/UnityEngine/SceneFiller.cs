@@ -99,7 +99,7 @@ namespace UnityEngine
 
 	internal static class SceneFiller
 	{
-		static readonly List<Component> chain = new List<Component>();
+		internal static readonly List<Component> chain = new List<Component>();
 
 		internal static void Fill(Object target)
 		{

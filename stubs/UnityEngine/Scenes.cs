@@ -37,7 +37,7 @@ namespace UnityEngine
 				+ "EVMEVAN_CRAB_LIMITED_OFFER EVMEVAN_CRAB_LIMITED_OFFER_PROMO VIP_PACK_OFFER VIP_PACK_CLAIM "
 				+ "VIP_PACK_OFFER_PROMO TOURNAMENT_TIER_INFO TOURNAMENT_TIER_PROMOTION TOURNAMENT_TIER_UPDATE "
 				+ "TOURNAMENT_TIER_UPDATE_REWARDS").Split(' ');
-		static readonly string[] PopUpClasses = ("MenuPopUp PopUp PopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp PopUp FollowUsPopUp "
+		static readonly string[] PopUpClasses = ("MenuPopUp SettingsPopUp AchievementsPopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp HelpPopUp FollowUsPopUp "
 				+ "PlayerCreatureDetailsPopUp AutoCreatureDetailsPopUp PowerUpDetailsPopUp ArtifactPopUp PrestigePopUp "
 				+ "DailyDungeonPopUp NotEnoughGemPopUp DailyDungeonRewardsPopUp OfflineGoldPopUp MonsterGoldBoostPopUp "
 				+ "FairyAdPopUp GeneralMessagePopUp PopUp RateAppPopUp RestartPopUp ChangeAccountPopUp PopUp "
@@ -90,6 +90,27 @@ namespace UnityEngine
 			}
 			return rows;
 		};
+
+		// The evolution rows of a family, one a creature of its tree, under that family's tab of the pop-up being built.
+		static Func<object> EvolutionRows(int family, string creature)
+		{
+			return () =>
+			{
+				var popUp = SceneFiller.chain[SceneFiller.chain.Count - 1];
+				var tab = ((Transform[])popUp.GetType().GetField("tabs").GetValue(popUp))[family];
+				var t = Resources.FindType("EvolutionPopUpItem");
+				var rows = Array.CreateInstance(t, 3);
+				for (int i = 0; i < rows.Length; i++)
+				{
+					var go = new GameObject("playercreature_" + creature + "_" + "abc"[i]);
+					go.transform.SetParent(tab, false);
+					var row = go.AddComponent(t);
+					t.GetField("shortKey").SetValue(row, go.name);
+					rows.SetValue(row, i);
+				}
+				return rows;
+			};
+		}
 
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
 		// JSON (string) for a data field, Self, a Func<object> that makes the value, a value of the field's own type, or names (string[])
@@ -228,6 +249,24 @@ namespace UnityEngine
 			["DropsManager.pickUpRadius"] = 80f,
 
 			// Menu, settings, account, texts, gifts, achievements.
+			["CrystalsPopUp.set1Items"] = 10,
+			["CrystalsPopUp.set2Items"] = 10,
+			["CrystalsPopUp.set3Items"] = 10,
+			["EvolutionPopUp.familyCountText"] = 3,
+			["EvolutionPopUp.familyBonusDamageText"] = 3,
+			["EvolutionPopUp.evolutionDataInfoStatsText"] = 2,
+			["EvolutionPopUp.scrollableAreas"] = 3,
+			["EvolutionPopUp.amethystItems"] = EvolutionRows(0, "krill"),
+			["EvolutionPopUp.emeraldItems"] = EvolutionRows(1, "crab"),
+			["EvolutionPopUp.garnetItems"] = EvolutionRows(2, "lobster"),
+			["EvolutionPopUpItem.uiItem"] = Self,
+			["AchievementListItem.uiLayout"] = Self,
+			["AchievementListItem.starSprites"] = 3,
+			["ProfanityChecker.assetPath"] = "Profanity",
+			["ProfanityChecker.loadAsset"] = true,
+			["CreditsPopUp.logoPrefabPath"] = "Credits/Logo",
+			["CreditsPopUp.endLogoPrefabPath"] = "Credits/EndLogo",
+			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
 

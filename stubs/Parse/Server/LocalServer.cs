@@ -1,5 +1,6 @@
 // Stand-in for the game's Parse server, run in-process: users, sessions and objects by class in
-// parse-server.json in the save folder (first filled from Resources/Server/seed.json if present),
+// parse-server.json in the save folder, or in GAME_SERVER_DIR, which several devices' save folders
+// share (first filled from Resources/Server/seed.json if present),
 // and the cloud functions, each a static method marked [CloudFunction("name")] in any file.
 using System;
 using System.Collections.Generic;
@@ -70,7 +71,8 @@ namespace Parse
 		{
 			get
 			{
-				string path = Path.Combine(Application.persistentDataPath, "parse-server.json");
+				string shared = Environment.GetEnvironmentVariable("GAME_SERVER_DIR");
+				string path = Path.Combine(string.IsNullOrEmpty(shared) ? Application.persistentDataPath : Directory.CreateDirectory(shared).FullName, "parse-server.json");
 				if (db == null || path != dbPath)
 				{
 					dbPath = path;
