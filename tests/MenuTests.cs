@@ -199,11 +199,26 @@ public class MenuTests : IDisposable
 	{
 		TestGame.StartFromLoadingScreen();
 		Click("settingsMenuButton", "ShowAchievementsPopUp", "adsAchievementListItem/claimButton");
-		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
-		MonoSingleton<AdManager>.Instance.ShowVideoAds("fairy", result => { });
+		Assert.Equal(0, MonoSingleton<CrystalManager>.Instance.TotalCrystalCount);
+		// An ad watched elsewhere, as the offline gold pop-up shows one.
+		MonoSingleton<AdManager>.Instance.ShowVideoAds("offlinegold", result => { });
 		Player.RunSeconds(1f);
 		Click("adsAchievementListItem/claimButton");
-		Assert.Equal(5, (int)PlayerSystem.Instance.Gems);
+		Assert.Equal(1, MonoSingleton<CrystalManager>.Instance.TotalCrystalCount);
+	}
+
+	[Fact]
+	public void RateAppGivesItsGemsOnce()
+	{
+		TestGame.StartFromLoadingScreen();
+		// As a fairy after the first prestige asks.
+		PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.RATE_APP);
+		Click("RateAppPopUp(Clone)/yesButton", "RateAppPopUp(Clone)/collectButton");
+		Player.RunSeconds(3f);
+		Assert.Equal(30, PlayerSystem.Instance.DisplayedGems);
+		Assert.False(MonoSingleton<RewardManager>.Instance.ShouldAskForRating);
+		MonoSingleton<RewardManager>.Instance.GiveRateAppReward();
+		Assert.Equal(30, (int)PlayerSystem.Instance.Gems);
 	}
 
 	[Fact]
