@@ -91,27 +91,6 @@ namespace UnityEngine
 			return rows;
 		};
 
-		// The evolution rows of a family, one a creature of its tree, under that family's tab of the pop-up being built.
-		static Func<object> EvolutionRows(int family, string creature)
-		{
-			return () =>
-			{
-				var popUp = SceneFiller.chain[SceneFiller.chain.Count - 1];
-				var tab = ((Transform[])popUp.GetType().GetField("tabs").GetValue(popUp))[family];
-				var t = Resources.FindType("EvolutionPopUpItem");
-				var rows = Array.CreateInstance(t, 3);
-				for (int i = 0; i < rows.Length; i++)
-				{
-					var go = new GameObject("playercreature_" + creature + "_" + "abc"[i]);
-					go.transform.SetParent(tab, false);
-					var row = go.AddComponent(t);
-					t.GetField("shortKey").SetValue(row, go.name);
-					rows.SetValue(row, i);
-				}
-				return rows;
-			};
-		}
-
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
 		// JSON (string) for a data field, Self, a Func<object> that makes the value, a value of the field's own type, or names (string[])
 		// for the items of an array: enum values, component classes or resource paths.
