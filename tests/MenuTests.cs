@@ -263,8 +263,7 @@ public class MenuTests : IDisposable
 	public void CreditsListTheTeamAndEscapeClosesTheMenuThenAsksToQuit()
 	{
 		TestGame.StartFromLoadingScreen();
-		Player.RunSeconds(30f);
-		Click("PopUp(Clone)/closeButton", "settingsMenuButton", "ShowCreditsPopUp");
+		Click("settingsMenuButton", "ShowCreditsPopUp");
 		var credits = Shown<CreditsPopUp>(PopUpManager.PopUpType.CREDITS);
 		Assert.Contains(credits.autoLayout.GetComponentsInChildren<tk2dTextMesh>(), text => text.text == "Evmevan");
 
