@@ -37,7 +37,7 @@ namespace UnityEngine
 				+ "EVMEVAN_CRAB_LIMITED_OFFER EVMEVAN_CRAB_LIMITED_OFFER_PROMO VIP_PACK_OFFER VIP_PACK_CLAIM "
 				+ "VIP_PACK_OFFER_PROMO TOURNAMENT_TIER_INFO TOURNAMENT_TIER_PROMOTION TOURNAMENT_TIER_UPDATE "
 				+ "TOURNAMENT_TIER_UPDATE_REWARDS").Split(' ');
-		static readonly string[] PopUpClasses = ("MenuPopUp PopUp PopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp PopUp FollowUsPopUp "
+		static readonly string[] PopUpClasses = ("MenuPopUp SettingsPopUp AchievementsPopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp HelpPopUp FollowUsPopUp "
 				+ "PlayerCreatureDetailsPopUp AutoCreatureDetailsPopUp PowerUpDetailsPopUp ArtifactPopUp PrestigePopUp "
 				+ "DailyDungeonPopUp NotEnoughGemPopUp DailyDungeonRewardsPopUp OfflineGoldPopUp MonsterGoldBoostPopUp "
 				+ "FairyAdPopUp GeneralMessagePopUp PopUp RateAppPopUp RestartPopUp ChangeAccountPopUp PopUp "
@@ -228,6 +228,24 @@ namespace UnityEngine
 			["DropsManager.pickUpRadius"] = 80f,
 
 			// Menu, settings, account, texts, gifts, achievements.
+			["CrystalsPopUp.set1Items"] = 10,
+			["CrystalsPopUp.set2Items"] = 10,
+			["CrystalsPopUp.set3Items"] = 10,
+			["EvolutionPopUp.familyCountText"] = 3,
+			["EvolutionPopUp.familyBonusDamageText"] = 3,
+			["EvolutionPopUp.evolutionDataInfoStatsText"] = 2,
+			["EvolutionPopUp.scrollableAreas"] = 3,
+			["EvolutionPopUp.amethystItems"] = EvolutionRows(0, "krill"),
+			["EvolutionPopUp.emeraldItems"] = EvolutionRows(1, "crab"),
+			["EvolutionPopUp.garnetItems"] = EvolutionRows(2, "lobster"),
+			["EvolutionPopUpItem.uiItem"] = Self,
+			["AchievementListItem.uiLayout"] = Self,
+			["AchievementListItem.starSprites"] = 3,
+			["ProfanityChecker.assetPath"] = "Profanity",
+			["ProfanityChecker.loadAsset"] = true,
+			["CreditsPopUp.logoPrefabPath"] = "Credits/Logo",
+			["CreditsPopUp.endLogoPrefabPath"] = "Credits/EndLogo",
+			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
 
