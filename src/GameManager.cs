@@ -120,6 +120,7 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<TutorialManager>.Instance.StartGameCheck();
         CheckIdolQuestButton();
         CheckEvmevanPackPromotion();
+        StartCoroutine(CheckPromotions());
         CheckOfflineGold();
         CheckGifts();
         if (PlayerSystem.Instance.IsPlayerLostCoopFragments && !PlayerSystem.Instance.HasPlayerReceivedCompensation)
@@ -741,6 +742,30 @@ public class GameManager : MonoSingleton<GameManager>
             playerSystem.SetEvmevanCrabOfferDate(MonoSingleton<TimeManager>.Instance.ServerUtcTime);
         }
         MonoSingleton<UIManager>.Instance.ShowEvmevanCrabOfferButton(true);
+    }
+
+    /// <summary>
+    /// Once the promotions are loaded, each limited offer's button shows while its promotion is
+    /// active and goes otherwise.
+    /// </summary>
+    IEnumerator CheckPromotions()
+    {
+        PromotionManager promotionManager = MonoSingleton<PromotionManager>.Instance;
+        yield return new WaitUntil(() => promotionManager.IsPromotionLoaded);
+        UIManager uiManager = MonoSingleton<UIManager>.Instance;
+        if (promotionManager.IsPromotionActive("PEARLOFFERPACK")) uiManager.ShowPearlValuePackOfferButton(true);
+        else uiManager.HidePearlValuePackOfferButton();
+        if (IsProductPromotionActive("com.evmevan.crabwar.bundle.garnetgemspack")) uiManager.ShowGarnetGemsPackOfferButton(true);
+        else uiManager.HideGarnetGemsPackOfferButton();
+        if (IsProductPromotionActive("com.evmevan.crabwar.amethystgemset")) uiManager.ShowGemsPackOfferButton(true);
+        else uiManager.HideGemsPackOfferButton();
+        uiManager.vipSubscriptionOfferButton.RefreshSprite();
+    }
+
+    bool IsProductPromotionActive(string productId)
+    {
+        PromotionManager.Promotion promotion = MonoSingleton<PromotionManager>.Instance.GetPromotionByProductId(productId);
+        return promotion != null && MonoSingleton<PromotionManager>.Instance.IsPromotionActive(promotion.id);
     }
 
     public void ShareFacebookStats()

@@ -211,8 +211,16 @@ public class ShopManager : MonoSingleton<ShopManager>
 
 	private void DeliverItem(ShopItem shopItem)
 	{
+		DeliverItemData(shopItem, shopItem.GetItemData());
+	}
+
+	/// <summary>
+	/// Gives the items as the shop item's purchase would, e.g. the VIP pack's claimed days.
+	/// </summary>
+	public void DeliverItemData(ShopItem shopItem, ShopItem.ItemData[] items)
+	{
 		PowerUpManager powerUpManager = MonoSingleton<PowerUpManager>.Instance;
-		foreach (ShopItem.ItemData itemData in shopItem.GetItemData())
+		foreach (ShopItem.ItemData itemData in items)
 		{
 			RewardItemData.RewardType rewardType;
 			if (REWARD_TYPES.TryGetValue(itemData.itemType, out rewardType))

@@ -33,7 +33,7 @@ public class DataTests
 		TestGame.StartFromLoadingScreen();
 		Assert.Contains("public_profile", FBSettings.AppReadPermissions);
 		Assert.Equal(1, MonoSingleton<GameSettings>.Instance.CurrentVersion);
-		Assert.NotNull(PromotionManager.Instance.GetPromotionByProductId("gemset.promo"));
+		Assert.NotNull(PromotionManager.Instance.GetPromotionByProductId("com.evmevan.crabwar.amethystgemset"));
 
 		var seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
 		foreach (var root in new object[] { CreatureSettings.Instance, MonsterSettings.Instance, FormulaSettings.Instance, Resources.Load("FBSettings"),

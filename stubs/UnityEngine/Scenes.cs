@@ -51,7 +51,7 @@ namespace UnityEngine
 				+ "GemsPackOfferPopUp PopUp CompensationPopUp Coop2EventPopUp EventFairyRewardPopUp "
 				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
-				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp PopUp").Split(' ');
+				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp PopUp PopUp PopUp PopUp").Split(' ');
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
@@ -232,6 +232,39 @@ namespace UnityEngine
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
 
 			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+			// The shop list's two fixed rows: the VIP pack first, restore purchases (kept after the shop items).
+			["ShopMenuList.scrollableArea"] = (Func<object>)(() =>
+			{
+				var area = new GameObject("scrollableArea").AddComponent<tk2dUIScrollableArea>();
+				area.transform.SetParent(((Component)Object.FindObjectOfType(Resources.FindType("ShopMenuList"))).transform, false);
+				foreach (var row in new[] { "VipPackListItem", "RestorePurchasesListItem" })
+				{
+					var go = new GameObject(row);
+					go.transform.SetParent(area.contentContainer.transform, false);
+					area.ContentLayoutContainer.AddLayout(go.AddComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem());
+					go.AddComponent(Resources.FindType(row));
+				}
+				return area;
+			}),
+			["GemsPackOfferPopUp.gemSetPromoIAPItems"] = 1,
+			["GemSetPromoIAPItem.productId"] = "com.evmevan.crabwar.amethystgemset",
+			// Overrides the rule above with the same list, but the Offline_Gold effect played is the UI's own, whose amount the UI sets.
+			["EffectsManager.effectEditorSettings"] = (Func<object>)(() =>
+			{
+				var list = (System.Collections.IList)EffectList();
+				var ui = Object.FindObjectOfType(Resources.FindType("UIManager"));
+				foreach (var item in list)
+					if (ui != null && item.GetType().GetField("effectType").GetValue(item).ToString() == "Offline_Gold")
+					{
+						var made = (Component)item.GetType().GetField("effectObject").GetValue(item);
+						Object.Destroy(made.gameObject);
+						item.GetType().GetField("effectObject").SetValue(item, ui.GetType().GetField("offlineGoldEffect").GetValue(ui));
+					}
+				return list;
+			}),
+			["OfflineGoldEffect.coinCount"] = 10,
+			["OfflineGoldEffect.spawnDuration"] = 0.5f,
+			["OfflineGoldEffect.randomCoinSprite"] = 1,
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
