@@ -121,6 +121,9 @@ public class GameManager : MonoSingleton<GameManager>
         CheckIdolQuestButton();
         CheckEvmevanPackPromotion();
         StartCoroutine(CheckPromotions());
+        MonoSingleton<EventsManager>.Instance.OnEventLoaded += CheckButterflyEvent;
+        MonoSingleton<EventsManager>.Instance.OnEventUpdated += CheckButterflyEvent;
+        CheckButterflyEvent();
         CheckOfflineGold();
         CheckGifts();
         if (PlayerSystem.Instance.IsPlayerLostCoopFragments && !PlayerSystem.Instance.HasPlayerReceivedCompensation)
@@ -760,6 +763,21 @@ public class GameManager : MonoSingleton<GameManager>
         if (IsProductPromotionActive("com.evmevan.crabwar.amethystgemset")) uiManager.ShowGemsPackOfferButton(true);
         else uiManager.HideGemsPackOfferButton();
         uiManager.vipSubscriptionOfferButton.RefreshSprite();
+    }
+
+    /// <summary>
+    /// The butterfly event's button shows while the server's event runs, and only then.
+    /// </summary>
+    void CheckButterflyEvent()
+    {
+        if (MonoSingleton<EventsManager>.Instance.CheckIsEventActive("EASTER2018_BFLY"))
+        {
+            MonoSingleton<UIManager>.Instance.ShowButterflyEventButton(true);
+        }
+        else
+        {
+            MonoSingleton<UIManager>.Instance.HideButterflyEventButton();
+        }
     }
 
     bool IsProductPromotionActive(string productId)

@@ -262,6 +262,15 @@ namespace UnityEngine
 					}
 				return list;
 			}),
+			// A fairy flies its path until tapped; it is never picked up by itself.
+			["Fairy.autoPickupTime"] = 0f,
+			// The gold boost button counts down the power-up manager's own boost.
+			["UIManager.monsterGoldBoostButton"] = new[] { "MonsterGoldBoostButton" },
+			["MonsterGoldBoostButton.powerUp"] = (Func<object>)(() => ManagerPowerUp("monsterGoldBoostSpecialPowerUp", "MonsterGoldBoostSpecialPowerUp")),
+			["MonsterGoldBoostSpecialPowerUp.defaultDuration"] = 14400f,
+			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
+			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
+			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
 			["OfflineGoldEffect.randomCoinSprite"] = 1,
