@@ -271,6 +271,11 @@ namespace UnityEngine
 			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
 			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
 			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
+			// Bundles give crystals, whose pop-up rows these are (ten of each kind).
+			["CrystalsPopUp.set1Items"] = 10,
+			["CrystalsPopUp.set2Items"] = 10,
+			["CrystalsPopUp.set3Items"] = 10,
+			["ShopMenuListItem.uiLayout"] = Self,
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
 			["OfflineGoldEffect.randomCoinSprite"] = 1,

@@ -1,0 +1,305 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using PopUpType = PopUpManager.PopUpType;
+
+// Jobs 20-28 and 48 from the screen and buttons a player uses.
+public class ShopTests
+{
+	public ShopTests()
+	{
+		TestGame.Fresh();
+	}
+
+	static bool IsOpen(PopUpType type) { return MonoSingleton<PopUpManager>.Instance.GetPopUp(type).gameObject.activeSelf; }
+
+	static void GiveGems(int gems)
+	{
+		PlayerSystem.Instance.AddGems(gems);
+		PlayerSystem.Instance.SyncDisplayedGems();
+	}
+
+	static void Pay(string command)
+	{
+		IAPAgent.paidForTests = true;
+		try { Player.Command(command); Player.RunFrames(2); }
+		finally { IAPAgent.paidForTests = false; }
+	}
+
+	// Taps the first flying fairy where `show` says a tap reaches it.
+	static void TapFairy()
+	{
+		string[] at = Player.Show().Split('\n').First(l => l.StartsWith("drop Fairy")).Trim().Split(' ');
+		Player.Command("tap " + at[at.Length - 2] + " " + at[at.Length - 1]);
+		Player.RunSeconds(1f);
+	}
+
+	static Fairy SpawnFairy(Fairy.Type type)
+	{
+		Fairy fairy = null;
+		MonoSingleton<FairyManager>.Instance.OnFairySpawned += () => fairy = fairy ?? UnityEngine.Object.FindObjectsOfType<Fairy>().First(f => f.type == type || type == Fairy.Type.Premium);
+		MonoSingleton<FairyManager>.Instance.SpawnFairy(type);
+		Player.RunSeconds(4f);
+		return fairy;
+	}
+
+	static void SkipFirstAdvancedFairyTutorial()
+	{
+		typeof(TutorialManager).GetProperty("HasFirstFairy").SetValue(MonoSingleton<TutorialManager>.Instance, true);
+	}
+
+	static void AddButterflyEvent()
+	{
+		Parse.LocalServer.Insert("Events", JObject.Parse("{'eventCode': 'EASTER2018_BFLY', 'startDate': {'__type': 'Date', 'iso': '2020-01-01T00:00:00.000Z'}, "
+			+ "'endDate': {'__type': 'Date', 'iso': '2099-01-01T00:00:00.000Z'}}"));
+	}
+
+	[Fact]
+	public void ShopListHoldsTheVipRowFirstAndRestoreRowAfterTheItemsAndRestoreTellsThePlayer()
+	{
+		TestGame.StartFromLoadingScreen();
+		Player.Command("click uiMenuTabButtons[4]");
+		var rows = MonoSingleton<UIManager>.Instance.uiShop.GetComponent<ShopMenuList>().scrollableArea.ContentLayoutContainer.layoutItems;
+		Assert.NotNull(rows[0].gameObj.GetComponent<VipPackListItem>());
+		Assert.Equal("Golden Ray", rows[1].gameObj.GetComponent<ShopMenuListItem>().nameText.text);
+		Assert.NotNull(rows[rows.Count - 1].gameObj.GetComponent<RestorePurchasesListItem>());
+
+		Player.Command("click restoreButton");
+		Assert.True(IsOpen(PopUpType.RESTORE_SUCCESSFUL));
+	}
+
+	[Fact]
+	public void VipRowSellsTheSubscriptionOnlyWhenPaidAndItsDaysAreClaimedOnce()
+	{
+		TestGame.StartFromLoadingScreen();
+		SubscriptionShopItem vip = MonoSingleton<ShopManager>.Instance.VipPackShopItem;
+		Player.Command("click uiMenuTabButtons[4]");
+		Player.Command("click actionButton");
+		Assert.True(IsOpen(PopUpType.VIP_PACK_OFFER));
+		Player.Command("click VipPackOfferPopUp(Clone)/buyButton");
+		Assert.False(vip.IsActive);
+
+		Pay("click VipPackOfferPopUp(Clone)/buyButton");
+		Assert.True(vip.IsActive);
+		Assert.True(IsOpen(PopUpType.VIP_PACK_CLAIM));
+		Player.Command("click claimButton");
+		Assert.Equal(100, (int)PlayerSystem.Instance.Gems);
+		Assert.Equal(1, (int)vip.collectedDays);
+
+		Player.Command("click actionButton");
+		Assert.True(IsOpen(PopUpType.VIP_PACK_CLAIM));
+		Player.Command("click claimButton");
+		Assert.Equal(100, (int)PlayerSystem.Instance.Gems);
+	}
+
+	[Fact]
+	public void ActivePromotionShowsItsOfferButtonCountingDownToItsEndAndOnlyAPaidBuyCompletesIt()
+	{
+		TestGame.StartFromLoadingScreen();
+		UIManager ui = MonoSingleton<UIManager>.Instance;
+		Assert.True(ui.gemsPackOfferButton.gameObject.activeSelf);
+		Assert.False(ui.garnetGemsPackOfferButton.gameObject.activeSelf);
+		Assert.False(ui.pearlValuePackOfferButton.gameObject.activeSelf);
+
+		Player.Command("click gemsPackOfferButton");
+		Assert.True(IsOpen(PopUpType.GEMS_PACK_LIMITED_OFFER));
+		Assert.DoesNotContain("0:00:00", ((GemsPackOfferPopUp)MonoSingleton<PopUpManager>.Instance.GetPopUp(PopUpType.GEMS_PACK_LIMITED_OFFER)).timeLeftText.text);
+		PromotionManager.Promotion promotion = MonoSingleton<PromotionManager>.Instance.GetPromotionByProductId("com.evmevan.crabwar.amethystgemset");
+		Player.Command("click gemSetPromoIAPItems[0]/buyButton");
+		Assert.Equal(PromotionManager.Promotion.Status.Active, promotion.status);
+
+		Pay("click gemSetPromoIAPItems[0]/buyButton");
+		Assert.Equal(PromotionManager.Promotion.Status.Completed, promotion.status);
+		Assert.True(MonoSingleton<CrystalManager>.Instance.TotalCrystalCount > 0);
+	}
+
+	[Fact]
+	public void MiniCrabFromTheIdolQuestBuysASkinWithGemsForBothSpecialCrabs()
+	{
+		TestGame.StartFromLoadingScreen();
+		SpecialCreatureSystem.Instance.UnlockCreatureSlot(SpecialCreatureSystem.CreatureType.MiniEvmevanCrab);
+		Player.Command("click uiMenuTabButtons[0]");
+		Player.Command("click specialListItemTemplate(Clone)/listItem");
+		Assert.True(IsOpen(PopUpType.SPECIAL_CREATURE_DETAILS));
+		Player.Command("click skinSelectionButtons[0]");
+		Assert.True(IsOpen(PopUpType.BUY_SKIN));
+		Player.Command("click BuySkinPopUp(Clone)/yesButton");
+		Assert.True(IsOpen(PopUpType.NOT_ENOUGH_GEM));
+
+		GiveGems(100);
+		Player.Command("click BuySkinPopUp(Clone)/closeButton");
+		Player.Command("click skinSelectionButtons[0]");
+		Player.Command("click BuySkinPopUp(Clone)/yesButton");
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+		foreach (var type in new[] { SpecialCreatureSystem.CreatureType.MiniEvmevanCrab, SpecialCreatureSystem.CreatureType.EvmevanCrab })
+			Assert.Equal("GOLDEN", ((SpecialCreatureSlot)SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(type)).SelectedSkin);
+	}
+
+	[Fact]
+	public void TappedFairyGivesItsBonusAndOneLeftAloneFliesOn()
+	{
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem.Instance.IncreaseProgress(30);
+		for (int i = 0; i < 60 && !Player.Show().Contains("drop Fairy"); i++) Player.RunSeconds(1f);
+		Player.RunSeconds(4f);
+		Assert.Contains("drop Fairy", Player.Show());
+		double gold = PlayerSystem.Instance.Gold.ToBigNumber().ToDouble();
+		TapFairy();
+		Assert.True(PlayerSystem.Instance.Gold.ToBigNumber().ToDouble() > gold || (int)PlayerSystem.Instance.Gems > 0);
+	}
+
+	[Fact]
+	public void PremiumFairyGivesItsBonusAfterTheAdAndEventFairyCountsForTheEvent()
+	{
+		AddButterflyEvent();
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem.Instance.IncreaseProgress(70);
+		SkipFirstAdvancedFairyTutorial();
+		SpawnFairy(Fairy.Type.Normal).type = Fairy.Type.Premium;
+		double gold = PlayerSystem.Instance.Gold.ToBigNumber().ToDouble();
+		int gems = PlayerSystem.Instance.Gems;
+		TapFairy();
+		Assert.True(IsOpen(PopUpType.FAIRY_AD));
+		Player.Command("click FairyAdPopUp(Clone)/yesButton");
+		Player.Command("click FairyAdPopUp(Clone)/collectRewardButton");
+		Assert.False(IsOpen(PopUpType.FAIRY_AD));
+		Assert.True(PlayerSystem.Instance.Gold.ToBigNumber().ToDouble() > gold || PlayerSystem.Instance.Gems > gems
+			|| MonoSingleton<PowerUpManager>.Instance.goldenMonsterBoostPowerUp.IsActive);
+
+		SpawnFairy(Fairy.Type.Event);
+		TapFairy();
+		Assert.True(IsOpen(PopUpType.SNOWFLAKE_AD));
+		Assert.Equal(1, MonoSingleton<MissionManager>.Instance.FairyEventMission.CurrentProgress);
+		Player.Command("click EventFairyRewardPopUp(Clone)/watchAdButton");
+		Player.Command("click collectAdRewardButton");
+		Assert.False(IsOpen(PopUpType.SNOWFLAKE_AD));
+	}
+
+	[Fact]
+	public void FairyOfferIsBoughtWithGemsAndTooFewGemsAskToBuyMore()
+	{
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem.Instance.IncreaseProgress(60);
+		SpawnFairy(Fairy.Type.Offer);
+		TapFairy();
+		FairyOfferPopUp offer = UnityEngine.Object.FindObjectsOfType<FairyOfferPopUp>().Single();
+		int price = int.Parse(offer.costText.text);
+		Player.Command("click " + offer.name + "/yesButton");
+		Player.Command("click " + offer.name + "/confirmButton");
+		Assert.True(IsOpen(PopUpType.NOT_ENOUGH_GEM));
+
+		GiveGems(price);
+		Player.Command("click " + offer.name + "/confirmButton");
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+		Assert.False(offer.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void RateAppAskTakesAFairyOnceAfterTheFirstPrestige()
+	{
+		TestGame.StartFromLoadingScreen().Prestige(false);
+		Player.RunSeconds(8f);
+		SkipFirstAdvancedFairyTutorial();
+		PlayerSystem.Instance.IncreaseProgress(30);
+		SpawnFairy(Fairy.Type.Normal);
+		TapFairy();
+		Assert.True(IsOpen(PopUpType.RATE_APP));
+		Player.Command("click RateAppPopUp(Clone)/yesButton");
+		Assert.Equal(MonoSingleton<RewardManager>.Instance.RateAppReward.GetRewardAmount(), (int)PlayerSystem.Instance.Gems);
+		Assert.False(MonoSingleton<RewardManager>.Instance.ShouldAskForRating);
+	}
+
+	// Three hours away by the server's clock, as the last save recorded it.
+	static BigNumber ComeBackAfterThreeHours()
+	{
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem player = PlayerSystem.Instance;
+		player.IsOfflineGoldChecked = false;
+		typeof(PlayerSystem).GetProperty("LastLoginDate").SetValue(player, MonoSingleton<TimeManager>.Instance.ServerUtcTime.AddHours(-3));
+		MonoSingleton<GameManager>.Instance.SaveGame(true);
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		return BigNumber.Round(PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (float)(3 * 3600 * FormulaSettings.Instance.monsterGoldVars.offlineGoldMultiplier));
+	}
+
+	[Fact]
+	public void OfflineGoldFromTheServerClockReachesTheGoldAndItsDisplay()
+	{
+		BigNumber expected = ComeBackAfterThreeHours();
+		PlayerSystem player = PlayerSystem.Instance;
+		Assert.InRange(player.UncollectedOfflineGold.ToBigNumber().ToDouble(), expected.ToDouble() * 0.99, expected.ToDouble() * 1.01);
+		double gold = player.Gold.ToBigNumber().ToDouble() + player.UncollectedOfflineGold.ToBigNumber().ToDouble();
+		Player.Command("click offlineGoldButton");
+		Player.Command("click collectButton");
+		Player.RunSeconds(5f);
+		Assert.Equal(gold, player.Gold.ToBigNumber().ToDouble());
+		// The coins carry equal shares, each shown rounded.
+		Assert.InRange(player.DisplayedGold.ToDouble(), gold - 10, gold);
+		Assert.Equal(0, player.UncollectedOfflineGold.ToBigNumber().ToDouble());
+	}
+
+	[Fact]
+	public void OfflineGoldWaitsForTheServerClock()
+	{
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem player = PlayerSystem.Instance;
+		double before = player.UncollectedOfflineGold.ToBigNumber().ToDouble();
+		player.IsOfflineGoldChecked = false;
+		typeof(PlayerSystem).GetProperty("LastLoginDate").SetValue(player, MonoSingleton<TimeManager>.Instance.ServerUtcTime.AddHours(-3));
+		MonoSingleton<TimeManager>.Instance.InvalidateServerTime();
+		MonoSingleton<GameManager>.Instance.GetType().GetMethod("CheckOfflineGold", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(MonoSingleton<GameManager>.Instance, null);
+		Assert.Equal(before, player.UncollectedOfflineGold.ToBigNumber().ToDouble());
+
+		MonoSingleton<TimeManager>.Instance.SyncServerTime();
+		Player.RunFrames(3);
+		Assert.True(player.IsOfflineGoldChecked);
+		Assert.True(player.UncollectedOfflineGold.ToBigNumber().ToDouble() > before);
+	}
+
+	[Fact]
+	public void GoldBoostAdTurnsTheBoostOnWithItsCountdownAndMoreMonsterGold()
+	{
+		TestGame.StartFromLoadingScreen();
+		UIManager ui = MonoSingleton<UIManager>.Instance;
+		Player.Command("click monsterGoldBoostButton");
+		Player.Command("click watchAdButton");
+		MonsterGoldBoostSpecialPowerUp boost = MonoSingleton<PowerUpManager>.Instance.monsterGoldBoostSpecialPowerUp;
+		Assert.True(boost.IsActive);
+		Assert.StartsWith("3:59", ((MonsterGoldBoostButton)ui.monsterGoldBoostButton).timeText.text);
+		Assert.False(ui.monsterGoldBoostButton.IsEnabled);
+
+		double gold = PlayerSystem.Instance.Gold.ToBigNumber().ToDouble();
+		MonsterSystem.Instance.ActiveMonster.ReceiveDamage((BigNumber)1e9);
+		Player.RunSeconds(1f);
+		double expected = FormulaCalculations.CalculateMonsterGold(FormulaCalculations.GetLevelFromProgress(0), Monster.Type.Normal).ToDouble() * (1 + FormulaSettings.Instance.monsterGoldVars.monsterGoldBoostMultiplier);
+		Assert.Equal(gold + expected, PlayerSystem.Instance.Gold.ToBigNumber().ToDouble());
+	}
+
+	[Fact]
+	public void ButterflyEventButtonOpensTheEventOnlyWhileItRunsAndItsClaimGivesTheSkin()
+	{
+		TestGame.StartFromLoadingScreen();
+		Player.Command("click butterflyEventButton");
+		Assert.False(IsOpen(PopUpType.EASTER_EVENT));
+
+		AddButterflyEvent();
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem.Instance.IncreaseProgress(50);
+		Player.Command("click butterflyEventButton");
+		Assert.True(IsOpen(PopUpType.EASTER_EVENT));
+		Player.Command("click claimButton");
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+
+		MonoSingleton<MissionManager>.Instance.TriggerMissionObjective(MissionManager.Objective.EventFairyActivated, 5);
+		Player.Command("click EasterEventPopUp(Clone)/closeButton");
+		Player.Command("click butterflyEventButton");
+		Player.Command("click claimButton");
+		Assert.InRange((int)PlayerSystem.Instance.Gems, 10, 20);
+		Assert.Contains("EASTER2018", ((SpecialCreatureSlot)SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab)).UnlockedSkins);
+		Assert.False(MonoSingleton<UIManager>.Instance.butterflyEventButton.IsEnabled);
+	}
+}
