@@ -266,20 +266,6 @@ namespace UnityEngine
 			}),
 			["GemsPackOfferPopUp.gemSetPromoIAPItems"] = 1,
 			["GemSetPromoIAPItem.productId"] = "com.evmevan.crabwar.amethystgemset",
-			// Overrides the rule above with the same list, but the Offline_Gold effect played is the UI's own, whose amount the UI sets.
-			["EffectsManager.effectEditorSettings"] = (Func<object>)(() =>
-			{
-				var list = (System.Collections.IList)EffectList();
-				var ui = Object.FindObjectOfType(Resources.FindType("UIManager"));
-				foreach (var item in list)
-					if (ui != null && item.GetType().GetField("effectType").GetValue(item).ToString() == "Offline_Gold")
-					{
-						var made = (Component)item.GetType().GetField("effectObject").GetValue(item);
-						Object.Destroy(made.gameObject);
-						item.GetType().GetField("effectObject").SetValue(item, ui.GetType().GetField("offlineGoldEffect").GetValue(ui));
-					}
-				return list;
-			}),
 			// A fairy flies its path until tapped; it is never picked up by itself.
 			["Fairy.autoPickupTime"] = 0f,
 			// The gold boost button counts down the power-up manager's own boost.
@@ -289,10 +275,6 @@ namespace UnityEngine
 			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
 			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
 			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
-			// Bundles give crystals, whose pop-up rows these are (ten of each kind).
-			["CrystalsPopUp.set1Items"] = 10,
-			["CrystalsPopUp.set2Items"] = 10,
-			["CrystalsPopUp.set3Items"] = 10,
 			["ShopMenuListItem.uiLayout"] = Self,
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
@@ -326,20 +308,32 @@ namespace UnityEngine
 			["BingoChestItem"] = "BingoChestRewardItemEffect", ["BingoLineComplete"] = "BingoLineCompleteEffect",
 		};
 
+		// Effects whose scene object is one the UI manager holds (it sets the effect's values before playing it).
+		static readonly Dictionary<string, string> UiEffects = new Dictionary<string, string> { ["Offline_Gold"] = "offlineGoldEffect" };
+
 		// One scene object a value of EffectsManager.Effects, inactive under the EffectsManager until played.
 		static object EffectList()
 		{
 			var manager = Resources.FindType("EffectsManager");
 			var setting = manager.GetNestedType("EffectEditorSetting");
 			var holder = Object.FindObjectOfType(manager) as Component;
+			var ui = Object.FindObjectOfType(Resources.FindType("UIManager"));
 			var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setting));
 			var made = new Dictionary<string, Component>();
 			foreach (var name in Enum.GetNames(manager.GetNestedType("Effects")))
 			{
-				var go = new GameObject(name);
-				go.SetActive(false);
-				if (holder != null) go.transform.SetParent(holder.transform, false);
-				var effect = made[name] = go.AddComponent(Resources.FindType(EffectClasses.TryGetValue(name, out var kind) ? kind : "ParticleSystemEffect"));
+				if (ui != null && UiEffects.TryGetValue(name, out var field) && ui.GetType().GetField(field).GetValue(ui) is Component held)
+				{
+					made[name] = held;
+				}
+				else
+				{
+					var go = new GameObject(name);
+					go.SetActive(false);
+					if (holder != null) go.transform.SetParent(holder.transform, false);
+					made[name] = go.AddComponent(Resources.FindType(EffectClasses.TryGetValue(name, out var kind) ? kind : "ParticleSystemEffect"));
+				}
+				var effect = made[name];
 				var item = Activator.CreateInstance(setting);
 				setting.GetField("effectType").SetValue(item, Enum.Parse(setting.GetField("effectType").FieldType, name));
 				setting.GetField("effectObject").SetValue(item, effect);
