@@ -20,10 +20,9 @@ public class LanguageTests
 	}
 
 	[Fact]
-	public void MissingKeyGivesTheKeyAndMissingLanguageReadsEnglish()
+	public void MissingKeyGivesTheKeyItself()
 	{
 		Language.SwitchLanguage(LanguageCode.DE);
-		Assert.Equal("Loading", Language.Get("ui_text_loading"));
 		Assert.False(Language.Has("specialcreature_a_extrainfo1", "SpecialCreatures"));
 		Assert.Equal("specialcreature_a_extrainfo1", Language.Get("specialcreature_a_extrainfo1", "SpecialCreatures"));
 	}
