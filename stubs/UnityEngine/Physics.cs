@@ -77,6 +77,10 @@ namespace UnityEngine
 
 	public abstract class Collider2D : Behaviour
 	{
+		// Every 2D collider made, so the physics queries need not search the scene.
+		internal static readonly List<Collider2D> made = new List<Collider2D>();
+		protected Collider2D() { made.Add(this); }
+
 		public bool isTrigger;
 		public Vector2 offset;
 		internal Vector2 Scale { get { Vector3 s = transform.lossyScale; return new Vector2(Math.Abs(s.x), Math.Abs(s.y)); } }
@@ -107,7 +111,8 @@ namespace UnityEngine
 		static List<Collider2D> Find(Shape2D? touching, int mask, float minDepth, float maxDepth)
 		{
 			var list = new List<Collider2D>();
-			foreach (var c in Object.FindObjectsOfType<Collider2D>())
+			Collider2D.made.RemoveAll(c => c.destroyed);
+			foreach (var c in Collider2D.made)
 			{
 				float z = c.transform.position.z;
 				if (c.Active(mask) && z >= minDepth && z <= maxDepth && (touching == null || c.Shape.Touches(touching.Value))) list.Add(c);
@@ -147,11 +152,12 @@ namespace UnityEngine
 			var shapes = all.ConvertAll(c => c.Shape);
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < all.Count; i++)
-				for (int j = i + 1; j < all.Count; j++)
-				{
-					Collider2D a = all[i], b = all[j];
-					if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && shapes[i].Touches(shapes[j])) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
-				}
+				if (all[i].isTrigger)
+					for (int j = 0; j < all.Count; j++)
+					{
+						Collider2D a = all[i], b = all[j];
+						if ((j > i || !b.isTrigger) && a.gameObject != b.gameObject && shapes[i].Touches(shapes[j])) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+					}
 			var before = contacts;
 			contacts = now;
 			foreach (var p in now) Send(p, before.Contains(p) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
