@@ -546,6 +546,7 @@ public class GameManager : MonoSingleton<GameManager>
             playerSystem.AddRelics(relics);
             playerSystem.AddDisplayedRelics(relics);
             playerSystem.IncreasePrestigeCount();
+            MonoSingleton<UIManager>.Instance.UpdatePrestigeText(playerSystem.PrestigeCount);
             if (isTournament)
             {
                 MonoSingleton<BackgroundManager>.Instance.ShowTournamentBackground();

@@ -47,6 +47,10 @@ public class PlayerCreatureUpgradeList : MonoBehaviour
 			layoutContainerSizer.AddLayoutAtIndex(item.uiLayout, tk2dUILayoutItem.FixedSizeLayoutItem(), layoutContainerSizer.ItemCount);
 			item.transform.SetLocalPositionZ(0f);
 			item.AssignCreatureSlot(slots[i], i);
+			if (i == 0)
+			{
+				MonoSingleton<TutorialManager>.Instance.upgradeFirstCrabButtonUiItem = item.upgradeButton.GetUIItem();
+			}
 			item.gameObject.SetActive(true);
 		}
 		foreach (CreatureSlot slot in SpecialCreatureSystem.Instance.CreatureSlots)

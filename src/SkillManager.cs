@@ -221,6 +221,11 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
 		HasFreeReset = false;
 	}
 
+	public void AddFreeReset()
+	{
+		HasFreeReset = true;
+	}
+
 	public void AddSkillPoints (int value)
 	{
 		int count = 0;

@@ -55,15 +55,6 @@ namespace UnityEngine
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
-		// A button in a list that takes presses from its children, as the first crab's upgrade button is.
-		static object ListButton()
-		{
-			var item = new GameObject("upgradeFirstCrabButton").AddComponent<tk2dUIItem>();
-			item.transform.SetParent(new GameObject("playerCreatureList").AddComponent<tk2dUIItem>().transform, false);
-			item.ParentUIItem.registerPressFromChildren = true;
-			return item;
-		}
-
 		// The transform of a button the UI manager holds, for a field that points at it.
 		static Func<object> UiButton(string field, int index = -1)
 		{
@@ -161,7 +152,6 @@ namespace UnityEngine
 			["SkillManager.skillList"] = "[{'id': 0, 'learned': true, 'settings': 'Skills/Root'}, {'id': 1, 'settings': 'Skills/Damage'}, "
 				+ "{'id': 2, 'settings': 'Skills/Gold'}, {'id': 3, 'settings': 'Skills/Critical'}]",
 			["SkillManager.upgradeSkillList"] = "[{'id': 1, 'settings': 'Skills/Upgrade/Damage'}, {'id': 2, 'settings': 'Skills/Upgrade/Gold'}]",
-			["SkillManager.shopSkillList"] = "[{'id': 1, 'settings': 'Skills/Shop/Reset', 'skillCallback': {}}, {'id': 2, 'settings': 'Skills/Shop/Points', 'skillCallback': {}}]",
 			["SkillTreeManager.skillLabShopItems"] = 2,
 			["SkillTreeManager.skillLabUpgradeItems"] = 2,
 			["CustomCreatureManager.partSettingsList"] = "CustomCreatures",
@@ -204,7 +194,6 @@ namespace UnityEngine
 			["AvatarTabUI.customCreaturePartsUiPrefab"] = new[] { "CustomCreaturePartUI" },
 			["AvatarTabUI.tabButtons"] = 4,
 			["CollectionTabUI.customCreaturePartsUiPrefab"] = new[] { "CollectionItemUI" },
-			["TutorialManager.upgradeFirstCrabButtonUiItem"] = (Func<object>)ListButton,
 			["IdolQuestPopup.goldenRayIdolPiecesUI"] = 5,
 			["IdolQuestPopup.burrowerCrabIdolPiecesUI"] = 5,
 			["IdolQuestPopup.evmevanMiniIdolPiecesUI"] = 5,
@@ -223,13 +212,54 @@ namespace UnityEngine
 			["InputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 			["EffectsManager.effectEditorSettings"] = (Func<object>)EffectList,
 			["MonsterRoarEffect.thisTransform"] = Self,
-			["MonsterRoarEffect.circleCollider"] = Self,
+			["MonsterRoarEffect.circleCollider"] = (Func<object>)RoarRing,
 			["DropsManager.dropsLayerMask"] = (LayerMask)(1 << 9),
 			["DropsManager.pickUpRadius"] = 80f,
 
 			// Menu, settings, account, texts, gifts, achievements.
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
+			["NukePowerUp.defaultDuration"] = 2f, ["NukePowerUp.defaultCooldown"] = 300f,
+			["NukePowerUp.damageMultiplierBase"] = 20, ["NukePowerUp.damageMultiplierIncreasePerLevel"] = 5, ["NukePowerUp.talentMotherCrablingCount"] = 5,
+			["NukePowerUp.talentCommanderSpeedIncrease"] = 0.25f, ["NukePowerUp.talentCommanderDamageIncrease"] = 0.5f,
+			["NukePowerUp.talentGuardianDodgeIncrease"] = 0.2f, ["NukePowerUp.talentGuardianDamageMultiplier"] = 10,
+			["NukePowerUp.crabTransform"] = (Func<object>)NukeCrab, ["NukePowerUp.crabClawTransform"] = new[] { "tk2dSpriteAnimator" },
+			["AutoSpawnPowerUp.defaultDuration"] = 30f, ["AutoSpawnPowerUp.defaultCooldown"] = 600f,
+			["AutoSpawnPowerUp.spawnsPerSecondBase"] = 5, ["AutoSpawnPowerUp.spawnsPerSecondIncreasePerLevel"] = 0,
+			["AutoSpawnPowerUp.damageIncreaseBase"] = 0, ["AutoSpawnPowerUp.damageIncreasePerLevel"] = 10,
+			["CriticalPowerUp.defaultDuration"] = 30f, ["CriticalPowerUp.defaultCooldown"] = 900f,
+			["CriticalPowerUp.criticalRateBase"] = 30, ["CriticalPowerUp.criticalRateIncreasePerLevel"] = 2,
+			["CriticalPowerUp.talentConstantDamagePerSecond"] = 0.5f, ["CriticalPowerUp.talentSlowAttackCooldownSpeed"] = 0.5f,
+			["CriticalPowerUp.talentCriticalDamageIncreaseAmount"] = 1f,
+			["ExtraAutoCreaturePowerUp.defaultDuration"] = 30f, ["ExtraAutoCreaturePowerUp.defaultCooldown"] = 1200f,
+			["ExtraAutoCreaturePowerUp.damageIncreaseBase"] = 2, ["ExtraAutoCreaturePowerUp.damageIncreasePerLevel"] = 1,
+			["ExtraAutoCreaturePowerUp.talentIncreasedSpawnSpeedMultiplier"] = 0.5f, ["ExtraAutoCreaturePowerUp.talentIncreasedDurationMultiplier"] = 0.5f,
+			["ExtraAutoCreaturePowerUp.talentIncreasedVsBossMultiplier"] = 1f,
+			["ExtraPlayerCreaturePowerUp.defaultDuration"] = 30f, ["ExtraPlayerCreaturePowerUp.defaultCooldown"] = 900f,
+			["ExtraPlayerCreaturePowerUp.damageIncreaseBase"] = 0, ["ExtraPlayerCreaturePowerUp.damageIncreasePerLevel"] = 10,
+			["ExtraPlayerCreaturePowerUp.talentIncreasedDurationMultiplier"] = 0.5f, ["ExtraPlayerCreaturePowerUp.talentSpeedMultiplier"] = 50,
+			["GoldPowerUp.defaultDuration"] = 30f, ["GoldPowerUp.defaultCooldown"] = 1800f,
+			["GoldPowerUp.goldMultiplierBase"] = 0.1f, ["GoldPowerUp.goldMultiplierIncreasePerLevel"] = 0.02f, ["GoldPowerUp.tapCooldown"] = 0.1f,
+			["GoldPowerUp.talentIncreasedGoldMultiplier"] = 0.5f, ["GoldPowerUp.talentGoldOnMonsterDieMultiplier"] = 1f,
+			["GoldPowerUp.talentDamageByGoldMultiplier"] = 1f, ["GoldPowerUp.activateSpecialMinimumMultiplier"] = 0.5f,
+			["PowerUpManager.launchBurrowCrabButton"] = (Func<object>)UiBurrowCrabButton, ["UIManager.launchBurrowCrabButton"] = (Func<object>)BurrowCrabButton,
+			["BurrowCrabLaunchButton.slideMaxDistance"] = 300f, ["BurrowCrabLaunchButton.clickTriggerPercentage"] = 0.9f, ["BurrowCrabLaunchButton.backgroundMaxAlpha"] = 1f, ["BurrowCrabLaunchButton.textMaxAlpha"] = 1f,
+			["PlayerCreatureUpgradeList.layoutContainerSizer"] = (Func<object>)CrabRows,
+			["AutoCreatureUpgradeList.scrollableArea"] = Rows("AutoCreatureUpgradeList", "scrollableArea", "tk2dUIScrollableArea"),
+			["PowerUpUpgradeList.scrollableArea"] = Rows("PowerUpUpgradeList", "scrollableArea", "tk2dUIScrollableArea"),
+			["PrestigeListItem.prestigeButton"] = new[] { "PrestigeButton" },
+			["PrestigeListItem.parentLayout"] = (Func<object>)(() => Get(Holder("PlayerCreatureUpgradeList"), "layoutContainerSizer")),
+			["TutorialManager.prestigeButton"] = (Func<object>)PrestigeRowButton,
+			["UIManager.slidingMessage"] = HiddenUi("slidingMessage", "SlidingMessage"),
+			["SkillTreeManager.skillNodes"] = (Func<object>)SkillNodes, ["SkillTreeManager.shadowBigScale"] = (Func<object>)SkillTreeLayout,
+			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
+			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,
+			["PlayerCreatureEvolutionChoiceItem.evolutionBonusStats"] = 2,
+			["ArtifactUpgradeListItem.uiLayout"] = Self, ["ArtifactUpgradeList.layoutContainerSizer"] = (Func<object>)ArtifactRows,
+			["UIManager.newArtifactEffect"] = HiddenUi("newArtifactEffect", "NewArtifactEffect"),
+			["NewArtifactEffect.overlay"] = (Func<object>)ArtifactOverlay, ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
+			["KingMount.defaultCooldown"] = 1800f,
+			["SkillManager.shopSkillList"] = (Func<object>)ShopSkills,
 
 			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
 
