@@ -96,6 +96,24 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void SpecialCrabOfferPastTheDistanceSellsTheCrabOnlyWhenPaid()
+	{
+		TestGame.StartFromLoadingScreen();
+		PlayerSystem.Instance.IncreaseProgress(400);
+		GameManager.Instance.CheckEvmevanPackPromotion();
+		Player.RunSeconds(1f);
+		Player.Command("click evmevanCrabOfferButton");
+		Assert.True(IsOpen(PopUpType.EVMEVAN_CRAB_LIMITED_OFFER));
+		var crab = SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab);
+		Player.Command("click EvmevanCrabOfferPopUp(Clone)/buyButton");
+		Assert.True(crab.IsLocked);
+
+		Pay("click EvmevanCrabOfferPopUp(Clone)/buyButton");
+		Assert.False(crab.IsLocked);
+		Assert.False(IsOpen(PopUpType.EVMEVAN_CRAB_LIMITED_OFFER));
+	}
+
+	[Fact]
 	public void ActivePromotionShowsItsOfferButtonCountingDownToItsEndAndOnlyAPaidBuyCompletesIt()
 	{
 		TestGame.StartFromLoadingScreen();

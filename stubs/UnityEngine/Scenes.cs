@@ -51,7 +51,7 @@ namespace UnityEngine
 				+ "GemsPackOfferPopUp PopUp CompensationPopUp Coop2EventPopUp EventFairyRewardPopUp "
 				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
-				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp PopUp PopUp PopUp PopUp").Split(' ');
+				+ "AncientScarabPopup OfflineProgressPopUp EvmevanCrabOfferPopUp EvmevanCrabOfferPopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp PopUp PopUp PopUp PopUp").Split(' ');
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
