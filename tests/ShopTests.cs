@@ -37,10 +37,11 @@ public class ShopTests
 		Player.RunSeconds(1f);
 	}
 
+	// A normal or premium fairy may come as either kind once the advanced bonuses are on.
 	static Fairy SpawnFairy(Fairy.Type type)
 	{
 		Fairy fairy = null;
-		MonoSingleton<FairyManager>.Instance.OnFairySpawned += () => fairy = fairy ?? UnityEngine.Object.FindObjectsOfType<Fairy>().First(f => f.type == type || type == Fairy.Type.Premium);
+		MonoSingleton<FairyManager>.Instance.OnFairySpawned += () => fairy = fairy ?? UnityEngine.Object.FindObjectsOfType<Fairy>().First(f => f.type == type || type <= Fairy.Type.Premium && f.type <= Fairy.Type.Premium);
 		MonoSingleton<FairyManager>.Instance.SpawnFairy(type);
 		Player.RunSeconds(4f);
 		return fairy;
