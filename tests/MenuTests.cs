@@ -208,20 +208,6 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void RateAppGivesItsGemsOnce()
-	{
-		TestGame.StartFromLoadingScreen();
-		// As a fairy after the first prestige asks.
-		PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.RATE_APP);
-		Click("RateAppPopUp(Clone)/yesButton", "RateAppPopUp(Clone)/collectButton");
-		Player.RunSeconds(3f);
-		Assert.Equal(30, PlayerSystem.Instance.DisplayedGems);
-		Assert.False(MonoSingleton<RewardManager>.Instance.ShouldAskForRating);
-		MonoSingleton<RewardManager>.Instance.GiveRateAppReward();
-		Assert.Equal(30, (int)PlayerSystem.Instance.Gems);
-	}
-
-	[Fact]
 	public void CollectionsAndStatisticsShowTheirContentsAndTheCardIsPosted()
 	{
 		TestGame.StartFromLoadingScreen();

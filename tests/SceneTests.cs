@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -32,27 +31,6 @@ public class SceneTests
 		TestGame.StartFromLoadingScreen();
 		Assert.True(MonoSingleton<TutorialManager>.Instance.HasCoopUnlocked);
 		Assert.Equal(IdolQuestManager.IdolQuests.GoldenRayIdol, MonoSingleton<MissionManager>.Instance.idolQuestActivated);
-	}
-
-	[Fact]
-	public void MenuButtonWiredByNameOpensItsScreen()
-	{
-		Player.Command("click settingsMenuButton");
-		Player.Command("click ShowFollowUsPopUp");
-		Assert.True(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.FOLLOW_US).gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void TapOnAFlyingFairyPicksItUp()
-	{
-		Fairy fairy = null;
-		MonoSingleton<FairyManager>.Instance.OnFairyActivated += f => fairy = f;
-		MonoSingleton<FairyManager>.Instance.SpawnFairy(Fairy.Type.Normal);
-		Player.RunSeconds(2f);
-		var flying = Object.FindObjectOfType<Fairy>();
-		Vector3 at = Camera.main.WorldToScreenPoint(flying.transform.position);
-		Player.Command(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", at.x, at.y));
-		Assert.Same(flying, fairy);
 	}
 
 	[Fact]

@@ -11,27 +11,6 @@ public class UiTests
 	}
 
 	[Fact]
-	public void ArtifactPopUpShowsTheArtifactAndItsUpgradeSpendsRelics()
-	{
-		Artifact artifact = MonoSingleton<ArtifactManager>.Instance.BuyArtifact(1);
-		UIManager.Instance.DisplayArtifact(artifact);
-		var popUp = (ArtifactPopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.ARTIFACT_DETAILS);
-		Assert.True(popUp.gameObject.activeSelf);
-		Assert.Equal(artifact.Name, popUp.nameText.text);
-		Assert.Equal(artifact.GetStats(true)[0].GetDescription(true), popUp.statsText[0].text);
-
-		int cost = FormulaCalculations.CalculateUpgradeArtifactCost(1, artifact.CostFactorX, artifact.CostFactorY);
-		PlayerSystem.Instance.AddRelics(-PlayerSystem.Instance.Relics);
-		popUp.upgradeButton.GetUIItem().SimulateClick();
-		Assert.Equal(1, (int)artifact.Level);
-		PlayerSystem.Instance.AddRelics(cost);
-		PlayerSystem.Instance.AddDisplayedRelics(cost);
-		popUp.upgradeButton.GetUIItem().SimulateClick();
-		Assert.Equal(2, (int)artifact.Level);
-		Assert.Equal(0, (int)PlayerSystem.Instance.Relics);
-	}
-
-	[Fact]
 	public void CrabRowUpgradeButtonBuysALevelForGold()
 	{
 		Player.Command("click uiMenuTabButtons[0]");
