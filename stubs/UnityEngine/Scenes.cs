@@ -236,6 +236,7 @@ namespace UnityEngine
 			["ColorSettingManager.uiSkillTreeHasLearnedColor"] = new Color(1f, 0.85f, 0.2f),
 
 			// Menu, settings, account, texts, gifts, achievements.
+			["NotificationUI.tk2dToggle"] = (Func<object>)NotificationToggle,
 			["CrystalsPopUp.set1Items"] = 10,
 			["CrystalsPopUp.set2Items"] = 10,
 			["CrystalsPopUp.set3Items"] = 10,

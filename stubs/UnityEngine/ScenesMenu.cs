@@ -5,6 +5,17 @@ namespace UnityEngine
 {
 	public static partial class Scenes
 	{
+		// The notification row's toggle shows its "on" text while on and its "off" text while off.
+		static object NotificationToggle()
+		{
+			var row = SceneFiller.chain[SceneFiller.chain.Count - 1];
+			var toggle = new GameObject("tk2dToggle").AddComponent<tk2dUIToggleButton>();
+			toggle.transform.SetParent(row.transform, false);
+			toggle.onStateGO = ((Component)row.GetType().GetField("onText").GetValue(row)).gameObject;
+			toggle.offStateGO = ((Component)row.GetType().GetField("offText").GetValue(row)).gameObject;
+			return toggle;
+		}
+
 		// The evolution rows of a family, one a creature of its tree, under that family's tab of the pop-up being built.
 		static Func<object> EvolutionRows(int family, string creature)
 		{
