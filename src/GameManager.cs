@@ -131,6 +131,10 @@ public class GameManager : MonoSingleton<GameManager>
         MonoSingleton<EventsManager>.Instance.OnEventLoaded += CheckMonthlyEventButton;
         MonoSingleton<EventsManager>.Instance.OnEventUpdated += CheckMonthlyEventButton;
         CheckEvmevanPackPromotion();
+        StartCoroutine(CheckPromotions());
+        MonoSingleton<EventsManager>.Instance.OnEventLoaded += CheckButterflyEvent;
+        MonoSingleton<EventsManager>.Instance.OnEventUpdated += CheckButterflyEvent;
+        CheckButterflyEvent();
         CheckOfflineGold();
         CheckGifts();
         if (PlayerSystem.Instance.IsPlayerLostCoopFragments && !PlayerSystem.Instance.HasPlayerReceivedCompensation)
@@ -557,6 +561,7 @@ public class GameManager : MonoSingleton<GameManager>
             playerSystem.AddRelics(relics);
             playerSystem.AddDisplayedRelics(relics);
             playerSystem.IncreasePrestigeCount();
+            MonoSingleton<UIManager>.Instance.UpdatePrestigeText(playerSystem.PrestigeCount);
             if (isTournament)
             {
                 MonoSingleton<BackgroundManager>.Instance.ShowTournamentBackground();
@@ -773,6 +778,45 @@ public class GameManager : MonoSingleton<GameManager>
             playerSystem.SetEvmevanCrabOfferDate(MonoSingleton<TimeManager>.Instance.ServerUtcTime);
         }
         MonoSingleton<UIManager>.Instance.ShowEvmevanCrabOfferButton(true);
+    }
+
+    /// <summary>
+    /// Once the promotions are loaded, each limited offer's button shows while its promotion is
+    /// active and goes otherwise.
+    /// </summary>
+    IEnumerator CheckPromotions()
+    {
+        PromotionManager promotionManager = MonoSingleton<PromotionManager>.Instance;
+        yield return new WaitUntil(() => promotionManager.IsPromotionLoaded);
+        UIManager uiManager = MonoSingleton<UIManager>.Instance;
+        if (promotionManager.IsPromotionActive("PEARLOFFERPACK")) uiManager.ShowPearlValuePackOfferButton(true);
+        else uiManager.HidePearlValuePackOfferButton();
+        if (IsProductPromotionActive("com.evmevan.crabwar.bundle.garnetgemspack")) uiManager.ShowGarnetGemsPackOfferButton(true);
+        else uiManager.HideGarnetGemsPackOfferButton();
+        if (IsProductPromotionActive("com.evmevan.crabwar.amethystgemset")) uiManager.ShowGemsPackOfferButton(true);
+        else uiManager.HideGemsPackOfferButton();
+        uiManager.vipSubscriptionOfferButton.RefreshSprite();
+    }
+
+    /// <summary>
+    /// The butterfly event's button shows while the server's event runs, and only then.
+    /// </summary>
+    void CheckButterflyEvent()
+    {
+        if (MonoSingleton<EventsManager>.Instance.CheckIsEventActive("EASTER2018_BFLY"))
+        {
+            MonoSingleton<UIManager>.Instance.ShowButterflyEventButton(true);
+        }
+        else
+        {
+            MonoSingleton<UIManager>.Instance.HideButterflyEventButton();
+        }
+    }
+
+    bool IsProductPromotionActive(string productId)
+    {
+        PromotionManager.Promotion promotion = MonoSingleton<PromotionManager>.Instance.GetPromotionByProductId(productId);
+        return promotion != null && MonoSingleton<PromotionManager>.Instance.IsPromotionActive(promotion.id);
     }
 
     public void ShareFacebookStats()

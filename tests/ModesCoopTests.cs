@@ -124,14 +124,14 @@ public class ModesCoopTests
 	public void AfterAWinTheHelperIsThankedAnAdBringsAnotherFightAndAlliesShowWhoThanked()
 	{
 		AsCoopPlayer();
-		// The ally had thanked the player for an earlier fight.
+		Fight(true);
+		Player.Command("click thankButton");
 		JObject ally = LocalServer.Rows("_User").Single(u => (string)u["playerName"] == "Ally");
+		Assert.Equal(1, (int)ally["thanksTotal"]);
+		// The ally had thanked the player for an earlier fight.
 		JObject me = LocalServer.Rows("_User").Single(u => u["username"] != null);
 		me["thanks"] = new JArray(new JObject { ["userId"] = ally["objectId"], ["playerName"] = "Ally", ["playerLevel"] = 4, ["customCrabData"] = "" });
 		me["thanksTotal"] = 1;
-		Fight(true);
-		Player.Command("click thankButton");
-		Assert.Equal(1, (int)ally["thanksTotal"]);
 
 		Player.Command("click watchAdButton");
 		Player.RunSeconds(6f);

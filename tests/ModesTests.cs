@@ -123,6 +123,11 @@ public class ModesTests
 	[Fact]
 	public void JoinAndPrestigeButtonsEnterATournamentRunUnlessFlagged()
 	{
+		// Signed in from the settings, the build's key hash is reported by the minute's cheat check.
+		foreach (string name in new[] { "settingsMenuButton", "ShowSettingsPopUp", "gameServiceLoginButton" }) Player.Command("click " + name);
+		Player.RunSeconds(61f);
+		Player.Command("click SettingsPopUp(Clone)/closeButton");
+		Player.Command("click MenuPopUp(Clone)/closeButton");
 		JoinTournament();
 		Assert.True(IsOpen(PopUpType.CHEATER));
 		Assert.False(TournamentManager.Instance.HasTournamentRoomId);

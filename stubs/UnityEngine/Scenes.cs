@@ -37,7 +37,7 @@ namespace UnityEngine
 				+ "EVMEVAN_CRAB_LIMITED_OFFER EVMEVAN_CRAB_LIMITED_OFFER_PROMO VIP_PACK_OFFER VIP_PACK_CLAIM "
 				+ "VIP_PACK_OFFER_PROMO TOURNAMENT_TIER_INFO TOURNAMENT_TIER_PROMOTION TOURNAMENT_TIER_UPDATE "
 				+ "TOURNAMENT_TIER_UPDATE_REWARDS").Split(' ');
-		static readonly string[] PopUpClasses = ("MenuPopUp PopUp PopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp PopUp FollowUsPopUp "
+		static readonly string[] PopUpClasses = ("MenuPopUp SettingsPopUp AchievementsPopUp EvolutionPopUp CrystalsPopUp StatisticsPopUp CreditsPopUp HelpPopUp FollowUsPopUp "
 				+ "PlayerCreatureDetailsPopUp AutoCreatureDetailsPopUp PowerUpDetailsPopUp ArtifactPopUp PrestigePopUp "
 				+ "DailyDungeonPopUp NotEnoughGemPopUp DailyDungeonRewardsPopUp OfflineGoldPopUp MonsterGoldBoostPopUp "
 				+ "FairyAdPopUp GeneralMessagePopUp PopUp RateAppPopUp RestartPopUp ChangeAccountPopUp PopUp "
@@ -51,18 +51,9 @@ namespace UnityEngine
 				+ "GemsPackOfferPopUp PopUp CompensationPopUp Coop2EventPopUp EventFairyRewardPopUp "
 				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
-				+ "AncientScarabPopup OfflineProgressPopUp PopUp PopUp PopUp PopUp PopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
+				+ "AncientScarabPopup OfflineProgressPopUp EvmevanCrabOfferPopUp EvmevanCrabOfferPopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
-
-		// A button in a list that takes presses from its children, as the first crab's upgrade button is.
-		static object ListButton()
-		{
-			var item = new GameObject("upgradeFirstCrabButton").AddComponent<tk2dUIItem>();
-			item.transform.SetParent(new GameObject("playerCreatureList").AddComponent<tk2dUIItem>().transform, false);
-			item.ParentUIItem.registerPressFromChildren = true;
-			return item;
-		}
 
 		// The transform of a button the UI manager holds, for a field that points at it.
 		static Func<object> UiButton(string field, int index = -1)
@@ -162,7 +153,6 @@ namespace UnityEngine
 			["SkillManager.skillList"] = "[{'id': 0, 'learned': true, 'settings': 'Skills/Root'}, {'id': 1, 'settings': 'Skills/Damage'}, "
 				+ "{'id': 2, 'settings': 'Skills/Gold'}, {'id': 3, 'settings': 'Skills/Critical'}]",
 			["SkillManager.upgradeSkillList"] = "[{'id': 1, 'settings': 'Skills/Upgrade/Damage'}, {'id': 2, 'settings': 'Skills/Upgrade/Gold'}]",
-			["SkillManager.shopSkillList"] = "[{'id': 1, 'settings': 'Skills/Shop/Reset', 'skillCallback': {}}, {'id': 2, 'settings': 'Skills/Shop/Points', 'skillCallback': {}}]",
 			["SkillTreeManager.skillLabShopItems"] = 2,
 			["SkillTreeManager.skillLabUpgradeItems"] = 2,
 			["CustomCreatureManager.partSettingsList"] = "CustomCreatures",
@@ -205,7 +195,6 @@ namespace UnityEngine
 			["AvatarTabUI.customCreaturePartsUiPrefab"] = new[] { "CustomCreaturePartUI" },
 			["AvatarTabUI.tabButtons"] = 4,
 			["CollectionTabUI.customCreaturePartsUiPrefab"] = new[] { "CollectionItemUI" },
-			["TutorialManager.upgradeFirstCrabButtonUiItem"] = (Func<object>)ListButton,
 			["IdolQuestPopup.goldenRayIdolPiecesUI"] = 5,
 			["IdolQuestPopup.burrowerCrabIdolPiecesUI"] = 5,
 			["IdolQuestPopup.evmevanMiniIdolPiecesUI"] = 5,
@@ -224,15 +213,123 @@ namespace UnityEngine
 			["InputManager.tapCollider"] = new Vector3(100000, 100000, 1),
 			["EffectsManager.effectEditorSettings"] = (Func<object>)EffectList,
 			["MonsterRoarEffect.thisTransform"] = Self,
-			["MonsterRoarEffect.circleCollider"] = Self,
+			["MonsterRoarEffect.circleCollider"] = (Func<object>)RoarRing,
 			["DropsManager.dropsLayerMask"] = (LayerMask)(1 << 9),
 			["DropsManager.pickUpRadius"] = 80f,
+			["ColorSettingManager.uiTextCrabFamily1Color"] = new Color(0.75f, 0.45f, 1f),
+			["ColorSettingManager.uiTextCrabFamily2Color"] = new Color(0.3f, 0.9f, 0.45f),
+			["ColorSettingManager.uiTextCrabFamily3Color"] = new Color(1f, 0.3f, 0.35f),
+			["ColorSettingManager.uiStatHighlightColor"] = new Color(1f, 0.85f, 0.2f),
+			["ColorSettingManager.uiStatHighlightColor2"] = new Color(0.4f, 1f, 0.4f),
+			["ColorSettingManager.uiNameColor"] = new Color(0.5f, 0.85f, 1f),
+			["ColorSettingManager.uiQueenDPSToDmgColor"] = new Color(1f, 0.6f, 0.2f),
+			["ColorSettingManager.uiWhiteArtifactColor"] = new Color(1f, 1f, 1f),
+			["ColorSettingManager.uiPurpleArtifactColor"] = new Color(0.75f, 0.45f, 1f),
+			["ColorSettingManager.uiGreenArtifactColor"] = new Color(0.3f, 0.9f, 0.45f),
+			["ColorSettingManager.uiRedArtifactColor"] = new Color(1f, 0.3f, 0.35f),
+			["ColorSettingManager.uiOfferHighlightColor"] = new Color(1f, 0.85f, 0.2f),
+			["ColorSettingManager.uiTournamentLeaderboardItemBackgroundColor"] = new Color(0.2f, 0.3f, 0.5f),
+			["ColorSettingManager.uiCurrentTournamentLeaderboardItemBackgroundColor"] = new Color(0.9f, 0.7f, 0.2f),
+			["ColorSettingManager.uiTournamentLeaderboardItemProgressColor"] = new Color(1f, 1f, 1f),
+			["ColorSettingManager.uiCurrentTournamentLeaderboardItemProgressColor"] = new Color(0.2f, 0.2f, 0.2f),
+			["ColorSettingManager.uiSkillTreeCannotLearnColor"] = new Color(0.4f, 0.4f, 0.4f),
+			["ColorSettingManager.uiSkillTreeCanLearnColor"] = new Color(1f, 1f, 1f),
+			["ColorSettingManager.uiSkillTreeHasLearnedColor"] = new Color(1f, 0.85f, 0.2f),
 
 			// Menu, settings, account, texts, gifts, achievements.
+			["NotificationUI.tk2dToggle"] = (Func<object>)NotificationToggle,
+			["CrystalsPopUp.set1Items"] = 10,
+			["CrystalsPopUp.set2Items"] = 10,
+			["CrystalsPopUp.set3Items"] = 10,
+			["EvolutionPopUp.familyCountText"] = 3,
+			["EvolutionPopUp.familyBonusDamageText"] = 3,
+			["EvolutionPopUp.evolutionDataInfoStatsText"] = 2,
+			["EvolutionPopUp.scrollableAreas"] = 3,
+			["EvolutionPopUp.amethystItems"] = EvolutionRows(0, "krill"),
+			["EvolutionPopUp.emeraldItems"] = EvolutionRows(1, "crab"),
+			["EvolutionPopUp.garnetItems"] = EvolutionRows(2, "lobster"),
+			["EvolutionPopUpItem.uiItem"] = Self,
+			["AchievementListItem.uiLayout"] = Self,
+			["AchievementListItem.starSprites"] = 3,
+			["ProfanityChecker.assetPath"] = "Profanity",
+			["ProfanityChecker.loadAsset"] = true,
+			["CreditsPopUp.logoPrefabPath"] = "Credits/Logo",
+			["CreditsPopUp.endLogoPrefabPath"] = "Credits/EndLogo",
+			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
+			["NukePowerUp.defaultDuration"] = 2f, ["NukePowerUp.defaultCooldown"] = 300f,
+			["NukePowerUp.damageMultiplierBase"] = 20, ["NukePowerUp.damageMultiplierIncreasePerLevel"] = 5, ["NukePowerUp.talentMotherCrablingCount"] = 5,
+			["NukePowerUp.talentCommanderSpeedIncrease"] = 0.25f, ["NukePowerUp.talentCommanderDamageIncrease"] = 0.5f,
+			["NukePowerUp.talentGuardianDodgeIncrease"] = 0.2f, ["NukePowerUp.talentGuardianDamageMultiplier"] = 10,
+			["NukePowerUp.crabTransform"] = (Func<object>)NukeCrab, ["NukePowerUp.crabClawTransform"] = new[] { "tk2dSpriteAnimator" },
+			["AutoSpawnPowerUp.defaultDuration"] = 30f, ["AutoSpawnPowerUp.defaultCooldown"] = 600f,
+			["AutoSpawnPowerUp.spawnsPerSecondBase"] = 5, ["AutoSpawnPowerUp.spawnsPerSecondIncreasePerLevel"] = 0,
+			["AutoSpawnPowerUp.damageIncreaseBase"] = 0, ["AutoSpawnPowerUp.damageIncreasePerLevel"] = 10,
+			["CriticalPowerUp.defaultDuration"] = 30f, ["CriticalPowerUp.defaultCooldown"] = 900f,
+			["CriticalPowerUp.criticalRateBase"] = 30, ["CriticalPowerUp.criticalRateIncreasePerLevel"] = 2,
+			["CriticalPowerUp.talentConstantDamagePerSecond"] = 0.5f, ["CriticalPowerUp.talentSlowAttackCooldownSpeed"] = 0.5f,
+			["CriticalPowerUp.talentCriticalDamageIncreaseAmount"] = 1f,
+			["ExtraAutoCreaturePowerUp.defaultDuration"] = 30f, ["ExtraAutoCreaturePowerUp.defaultCooldown"] = 1200f,
+			["ExtraAutoCreaturePowerUp.damageIncreaseBase"] = 2, ["ExtraAutoCreaturePowerUp.damageIncreasePerLevel"] = 1,
+			["ExtraAutoCreaturePowerUp.talentIncreasedSpawnSpeedMultiplier"] = 0.5f, ["ExtraAutoCreaturePowerUp.talentIncreasedDurationMultiplier"] = 0.5f,
+			["ExtraAutoCreaturePowerUp.talentIncreasedVsBossMultiplier"] = 1f,
+			["ExtraPlayerCreaturePowerUp.defaultDuration"] = 30f, ["ExtraPlayerCreaturePowerUp.defaultCooldown"] = 900f,
+			["ExtraPlayerCreaturePowerUp.damageIncreaseBase"] = 0, ["ExtraPlayerCreaturePowerUp.damageIncreasePerLevel"] = 10,
+			["ExtraPlayerCreaturePowerUp.talentIncreasedDurationMultiplier"] = 0.5f, ["ExtraPlayerCreaturePowerUp.talentSpeedMultiplier"] = 50,
+			["GoldPowerUp.defaultDuration"] = 30f, ["GoldPowerUp.defaultCooldown"] = 1800f,
+			["GoldPowerUp.goldMultiplierBase"] = 0.1f, ["GoldPowerUp.goldMultiplierIncreasePerLevel"] = 0.02f, ["GoldPowerUp.tapCooldown"] = 0.1f,
+			["GoldPowerUp.talentIncreasedGoldMultiplier"] = 0.5f, ["GoldPowerUp.talentGoldOnMonsterDieMultiplier"] = 1f,
+			["GoldPowerUp.talentDamageByGoldMultiplier"] = 1f, ["GoldPowerUp.activateSpecialMinimumMultiplier"] = 0.5f,
+			["PowerUpManager.launchBurrowCrabButton"] = (Func<object>)UiBurrowCrabButton, ["UIManager.launchBurrowCrabButton"] = (Func<object>)BurrowCrabButton,
+			["BurrowCrabLaunchButton.slideMaxDistance"] = 300f, ["BurrowCrabLaunchButton.clickTriggerPercentage"] = 0.9f, ["BurrowCrabLaunchButton.backgroundMaxAlpha"] = 1f, ["BurrowCrabLaunchButton.textMaxAlpha"] = 1f,
+			["PlayerCreatureUpgradeList.layoutContainerSizer"] = (Func<object>)CrabRows,
+			["AutoCreatureUpgradeList.scrollableArea"] = Rows("AutoCreatureUpgradeList", "scrollableArea", "tk2dUIScrollableArea"),
+			["PowerUpUpgradeList.scrollableArea"] = Rows("PowerUpUpgradeList", "scrollableArea", "tk2dUIScrollableArea"),
+			["PrestigeListItem.prestigeButton"] = new[] { "PrestigeButton" },
+			["PrestigeListItem.parentLayout"] = (Func<object>)(() => Get(Holder("PlayerCreatureUpgradeList"), "layoutContainerSizer")),
+			["TutorialManager.prestigeButton"] = (Func<object>)PrestigeRowButton,
+			["UIManager.slidingMessage"] = HiddenUi("slidingMessage", "SlidingMessage"),
+			["SkillTreeManager.skillNodes"] = (Func<object>)SkillNodes, ["SkillTreeManager.shadowBigScale"] = (Func<object>)SkillTreeLayout,
+			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
+			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,
+			["PlayerCreatureEvolutionChoiceItem.evolutionBonusStats"] = 2,
+			["ArtifactUpgradeListItem.uiLayout"] = Self, ["ArtifactUpgradeList.layoutContainerSizer"] = (Func<object>)ArtifactRows,
+			["UIManager.newArtifactEffect"] = HiddenUi("newArtifactEffect", "NewArtifactEffect"),
+			["NewArtifactEffect.overlay"] = (Func<object>)ArtifactOverlay, ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
+			["KingMount.defaultCooldown"] = 1800f,
+			["SkillManager.shopSkillList"] = (Func<object>)ShopSkills,
 
 			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+			// The shop list's two fixed rows: the VIP pack first, restore purchases (kept after the shop items).
+			["ShopMenuList.scrollableArea"] = (Func<object>)(() =>
+			{
+				var area = new GameObject("scrollableArea").AddComponent<tk2dUIScrollableArea>();
+				area.transform.SetParent(((Component)Object.FindObjectOfType(Resources.FindType("ShopMenuList"))).transform, false);
+				foreach (var row in new[] { "VipPackListItem", "RestorePurchasesListItem" })
+				{
+					var go = new GameObject(row);
+					go.transform.SetParent(area.contentContainer.transform, false);
+					area.ContentLayoutContainer.AddLayout(go.AddComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem());
+					go.AddComponent(Resources.FindType(row));
+				}
+				return area;
+			}),
+			["GemsPackOfferPopUp.gemSetPromoIAPItems"] = 1,
+			["GemSetPromoIAPItem.productId"] = "com.evmevan.crabwar.amethystgemset",
+			// A fairy flies its path until tapped; it is never picked up by itself.
+			["Fairy.autoPickupTime"] = 0f,
+			// The gold boost button counts down the power-up manager's own boost.
+			["UIManager.monsterGoldBoostButton"] = new[] { "MonsterGoldBoostButton" },
+			["MonsterGoldBoostButton.powerUp"] = (Func<object>)(() => ManagerPowerUp("monsterGoldBoostSpecialPowerUp", "MonsterGoldBoostSpecialPowerUp")),
+			["MonsterGoldBoostSpecialPowerUp.defaultDuration"] = 14400f,
+			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
+			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
+			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
+			["ShopMenuListItem.uiLayout"] = Self,
+			["OfflineGoldEffect.coinCount"] = 10,
+			["OfflineGoldEffect.spawnDuration"] = 0.5f,
+			["OfflineGoldEffect.randomCoinSprite"] = 1,
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
@@ -248,7 +345,6 @@ namespace UnityEngine
 				return tapCollider.AddComponent(Resources.FindType("CoopInputReceiver"));
 			}),
 			["CoopInputReceiver.sourceCollider"] = Self,
-			// The tournament's missions are of the kind with an icon and a description.
 			// The co-op tutorial's three helper crabs stand just below its monster, hidden until they join.
 			["CoopGameManager.tutorialHelperCreatures"] = (Func<object>)(() =>
 			{
@@ -282,7 +378,6 @@ namespace UnityEngine
 			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
 			["CoopThanksListItem.uiLayout"] = Self,
 			["AncientBingoUI.bingoItems"] = 9,
-			["KingMount.defaultCooldown"] = 1800f,
 			// The tutorial arrow holds its sprite as its first child, which the first monthly tutorial moves to the drops' layer.
 			["TutorialManager.tutorialArrowTransform"] = (Func<object>)(() =>
 			{
@@ -290,6 +385,7 @@ namespace UnityEngine
 				new GameObject("arrowSprite").AddComponent(Resources.FindType("tk2dSprite")).transform.SetParent(arrow, false);
 				return arrow;
 			}),
+			// The tournament's missions are of the kind with an icon and a description.
 			["MissionManager.tournamentMissionDataList"] = (Func<object>)(() =>
 			{
 				var all = Resources.LoadAll("Missions/Tournament", Resources.FindType("TournamentMissionData"));
@@ -308,10 +404,6 @@ namespace UnityEngine
 			["TournamentTierInfoPopUp.tierNameTexts"] = 2,
 			["TournamentTierInfoPopUp.trophiesTexts"] = 2,
 			["EntryGiftPopUp.items"] = 3,
-			// Every crystal has its item, as the prizes and rewards of these modes give crystals.
-			["CrystalsPopUp.set1Items"] = 10,
-			["CrystalsPopUp.set2Items"] = 10,
-			["CrystalsPopUp.set3Items"] = 10,
 		};
 
 		// The effect class the scene gives each EffectsManager.Effects value; any other value is a ParticleSystemEffect.
@@ -338,20 +430,32 @@ namespace UnityEngine
 			["BingoChestItem"] = "BingoChestRewardItemEffect", ["BingoLineComplete"] = "BingoLineCompleteEffect",
 		};
 
+		// Effects whose scene object is one the UI manager holds (it sets the effect's values before playing it).
+		static readonly Dictionary<string, string> UiEffects = new Dictionary<string, string> { ["Offline_Gold"] = "offlineGoldEffect" };
+
 		// One scene object a value of EffectsManager.Effects, inactive under the EffectsManager until played.
 		static object EffectList()
 		{
 			var manager = Resources.FindType("EffectsManager");
 			var setting = manager.GetNestedType("EffectEditorSetting");
 			var holder = Object.FindObjectOfType(manager) as Component;
+			var ui = Object.FindObjectOfType(Resources.FindType("UIManager"));
 			var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(setting));
 			var made = new Dictionary<string, Component>();
 			foreach (var name in Enum.GetNames(manager.GetNestedType("Effects")))
 			{
-				var go = new GameObject(name);
-				go.SetActive(false);
-				if (holder != null) go.transform.SetParent(holder.transform, false);
-				var effect = made[name] = go.AddComponent(Resources.FindType(EffectClasses.TryGetValue(name, out var kind) ? kind : "ParticleSystemEffect"));
+				if (ui != null && UiEffects.TryGetValue(name, out var field) && ui.GetType().GetField(field).GetValue(ui) is Component held)
+				{
+					made[name] = held;
+				}
+				else
+				{
+					var go = new GameObject(name);
+					go.SetActive(false);
+					if (holder != null) go.transform.SetParent(holder.transform, false);
+					made[name] = go.AddComponent(Resources.FindType(EffectClasses.TryGetValue(name, out var kind) ? kind : "ParticleSystemEffect"));
+				}
+				var effect = made[name];
 				var item = Activator.CreateInstance(setting);
 				setting.GetField("effectType").SetValue(item, Enum.Parse(setting.GetField("effectType").FieldType, name));
 				setting.GetField("effectObject").SetValue(item, effect);
