@@ -55,6 +55,8 @@ public class ModesEventTests
 			Assert.Equal(quest, idols.CurrentIdolQuest);
 			Player.Command("click idolQuestButton");
 			Assert.True(ModesTests.IsOpen(PopUpType.IDOLQUEST));
+			// The pop-up shows this quest's five tasks, each titled with its target.
+			Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<IdolSubMissionUI>().Count(row => row.gameObject.activeInHierarchy && row.titleLocalizedText.textMesh.text.Length > 0));
 			Player.Command("click IdolQuestPopup(Clone)/closeButton");
 			Player.RunSeconds(1f);
 

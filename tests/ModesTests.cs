@@ -151,7 +151,10 @@ public class ModesTests
 		TournamentLeaderboardItem row = UnityEngine.Object.FindObjectsOfType<TournamentLeaderboardItem>().Single();
 		Assert.Equal("1.", row.rankText.text);
 		Assert.True(TournamentManager.Instance.RankingsList.Single().isSamePlayer);
-		Assert.NotNull(((TournamentMissionData)MissionManager.Instance.TournamentMission.Data).descriptionKey);
+		var popUp = (TournamentPopUp)PopUpManager.Instance.GetPopUp(PopUpType.TOURNAMENT);
+		string progress = string.Format("{0} / {1}", MissionManager.Instance.TournamentMission.CurrentProgress, MissionManager.Instance.TournamentMission.Target);
+		Assert.Equal(((TournamentMissionData)MissionManager.Instance.TournamentMission.Data).descriptionKey.GetText().Replace("{0}", progress), popUp.missionProgressText.text);
+		Assert.DoesNotContain("mission_", popUp.missionProgressText.text);
 
 		Player.Command("click tierInfoButtons[0]");
 		var tiers = (TournamentTierInfoPopUp)PopUpManager.Instance.GetPopUp(PopUpType.TOURNAMENT_TIER_INFO);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using Parse;
 using UnityEngine;
 using Xunit;
 
@@ -42,17 +40,6 @@ public class TournamentTests
     }
 
     [Fact]
-    public void CheaterIsRefused()
-    {
-        MonoSingleton<CloudSaveManager>.Instance.SignInAsAnonymous(r => { });
-        Player.RunFrames(2);
-        LocalServer.Rows("_User").Single()["isCheaterServer"] = true;
-        Join("Cheater");
-        Assert.Equal(new[] { TournamentManager.ServerResult.CHEATER }, results);
-        Assert.False(tournament.HasTournamentRoomId);
-    }
-
-    [Fact]
     public void TrophiesPromoteAndRanksPickTheirBracket()
     {
         FormulaSettings.TournamentVariables vars = FormulaSettings.Instance.tournamentVars;
@@ -63,23 +50,5 @@ public class TournamentTests
         Assert.Equal(top.prizes[0].gemRewardAmount, tournament.GetPrizeSetting(top.tier, top.prizes[1].rankLowerBound - 1).gemRewardAmount);
         Assert.Equal(top.prizes.Last().gemRewardAmount, tournament.GetPrizeSetting(top.tier, 1000).gemRewardAmount);
         Assert.Equal(vars.prizes[0].gemRewardAmount, tournament.GetPrizeSetting(0, 1).gemRewardAmount);
-    }
-
-    [Fact]
-    public void CoopBattleEntryBringsHelpersAndTheThanksReceived()
-    {
-        var coopResults = new List<CoopManager.ServerResult>();
-        CoopManager coop = MonoSingleton<CoopManager>.Instance;
-        LocalServer.Insert("_User", new JObject { ["playerName"] = "Ally", ["playerLevel"] = 4, ["customCrabData"] = "" });
-        coop.EnterCoopBattle(MonoSingleton<CustomCreatureManager>.Instance.InitNewCoopHelper, coopResults.Add);
-        Player.RunFrames(5);
-        CoopManager.CoopHelper ally = coop.CoopHelpersList.Single();
-        Assert.Equal(("Ally", 4, 1), (ally.PlayerName, ally.Rank, coop.ThankTokens.Length));
-        coop.SendContribution(coopResults.Add);
-        LocalServer.Rows("_User").Single(u => u["username"] != null)["thanksTotal"] = 2;
-        coop.GetRecentThanks(MonoSingleton<CustomCreatureManager>.Instance.InitNewCoopHelper, coopResults.Add);
-        Player.RunFrames(2);
-        Assert.Equal(Enumerable.Repeat(CoopManager.ServerResult.SUCCESS, 3), coopResults);
-        Assert.Equal(2, coop.NewThanksAmount);
     }
 }

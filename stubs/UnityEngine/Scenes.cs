@@ -67,17 +67,26 @@ namespace UnityEngine
 		}
 
 		// One idol sub-mission row per objective of the sub-missions above.
-		static readonly Func<object> IdolSubMissionRows = () =>
+		// One idol quest's sub-mission rows in its content, each titled by its objective's text, which the pop-up formats with the target.
+		static Func<object> IdolSubMissionRows(string list, string content) => () =>
 		{
 			var t = Resources.FindType("IdolSubMissionUI");
 			var f = t.GetField("objective");
+			var popUp = Building("IdolQuestPopup", list);
+			var parent = popUp == null ? null : Get(popUp, content) as GameObject;
 			var rows = Array.CreateInstance(t, 5);
 			var objectives = "Clicks DepthAdvanced FairiesCollected AbilitiesUsed CrabLevelUpgraded".Split(' ');
 			for (int i = 0; i < rows.Length; i++)
 			{
-				var row = new GameObject("subMission" + objectives[i]).AddComponent(t);
-				f.SetValue(row, Enum.Parse(f.FieldType, objectives[i]));
-				rows.SetValue(row, i);
+				var row = new GameObject("subMission" + objectives[i]);
+				if (parent != null) row.transform.SetParent(parent.transform, false);
+				var ui = row.AddComponent(t);
+				f.SetValue(ui, Enum.Parse(f.FieldType, objectives[i]));
+				var title = Get(ui, "titleLocalizedText");
+				Set(title, "Id", "ui_idolquest_" + objectives[i].ToLowerInvariant());
+				Set(title, "SheetName", "Game");
+				Set(title, "autoInitialize", false);
+				rows.SetValue(ui, i);
 			}
 			return rows;
 		};
@@ -198,9 +207,10 @@ namespace UnityEngine
 			["IdolQuestPopup.goldenRayIdolPiecesUI"] = 5,
 			["IdolQuestPopup.burrowerCrabIdolPiecesUI"] = 5,
 			["IdolQuestPopup.evmevanMiniIdolPiecesUI"] = 5,
-			["IdolQuestPopup.goldenRaySubMissionUIList"] = IdolSubMissionRows,
-			["IdolQuestPopup.burrowerCrabSubMissionUIList"] = IdolSubMissionRows,
-			["IdolQuestPopup.evmevanMiniSubMissionUIList"] = IdolSubMissionRows,
+			["tk2dLocalizedText.textMesh"] = Self,
+			["IdolQuestPopup.goldenRaySubMissionUIList"] = IdolSubMissionRows("goldenRaySubMissionUIList", "goldenRayContent"),
+			["IdolQuestPopup.burrowerCrabSubMissionUIList"] = IdolSubMissionRows("burrowerCrabSubMissionUIList", "burrowerCrabContent"),
+			["IdolQuestPopup.evmevanMiniSubMissionUIList"] = IdolSubMissionRows("evmevanMiniSubMissionUIList", "evmevanMiniCrabContent"),
 			["UIManager.upgradeMenuButton"] = new[] { "tk2dUILayout", "SpriteButton" },
 			["TutorialManager.openSettingsMenuButton"] = UiButton("settingsMenuButton"),
 			["TutorialManager.openUpgradeMenuButton"] = UiButton("upgradeMenuButton"),
