@@ -45,6 +45,28 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void MenuBackInFrontShowsAnInterstitialOnceItsCooldownHasPassed()
+	{
+		TestGame.StartFromLoadingScreen();
+		// The intro and its welcome, then past the ads' cooldown.
+		Player.RunSeconds(181f);
+		Click("PopUp(Clone)/closeButton", "settingsMenuButton");
+		var settings = (PopUp)PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.SETTINGS);
+		int shown = 0;
+		// The chance grows by a third with each return to the menu, so within four returns one ad is shown.
+		for (int i = 0; i < 4; i++)
+		{
+			Click("ShowSettingsPopUp");
+			settings.closeButton.GetUIItem().SimulateClick();
+			// An ad takes the input until it is closed, a frame later.
+			for (int frame = 0; frame < 60; frame++, Player.RunFrames(1))
+				if (!tk2dUIManager.Instance.enabled) shown++;
+			Assert.True(tk2dUIManager.Instance.enabled);
+		}
+		Assert.Equal(1, shown);
+	}
+
+	[Fact]
 	public void SettingsToggleStoresTheTournamentNotificationSetting()
 	{
 		TestGame.StartFromLoadingScreen();

@@ -137,6 +137,32 @@ public class ProgressionTests
 	}
 
 	[Fact]
+	public void TalentLearnedFromTheAbilitysDetailsAndResetForFiftyGemsOrRefusedWithFewer()
+	{
+		PastTheTutorials();
+		Gold(new BigNumber(1e9));
+		Player.Command("click upgradeMenuButton");
+		Commands(CrabUpgrade, 9);
+		Player.Command("click uiMenuTabButtons[2]");
+		Commands("click contentContainer/listItemTemplate(Clone)/upgradeButton", 3);
+		Player.Command("click contentContainer/listItemTemplate(Clone)/listItem");
+		var nuke = (NukePowerUp)MonoSingleton<PowerUpManager>.Instance.powerUps[0];
+		Player.Command("click talentItemPrefab(Clone) 3");
+		Player.Command("click applyTalentButton");
+		Assert.Equal(NukePowerUp.Talent.Guardian, nuke.selectedTalent);
+
+		// The reset asks to be pressed again to confirm.
+		Commands("click resetTalentButton", 2);
+		Assert.True(PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.NOT_ENOUGH_GEM).gameObject.activeSelf);
+		Player.Command("click NotEnoughGemPopUp(Clone)/closeButton");
+		player.AddGems(60);
+		player.AddDisplayedGems(60);
+		Commands("click resetTalentButton", 2);
+		Assert.Equal(NukePowerUp.Talent.None, nuke.selectedTalent);
+		Assert.Equal(10, (int)player.Gems);
+	}
+
+	[Fact]
 	public void BurrowCrabLaunchesOnlyWhenItsButtonIsSlidAllTheWay()
 	{
 		PastTheTutorials();
@@ -208,6 +234,26 @@ public class ProgressionTests
 		Assert.Equal(0, (int)player.Gems);
 		Assert.Equal(4, (int)skills.SkillPoints);
 		Assert.False(skills.FindSkillByID(1).learned);
+	}
+
+	[Fact]
+	public void GeneLabUpgradeOfTheSelectedItemSpendsItsPointsForALevel()
+	{
+		PastTheTutorials();
+		var skills = MonoSingleton<SkillManager>.Instance;
+		var gold = skills.upgradeSkillList[1];
+		// The lab opens once 50 points have been collected.
+		StatisticsManager.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedSkillPointsCollected, 50);
+		skills.AddSkillPoints(gold.CostPerLevel);
+		Player.Command("click skillTreeButton");
+		Player.Command("click labButton");
+		Player.Command("click skillLabUpgradeItems[1]/uiItem");
+		Player.Command("click skillLabUpgradeUI/upgradeButton");
+		Assert.Equal(1, gold.Level);
+		Assert.Equal(0, (int)skills.SkillPoints);
+		// The points are spent, so the next level waits for more.
+		Player.Command("click skillLabUpgradeUI/upgradeButton");
+		Assert.Equal(1, gold.Level);
 	}
 
 	[Fact]

@@ -73,6 +73,21 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void PaidGemPackIsReportedAndItsGemsCountedOnlyForAPlayerTheCheckLetsThrough()
+	{
+		TestGame.StartFromLoadingScreen();
+		Player.Command("click uiMenuTabButtons[4]");
+		GameAnalyticsSDK.GameAnalytics.Events.Clear();
+		Pay("click buyWithRealMoneyButton");
+		Assert.Contains(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("business:USD"));
+		Assert.DoesNotContain(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("resource"));
+
+		ModesTests.AsHonestPlayer();
+		Pay("click buyWithRealMoneyButton");
+		Assert.Contains(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("resource:Source:Pearl"));
+	}
+
+	[Fact]
 	public void VipRowSellsTheSubscriptionOnlyWhenPaidAndItsDaysAreClaimedOnce()
 	{
 		TestGame.StartFromLoadingScreen();

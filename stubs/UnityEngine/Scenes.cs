@@ -247,6 +247,17 @@ namespace UnityEngine
 			["ColorSettingManager.uiSkillTreeHasLearnedColor"] = new Color(1f, 0.85f, 0.2f),
 
 			// Menu, settings, account, texts, gifts, achievements.
+			// The menu steps back while a screen it opened is shown, and comes back to the front after it.
+			["MenuPopUp.canMinimize"] = true,
+			["SettingsPopUp.willMinimizeBelow"] = true,
+			["AchievementsPopUp.willMinimizeBelow"] = true,
+			["StatisticsPopUp.willMinimizeBelow"] = true,
+			["EvolutionPopUp.willMinimizeBelow"] = true,
+			["CrystalsPopUp.willMinimizeBelow"] = true,
+			["LanguagesPopUp.willMinimizeBelow"] = true,
+			["FollowUsPopUp.willMinimizeBelow"] = true,
+			["CreditsPopUp.willMinimizeBelow"] = true,
+			["HelpPopUp.willMinimizeBelow"] = true,
 			["NotificationUI.tk2dToggle"] = (Func<object>)NotificationToggle,
 			["CrystalsPopUp.set1Items"] = 10,
 			["CrystalsPopUp.set2Items"] = 10,
