@@ -311,6 +311,16 @@ namespace UnityEngine
 			["PrestigeListItem.parentLayout"] = (Func<object>)(() => Get(Holder("PlayerCreatureUpgradeList"), "layoutContainerSizer")),
 			["TutorialManager.prestigeButton"] = (Func<object>)PrestigeRowButton,
 			["UIManager.slidingMessage"] = HiddenUi("slidingMessage", "SlidingMessage"),
+			["SkillTreeManager.lockedPopUp"] = SkillTreeMessage("lockedPopUp", "ui_popup_skilltreelocked"),
+			["SkillTreeManager.skillLabLockedPopUp"] = SkillTreeMessage("skillLabLockedPopUp", "ui_popup_skilllablocked"),
+			["SkillTreeManager.skillLabUnlockedPopUp"] = SkillTreeMessage("skillLabUnlockedPopUp", "ui_popup_skilllabunlocked"),
+			["GeneralMessagePopUp.closeButtonText"] = (Func<object>)(() =>
+			{
+				var text = new GameObject("closeButtonText").AddComponent<tk2dTextMesh>();
+				if (Building("GeneralMessagePopUp", "closeButtonText") is Component popUp) text.transform.SetParent(popUp.transform, false);
+				SceneText(text, "ui_text_ok");
+				return text;
+			}),
 			["SkillTreeManager.skillNodes"] = (Func<object>)SkillNodes, ["SkillTreeManager.shadowBigScale"] = (Func<object>)SkillTreeLayout,
 			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
 			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,

@@ -176,6 +176,27 @@ namespace UnityEngine
 		// The skill tree's objects nested as the scene holds them: all under skillTreeObject, the tree's and the lab's
 		// under their tabs, the node panel's under its sliding transform. Given on the manager's last field, once the
 		// others are made; the value is that field's.
+		// A text the scene wrote on a text mesh: the mesh shows its key's text in the player's language.
+		static void SceneText(object mesh, string key)
+		{
+			if (!(mesh is Component text)) return;
+			var localized = text.gameObject.AddComponent(Resources.FindType("tk2dLocalizedText"));
+			Set(localized, "Id", key);
+			Set(localized, "SheetName", "Game");
+		}
+
+		// A message pop-up of the skill tree with the title and message the scene wrote on it.
+		static Func<object> SkillTreeMessage(string field, string key) => () =>
+		{
+			var popUp = new GameObject(field);
+			if (Building("SkillTreeManager", field) is Component manager) popUp.transform.SetParent(manager.transform, false);
+			popUp.SetActive(false);
+			var message = popUp.AddComponent(Resources.FindType("GeneralMessagePopUp"));
+			SceneText(Get(message, "titleText"), key + "_title");
+			SceneText(Get(message, "messageText"), key + "_message");
+			return message;
+		};
+
 		static object SkillTreeLayout()
 		{
 			var manager = Holder("SkillTreeManager");
