@@ -153,7 +153,7 @@ public class ModesTests
 		Assert.True(TournamentManager.Instance.RankingsList.Single().isSamePlayer);
 		var popUp = (TournamentPopUp)PopUpManager.Instance.GetPopUp(PopUpType.TOURNAMENT);
 		string progress = string.Format("{0} / {1}", MissionManager.Instance.TournamentMission.CurrentProgress, MissionManager.Instance.TournamentMission.Target);
-		Assert.Equal(((TournamentMissionData)MissionManager.Instance.TournamentMission.Data).descriptionKey.GetText().Replace("{0}", progress), popUp.missionProgressText.text);
+		Assert.Equal(string.Format(((TournamentMissionData)MissionManager.Instance.TournamentMission.Data).descriptionKey.GetText(), progress), popUp.missionProgressText.text);
 		Assert.DoesNotContain("mission_", popUp.missionProgressText.text);
 
 		Player.Command("click tierInfoButtons[0]");

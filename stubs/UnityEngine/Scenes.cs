@@ -66,7 +66,6 @@ namespace UnityEngine
 			};
 		}
 
-		// One idol sub-mission row per objective of the sub-missions above.
 		// One idol quest's sub-mission rows in its content, each titled by its objective's text, which the pop-up formats with the target.
 		static Func<object> IdolSubMissionRows(string list, string content) => () =>
 		{
@@ -91,11 +90,12 @@ namespace UnityEngine
 			return rows;
 		};
 
+		// The layer of the colliders that take taps in a co-op or dungeon fight.
+		const int TapBlockLayer = 10;
+
 		// "Type.field" = an int (array or list size), a resource path (string) for an asset field,
 		// JSON (string) for a data field, Self, a Func<object> that makes the value, a value of the field's own type, or names (string[])
 		// for the items of an array: enum values, component classes or resource paths.
-		const int TapBlockLayer = 10;
-
 		public static readonly Dictionary<string, object> Fields = new Dictionary<string, object>
 		{
 			["ParseServerInitializer.serverSettings"] = "[{'server': 'http://localhost/parse', 'applicationId': 'local', 'dotNetKey': 'local'}]",
