@@ -59,14 +59,25 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void ShopListHoldsTheVipRowFirstAndRestoreRowAfterTheItemsAndRestoreTellsThePlayer()
+	public void ShopListHoldsTheVipRowFirstAndRestoreRowAfterTheItemsAndItsGoldenRayAndInstantKillTakeEffect()
 	{
 		TestGame.StartFromLoadingScreen();
 		Player.Command("click uiMenuTabButtons[4]");
 		var rows = MonoSingleton<UIManager>.Instance.uiShop.GetComponent<ShopMenuList>().scrollableArea.ContentLayoutContainer.layoutItems;
 		Assert.NotNull(rows[0].gameObj.GetComponent<VipPackListItem>());
-		Assert.Equal("Golden Ray", rows[1].gameObj.GetComponent<ShopMenuListItem>().nameText.text);
+		ShopMenuListItem goldenRay = rows[1].gameObj.GetComponent<ShopMenuListItem>();
+		Assert.Equal("Golden Ray", goldenRay.nameText.text);
 		Assert.NotNull(rows[rows.Count - 1].gameObj.GetComponent<RestorePurchasesListItem>());
+
+		GiveGems(90);
+		string description = goldenRay.descriptionText.text;
+		Player.Command("click buyWithGemButton 1");
+		Assert.True(PlayerSystem.Instance.Gold > BigNumber.ZERO);
+		Assert.Equal("Instantly collect " + ((BigNumber)PlayerSystem.Instance.Gold).ToGameDisplayString() + " gold", description);
+		int progress = PlayerSystem.Instance.Progress;
+		Player.Command("click buyWithGemButton 3");
+		Assert.Equal(progress + 1, (int)PlayerSystem.Instance.Progress);
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 
 		Player.Command("click restoreButton");
 		Assert.True(IsOpen(PopUpType.RESTORE_SUCCESSFUL));

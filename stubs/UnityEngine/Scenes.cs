@@ -354,10 +354,21 @@ namespace UnityEngine
 			["UIManager.monsterGoldBoostButton"] = new[] { "MonsterGoldBoostButton" },
 			["MonsterGoldBoostButton.powerUp"] = (Func<object>)(() => ManagerPowerUp("monsterGoldBoostSpecialPowerUp", "MonsterGoldBoostSpecialPowerUp")),
 			["MonsterGoldBoostSpecialPowerUp.defaultDuration"] = 14400f,
+			["PowerUpManager.massiveGoldSpecialPowerUp"] = (Func<object>)(() => ManagerPowerUp("massiveGoldSpecialPowerUp", "MassiveGoldSpecialPowerUp")),
+			["PowerUpManager.instantKillSpecialPowerUp"] = (Func<object>)(() => ManagerPowerUp("instantKillSpecialPowerUp", "InstantKillSpecialPowerUp")),
+			["PowerUpManager.refreshSkillSpecialPowerUp"] = (Func<object>)(() => ManagerPowerUp("refreshSkillSpecialPowerUp", "RefreshSkillSpecialPowerUp")),
+			["MassiveGoldSpecialPowerUp.monsterGoldMultiplier"] = 200f,
 			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
 			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
 			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
-			["ShopMenuListItem.uiLayout"] = Self,
+			// A shop row is a list item of its own, holding its buy buttons.
+			["ShopMenuListItem.uiLayout"] = (Func<object>)(() =>
+			{
+				var row = SceneFiller.chain[SceneFiller.chain.Count - 1];
+				if (Get(row, "uiLayout") != null) return null;
+				row.gameObject.AddComponent<tk2dUIItem>();
+				return row.gameObject.AddComponent<tk2dUILayout>();
+			}),
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
 			["OfflineGoldEffect.randomCoinSprite"] = 1,
