@@ -90,6 +90,8 @@ public class StatisticsManager : MonoSingleton<StatisticsManager>, ISaveGameData
 
         // Register save game callback.
         SaveGameSystem.Instance.RegisterSaveGameData("Statistics", this);
+        // The time played since the last save or load joins the total before each save.
+        SaveGameSystem.Instance.OnBeforeGameSaved += () => UpdateStatistic(AllTimeStatisticsType.AccumulatedPlayTime, UnityEngine.Time.time - SaveGameSystem.Instance.LastSaveLoadTime);
     }
 
     #region Updating

@@ -234,6 +234,7 @@ public class MenuTests : IDisposable
 	{
 		TestGame.StartFromLoadingScreen();
 		Taps(7);
+		MonoSingleton<GameManager>.Instance.SaveGame(true);
 		Click("settingsMenuButton", "ShowEvolutionPopUp", "tabButtons[1]");
 		var evolutions = Shown<EvolutionPopUp>(PopUpManager.PopUpType.EVOLUTIONS);
 		Assert.True(evolutions.emeraldItems.All(item => item.gameObject.activeInHierarchy && item.nameText.text == "???"));
@@ -242,6 +243,8 @@ public class MenuTests : IDisposable
 		Click("EvolutionPopUp(Clone)/closeButton", "ShowStatisticsPopUp");
 		var statistics = Shown<StatisticsPopUp>(PopUpManager.PopUpType.STATISTICS);
 		Assert.True(int.Parse(statistics.totalClicksText.text) >= 7);
+		// The save keeps the time played before it: the text is all the time since the start.
+		Assert.InRange(TimeSpan.Parse(statistics.playTimeText.text).TotalSeconds, Mathf.FloorToInt(Time.time) - 1, Mathf.FloorToInt(Time.time));
 		var log = new StringWriter();
 		TextWriter error = Console.Error;
 		Console.SetError(log);
