@@ -137,6 +137,10 @@ public class GameManager : MonoSingleton<GameManager>
         CheckButterflyEvent();
         CheckOfflineGold();
         CheckGifts();
+        if (MonoSingleton<DailyDungeonManager>.Instance.UncollectedReward != null)
+        {
+            MonoSingleton<UIManager>.Instance.ShowDailyDungeonRewardsPopUp();
+        }
         if (PlayerSystem.Instance.IsPlayerLostCoopFragments && !PlayerSystem.Instance.HasPlayerReceivedCompensation)
         {
             MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.COMPENSATION);

@@ -104,6 +104,10 @@ public class ModesTests
 		Player.Command("click DailyDungeonBattleWinPopUp(Clone)/uiItem");
 		Player.RunSeconds(4f);
 		Assert.True(IsOpen(PopUpType.DAILY_DUNGEON_REWARD));
+		// Left for later: the app closes (the win saved the reward), and the next start offers it again.
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		Assert.True(IsOpen(PopUpType.DAILY_DUNGEON_REWARD));
 		Player.Command("click watchAdButton");
 		Player.RunSeconds(2f);
 		Player.Command("click collectAdRewardButton");
