@@ -19,13 +19,17 @@ public class AntiCheatTests
 	[Fact]
 	public void SaveEditedBehindObscuredPrefsIsRecordedAsCheatAttempt()
 	{
-		Assert.NotNull(AntiCheatHelper.Instance);
-		SaveGameSystem.Instance.SetSaveData("{\"VERSION\":\"1\"}");
-		Assert.Equal("{\"VERSION\":\"1\"}", SaveGameSystem.Instance.GetSaveData());
-		Assert.Empty(PlayerSystem.Instance.GetCheatAttempts());
+		// The game's own save reads back unreported.
+		TestGame.StartFromLoadingScreen();
+		MonoSingleton<GameManager>.Instance.SaveGame(true);
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		Assert.DoesNotContain("SaveFileEdit", PlayerSystem.Instance.GetCheatAttempts());
 
+		// Written over by hand, it is reported as the loading screen reads it.
 		PlayerPrefs.SetString("GAMEDATA", "{\"VERSION\":\"1\",\"Player\":\"{}\"}");
-		SaveGameSystem.Instance.GetSaveData();
-		Assert.Equal(new[] { "SaveFileEdit" }, PlayerSystem.Instance.GetCheatAttempts());
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		Assert.Contains("SaveFileEdit", PlayerSystem.Instance.GetCheatAttempts());
 	}
 }

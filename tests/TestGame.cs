@@ -22,6 +22,8 @@ static class TestGame
 		PlayerCreatureSystem.DestroyInstance();
 		AutoCreatureSystem.DestroyInstance();
 		SpecialCreatureSystem.DestroyInstance();
+		// A new process: no listener of the last run's anti-cheat helper is left.
+		CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.onAlterationDetected = null;
 	}
 
 	// The start as a player makes it: the loading bar fills, then a tap starts the game.

@@ -9,10 +9,10 @@ namespace UnityEngine
 	{
 		public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
 		{
-			["Loading"] = new[] { "LoadingManager", "ParseServerInitializer" },
+			["Loading"] = new[] { "LoadingManager", "ParseServerInitializer", "AntiCheatHelper" },
 			["Main"] = new[] { "GameManager", "TimeManager", "UIManager", "PopUpManager", "ObjectPoolManager", "EffectsManager", "InputManager",
 				"CreatureSpawnManager", "DropsManager", "CoinManager", "BackgroundManager", "FairyManager", "PowerUpManager", "TutorialManager",
-				"AreaSettingManager", "AntiCheatHelper", "GameServiceAchievementsHelper", "CoopGameManager", "DailyDungeonGameManager" },
+				"AreaSettingManager", "GameServiceAchievementsHelper", "CoopGameManager", "DailyDungeonGameManager" },
 			["Blank"] = new string[0],
 		};
 
