@@ -33,6 +33,7 @@ public class ModesTests
 	internal static void AsHonestPlayer()
 	{
 		PlayerSystem.Instance.IsCheater = false;
+		PlayerSystem.Instance.RemoveCheatAttempts(PlayerSystem.Instance.GetCheatAttempts());
 		foreach (JObject user in LocalServer.Rows("_User")) user["isCheaterServer"] = false;
 	}
 
@@ -127,6 +128,12 @@ public class ModesTests
 	[Fact]
 	public void JoinAndPrestigeButtonsEnterATournamentRunUnlessFlagged()
 	{
+		// Before the check has reported it, the join carries the build's cheat attempt and is refused.
+		JoinTournament();
+		Assert.True(IsOpen(PopUpType.CHEATER));
+		Assert.False(TournamentManager.Instance.HasTournamentRoomId);
+		Player.Command("click PopUp(Clone)/closeButton");
+
 		// Signed in from the settings, the build's key hash is reported by the minute's cheat check.
 		foreach (string name in new[] { "settingsMenuButton", "ShowSettingsPopUp", "gameServiceLoginButton" }) Player.Command("click " + name);
 		Player.RunSeconds(61f);

@@ -46,13 +46,13 @@ namespace Parse
 		}
 
 		/// <summary>Puts the caller in a room of today's tournament for its tier (the same entry when
-		/// already in one); cheaters and outdated versions are refused.</summary>
+		/// already in one); cheaters (marked by the server or carrying cheat attempts) and outdated versions are refused.</summary>
 		[CloudFunction("joinTournament")]
 		static object JoinTournament(CloudRequest r)
 		{
 			JObject user = r.User;
 			JObject values = r.Values;
-			if ((bool?)user["isCheaterServer"] == true)
+			if ((bool?)user["isCheaterServer"] == true || values["cheatAttempts"]?.HasValues == true)
 				throw new ParseException(ParseException.ErrorCode.ScriptFailed, "-1");
 			JObject settings = LocalServer.Rows("Settings").FirstOrDefault(s => (string)s["platform"] == (string)values["platform"]);
 			if (settings != null && (long?)settings["minimumVersion"] > (long)values["versionCode"])
