@@ -240,7 +240,8 @@ public class ModesCoopTests
 		Player.Command("click claimWarRewardButton");
 		Player.RunSeconds(6f);
 		Assert.True((bool)contribution["claimed"]);
-		Assert.Equal(10 + 1, CoopManager.Instance.CurrentLevelExp);
+		// The fight's exp, then the contribution the win announced (a fifth of the reptile's 10 exp) and a tenth of the war's.
+		Assert.Equal(10 + 2, CoopManager.Instance.CurrentLevelExp);
 		Assert.Null(CoopManager.Instance.LastContributionDate);
 	}
 

@@ -132,8 +132,9 @@ namespace Parse
 			return LocalServer.Encrypt(new JObject { ["thanksTotal"] = (long?)r.User["thanksTotal"] ?? 0 });
 		}
 
-		/// <summary>Records a won battle worth its difficulty (twice for a boss); answers the date of
-		/// the caller's oldest unclaimed contribution.</summary>
+		/// <summary>Records a won battle worth what the win pop-up announces (a fifth of the monster exp
+		/// for its difficulty and reptile, doubled while a 2XEXP event runs); answers the date of the
+		/// caller's oldest unclaimed contribution.</summary>
 		[CloudFunction("sendContribution")]
 		static object SendContribution(CloudRequest r)
 		{
@@ -142,7 +143,9 @@ namespace Parse
 			if (user["contributionToken"] == null || (long)user["contributionToken"] != (long)values["contributionToken"])
 				throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Invalid contribution token");
 			user.Remove("contributionToken");
-			long amount = (long)values["difficulty"] * ((bool)values["isBoss"] ? 2 : 1);
+			long amount = FormulaCalculations.CalculateMonsterExp((int)values["difficulty"], (bool)values["isBoss"] ? Monster.Type.CoopBoss : Monster.Type.CoopNormal) * 20 / 100;
+			if (LocalServer.Rows("Events").Any(e => (string)e["eventCode"] == "2XEXP" && LocalServer.DateOf(e["startDate"]) <= LocalServer.Now && LocalServer.Now <= LocalServer.DateOf(e["endDate"])))
+				amount *= 2;
 			LocalServer.Insert(Contributions, new JObject
 			{
 				["user"] = LocalServer.Pointer("_User", Id(user)),
