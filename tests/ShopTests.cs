@@ -210,6 +210,8 @@ public class ShopTests
 		Player.Command("click EventFairyRewardPopUp(Clone)/watchAdButton");
 		Player.Command("click collectAdRewardButton");
 		Assert.False(IsOpen(PopUpType.SNOWFLAKE_AD));
+		// The ad's "x 2": the event counts the fairy twice.
+		Assert.Equal(2, MonoSingleton<MissionManager>.Instance.FairyEventMission.CurrentProgress);
 	}
 
 	[Fact]
@@ -328,7 +330,7 @@ public class ShopTests
 		Player.Command("click claimButton");
 		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 
-		MonoSingleton<MissionManager>.Instance.TriggerMissionObjective(MissionManager.Objective.EventFairyActivated, 5);
+		MonoSingleton<MissionManager>.Instance.TriggerMissionObjective(MissionManager.Objective.FairyFragments, 5);
 		Player.Command("click EasterEventPopUp(Clone)/closeButton");
 		Player.Command("click butterflyEventButton");
 		Player.Command("click claimButton");
