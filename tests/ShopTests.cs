@@ -84,7 +84,8 @@ public class ShopTests
 
 		ModesTests.AsHonestPlayer();
 		Pay("click buyWithRealMoneyButton");
-		Assert.Contains(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("resource:Source:Pearl"));
+		// With the row's item type and id.
+		Assert.Contains(GameAnalyticsSDK.GameAnalytics.Events, e => e.StartsWith("resource:Source:Pearl") && e.EndsWith(":Gems:gem1"));
 	}
 
 	[Fact]
