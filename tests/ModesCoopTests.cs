@@ -40,7 +40,7 @@ public class ModesCoopTests
 	static CoopGameManager.GameState State { get { return CoopGameManager.Instance.CurrentGameState; } }
 
 	// Into a fight from the hub; won by crabs sent at the reptile, or lost by waiting.
-	static void Fight(bool win, string fightButton = "CoopReptilePopUp(Clone)/fightButton")
+	static void Fight(bool win, string fightButton = "CoopReptilePopUp(Clone)/cooldownReadyPanel/fightButton")
 	{
 		Player.Command("click coopButton");
 		Player.Command("click CoopMainPopUp(Clone)/fightButton");
@@ -278,11 +278,14 @@ public class ModesCoopTests
 		Assert.False(ModesTests.IsOpen(PopUpType.EVENTINSTANTCHEST));
 		Player.Command("click claimButton");
 		Assert.Equal(20, (int)PlayerSystem.Instance.Gems);
+		// A claimed milestone's button is gone.
+		Player.Command("click claimButton");
+		Assert.Equal(20, (int)PlayerSystem.Instance.Gems);
 
 		MissionManager.Instance.TriggerMissionObjective(MissionManager.Objective.Coop2Fragments, 20);
 		Player.Command("click Coop2EventPopUp(Clone)/closeButton");
 		Player.Command("click event2Button");
-		Player.Command("click claimButton 2");
+		Player.Command("click claimButton");
 		Player.RunSeconds(3f);
 		int parts = CustomCreatureManager.Instance.TotalPartLevels;
 		Player.Command("click EventInstantChestPopUp(Clone)/uiItem");
@@ -291,7 +294,7 @@ public class ModesCoopTests
 		Player.Command("click EventInstantChestPopUp(Clone)/uiItem");
 		Player.RunSeconds(3f);
 
-		Player.Command("click claimButton 3");
+		Player.Command("click claimButton");
 		Player.Command("click rewardPopUpItems[2]/uiItem");
 		Player.Command("click DynamicRewardPopUp(Clone)/claimButton");
 		Assert.Equal(3, (int)SkillManager.Instance.SkillPoints);

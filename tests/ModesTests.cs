@@ -156,6 +156,12 @@ public class ModesTests
 		Assert.Equal(string.Format(((TournamentMissionData)MissionManager.Instance.TournamentMission.Data).descriptionKey.GetText(), progress), popUp.missionProgressText.text);
 		Assert.DoesNotContain("mission_", popUp.missionProgressText.text);
 
+		// While it runs, the result's claim and the join view's button are hidden with their views.
+		Player.Command("click claimRewardButton");
+		Player.Command("click joinButton");
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
+		Assert.False(IsOpen(PopUpType.TOURNAMENT_PRESTIGE));
+
 		Player.Command("click tierInfoButtons[0]");
 		var tiers = (TournamentTierInfoPopUp)PopUpManager.Instance.GetPopUp(PopUpType.TOURNAMENT_TIER_INFO);
 		Assert.Equal("200", tiers.trophiesTexts[1].text);

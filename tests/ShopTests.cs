@@ -160,13 +160,13 @@ public class ShopTests
 		Assert.True(IsOpen(PopUpType.SPECIAL_CREATURE_DETAILS));
 		Player.Command("click skinSelectionButtons[0]");
 		Assert.True(IsOpen(PopUpType.BUY_SKIN));
-		Player.Command("click BuySkinPopUp(Clone)/yesButton");
+		Player.Command("click BuySkinPopUp(Clone)/buyButtonObject/yesButton");
 		Assert.True(IsOpen(PopUpType.NOT_ENOUGH_GEM));
 
 		GiveGems(100);
 		Player.Command("click BuySkinPopUp(Clone)/closeButton");
 		Player.Command("click skinSelectionButtons[0]");
-		Player.Command("click BuySkinPopUp(Clone)/yesButton");
+		Player.Command("click BuySkinPopUp(Clone)/buyButtonObject/yesButton");
 		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 		foreach (var type in new[] { SpecialCreatureSystem.CreatureType.MiniEvmevanCrab, SpecialCreatureSystem.CreatureType.EvmevanCrab })
 			Assert.Equal("GOLDEN", ((SpecialCreatureSlot)SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(type)).SelectedSkin);

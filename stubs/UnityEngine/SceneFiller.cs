@@ -108,6 +108,7 @@ namespace UnityEngine
 			try { FillData(target, target.GetType(), c?.gameObject, 0); }
 			finally { if (c != null) chain.Remove(c); }
 			if (c != null && c.GetType().Name == Scenes.PoolsOwner) Scenes.AddPools(c.gameObject);
+			if (c != null) Scenes.AddToContainers(c);
 			if (c != null) Scenes.AddButtons(c);
 		}
 

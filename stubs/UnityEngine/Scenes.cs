@@ -2,6 +2,7 @@
 // (array sizes, resource paths, plain values) that the scenes give. Game types are named by string.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -528,6 +529,50 @@ namespace UnityEngine
 				button.transform.SetParent(holder.transform, false);
 				button.sendMessageTarget = holder.gameObject;
 				button.SendMessageOnClickMethodName = method;
+			}
+		}
+
+		// The tournament pop-ups' mission panel: its in-progress and complete groups, inside the mission's container.
+		static readonly string[] TournamentMission =
+		{
+			"missionInProgressGroup missionIconSprite missionProgressBar missionProgressText missionRewardAmountText missionProgressBarToggleSprite",
+			"missionCompleteRewardGroup missionRewardIconText", "missionContainer missionCompleteText missionInProgressGroup missionCompleteRewardGroup",
+		};
+
+		// Objects the scene holds inside a container of their holder, so that hiding the container hides them:
+		// the holder's type = its containers, each the container's field, then the fields of what sits in it.
+		public static readonly Dictionary<string, string[]> Containers = new Dictionary<string, string[]>
+		{
+			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+			["BuySkinPopUp"] = new[] { "buyButtonObject yesButton" },
+			["EasterEventPopUp"] = new[] { "claimButtonObject claimButton", "progressObject progressText", "lockedObject lockedText" },
+
+			// Daily dungeon, tournament, co-op, idol quest, monthly event.
+			["TournamentPopUp"] = new[]
+			{
+				"joinContainer joinPrizeItems timeLeftToJoinText joinEndTimeLabelObject joinStartTimeLabelObject joinButton showPrizeListButton",
+				"prizeContainer prizeItems prizeListBackButton",
+				"leaderboardContainer leaderboardItemContainer ellipsisObject",
+				"currentRankingContainer showPrizeListButton2 currentRankingPrizeItem nextRankingPrizeItem timeUntilEndLabel timeUntilEndText continueButton lastUpdatedText leaveButton",
+				"resultContainer rewardPrizeItem resultProgressText claimRewardButton claimRewardButtonText shareButton",
+			}.Concat(TournamentMission).ToArray(),
+			["TournamentClaimOldPopUp"] = TournamentMission,
+			["CoopReptilePopUp"] = new[] { "cooldownReadyPanel fightButton", "cooldownNotReadyPanel cooldownTimeText fightNowButton confirmFightNowButton" },
+			["CoopEventChestPopUp"] = new[] { "claimMissionRewardButtonObject claimMissionRewardButton", "missionProgressObject missionProgressText", "lockedObject lockedText" },
+			["EventChestIAPItem"] = new[] { "buyButtonObject buyButton buttonText" },
+			["EventMissionItem"] = new[] { "claimButtonObject claimButton", "targetPanel targetAmountText" },
+		};
+
+		internal static void AddToContainers(Component holder)
+		{
+			if (!Containers.TryGetValue(holder.GetType().Name, out var containers)) return;
+			Transform Of(object v) { return v is GameObject go ? go.transform : (v as Component)?.transform; }
+			foreach (var fields in containers)
+			{
+				var names = fields.Split(' ');
+				for (int i = 1; i < names.Length; i++)
+					foreach (var v in Get(holder, names[i]) as Array ?? new[] { Get(holder, names[i]) })
+						if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(Of(Get(holder, names[0])), false);
 			}
 		}
 
