@@ -282,8 +282,17 @@ public class ModesCoopTests
 		Player.Command("click claimButton");
 		Assert.Equal(20, (int)PlayerSystem.Instance.Gems);
 
+		// A win once the last milestone is reached shows the event's complete sticker until a tap.
 		MissionManager.Instance.TriggerMissionObjective(MissionManager.Objective.Coop2Fragments, 20);
 		Player.Command("click Coop2EventPopUp(Clone)/closeButton");
+		Player.Command("click CoopMainPopUp(Clone)/closeButton");
+		Fight(true);
+		Assert.False(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
+		Player.Command("tap 540 960");
+		Player.RunSeconds(2f);
+		Assert.True(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
+		Player.Command("click doneButton");
+		Player.RunSeconds(5f);
 		Player.Command("click event2Button");
 		Player.Command("click claimButton");
 		Player.RunSeconds(3f);

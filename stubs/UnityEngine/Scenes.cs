@@ -326,9 +326,10 @@ namespace UnityEngine
 			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
 			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,
 			["PlayerCreatureEvolutionChoiceItem.evolutionBonusStats"] = 2,
+			["GemRerollEffect.overlay"] = TapOverlay("GemRerollEffect"), ["EvolutionGildEffect.overlayUiItem"] = TapOverlay("EvolutionGildEffect", "overlayUiItem"),
 			["ArtifactUpgradeListItem.uiLayout"] = Self, ["ArtifactUpgradeList.layoutContainerSizer"] = (Func<object>)ArtifactRows,
 			["UIManager.newArtifactEffect"] = HiddenUi("newArtifactEffect", "NewArtifactEffect"),
-			["NewArtifactEffect.overlay"] = (Func<object>)ArtifactOverlay, ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
+			["NewArtifactEffect.overlay"] = TapOverlay("NewArtifactEffect"), ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
 			["KingMount.defaultCooldown"] = 1800f,
 			["SkillManager.shopSkillList"] = (Func<object>)ShopSkills,
 
@@ -362,6 +363,7 @@ namespace UnityEngine
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
 			["OfflineGoldEffect.randomCoinSprite"] = 1,
+			["EasterEventRewardEffect.overlay"] = TapOverlay("EasterEventRewardEffect"),
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
@@ -407,6 +409,9 @@ namespace UnityEngine
 			["CoopChestPopUp.chestIAPItemList"] = 3,
 			["CoopEventChestPopUp.eventChestIAPItems"] = 1,
 			["EventInstantChestPopUp.chestCustomCreatureParts"] = 3,
+			["CoopReptileEventCompleteEffect.overlay"] = TapOverlay("CoopReptileEventCompleteEffect"),
+			["NewBingoItemEffect.overlay"] = TapOverlay("NewBingoItemEffect"),
+			["BingoChestRewardItemEffect.overlay"] = TapOverlay("BingoChestRewardItemEffect"),
 			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
 			["CoopThanksListItem.uiLayout"] = Self,
 			["AncientBingoUI.bingoItems"] = 9,
@@ -540,10 +545,11 @@ namespace UnityEngine
 		};
 
 		// Objects the scene holds inside a container of their holder, so that hiding the container hides them:
-		// the holder's type = its containers, each the container's field, then the fields of what sits in it.
+		// the holder's type (or a kind it comes from) = its containers, each the container's field, then the fields of what sits in it.
 		public static readonly Dictionary<string, string[]> Containers = new Dictionary<string, string[]>
 		{
 			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+			["MonsterGoldBoostPopUp"] = new[] { "activeGroup timeText" },
 			["BuySkinPopUp"] = new[] { "buyButtonObject yesButton" },
 			["EasterEventPopUp"] = new[] { "claimButtonObject claimButton", "progressObject progressText", "lockedObject lockedText" },
 
@@ -557,6 +563,9 @@ namespace UnityEngine
 				"resultContainer rewardPrizeItem resultProgressText claimRewardButton claimRewardButtonText shareButton",
 			}.Concat(TournamentMission).ToArray(),
 			["TournamentClaimOldPopUp"] = TournamentMission,
+			["DailyDungeonPopUp"] = new[] { "cooldownGroupObject cooldownTimeText", "tomorrowGroupObject tomorrowTimeText" },
+			["CoopMainPopUp"] = new[] { "timeLeftPanel timeLeftText", "chestAlertObject chestAlertText" },
+			["CoopChestPopUp"] = new[] { "chestAlertObject chestAlertText" },
 			["CoopReptilePopUp"] = new[] { "cooldownReadyPanel fightButton", "cooldownNotReadyPanel cooldownTimeText fightNowButton confirmFightNowButton" },
 			["CoopEventChestPopUp"] = new[] { "claimMissionRewardButtonObject claimMissionRewardButton", "missionProgressObject missionProgressText", "lockedObject lockedText" },
 			["EventChestIAPItem"] = new[] { "buyButtonObject buyButton buttonText" },
@@ -565,15 +574,15 @@ namespace UnityEngine
 
 		internal static void AddToContainers(Component holder)
 		{
-			if (!Containers.TryGetValue(holder.GetType().Name, out var containers)) return;
 			Transform Of(object v) { return v is GameObject go ? go.transform : (v as Component)?.transform; }
-			foreach (var fields in containers)
-			{
-				var names = fields.Split(' ');
-				for (int i = 1; i < names.Length; i++)
-					foreach (var v in Get(holder, names[i]) as Array ?? new[] { Get(holder, names[i]) })
-						if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(Of(Get(holder, names[0])), false);
-			}
+			for (var type = holder.GetType(); type != null; type = type.BaseType)
+				foreach (var fields in Containers.TryGetValue(type.Name, out var containers) ? containers : new string[0])
+				{
+					var names = fields.Split(' ');
+					for (int i = 1; i < names.Length; i++)
+						foreach (var v in Get(holder, names[i]) as Array ?? new[] { Get(holder, names[i]) })
+							if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(Of(Get(holder, names[0])), false);
+				}
 		}
 
 		// The concrete kind a scene holds for a field of an abstract component type.

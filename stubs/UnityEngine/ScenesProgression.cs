@@ -28,7 +28,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static object Get(object o, string field) { return o.GetType().GetField(field).GetValue(o); }
+		static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
 		static void Set(object o, string field, object v) { o.GetType().GetField(field).SetValue(o, v); }
 
 		// The colossal crab that the Nuke ability sends up from below the screen through the monster: hidden until it is used.
@@ -130,14 +130,14 @@ namespace UnityEngine
 			return list == null ? null : list.GetComponent(Resources.FindType("ArtifactUpgradeList"));
 		}
 
-		// The new artifact's full-screen overlay: a tap anywhere dismisses the reveal.
-		static object ArtifactOverlay()
+		// An effect's full-screen overlay: a tap anywhere dismisses the effect (or steps it on), as on the new artifact's reveal.
+		static Func<object> TapOverlay(string type, string field = "overlay") => () =>
 		{
-			var overlay = new GameObject("overlay");
-			if (Building("NewArtifactEffect", "overlay") is Component effect) overlay.transform.SetParent(effect.transform, false);
+			var overlay = new GameObject(field);
+			if (Building(type, field) is Component effect) overlay.transform.SetParent(effect.transform, false);
 			overlay.AddComponent<BoxCollider>().size = new Vector3(1080, 1920, 10);
 			return overlay.AddComponent<tk2dUIItem>();
-		}
+		};
 
 		// The burrow crab button the UI manager holds.
 		static object UiBurrowCrabButton()
