@@ -185,6 +185,8 @@ public class ModesCoopTests
 		Player.RunSeconds(6f);
 		Assert.Equal(4 + 3, CustomCreatureManager.Instance.TotalPartLevels);
 		Assert.Equal(0, CoopManager.Instance.UnopenedChests);
+		var chest = (CoopChestPopUp)PopUpManager.Instance.GetPopUp(PopUpType.COOP_CHEST);
+		Assert.All(chest.chestCustomCreatureParts, part => Assert.NotEmpty(part.statTexts.Single(text => text.gameObject.activeInHierarchy).text));
 
 		Player.Command("click chestIAPItemList[1]/buyButton");
 		Player.RunSeconds(1f);
@@ -218,6 +220,7 @@ public class ModesCoopTests
 		Assert.Same(starter, creatures.PlayerCustomCreatureData.bodyPartSettings);
 		Player.Command("click avatarTabUI/customCreaturePartsUiContainer/customCreaturePartsUiPrefab(Clone)/uiItem " + (bodies.IndexOf(owned) + 1));
 		Assert.Same(owned.PartSettings, creatures.PlayerCustomCreatureData.bodyPartSettings);
+		Assert.NotEmpty(UnityEngine.Object.FindObjectOfType<AvatarTabUI>().partInfoStatTextList.Single().text);
 	}
 
 	[Fact]

@@ -412,6 +412,12 @@ namespace UnityEngine
 			["CoopReptileEventCompleteEffect.overlay"] = TapOverlay("CoopReptileEventCompleteEffect"),
 			["NewBingoItemEffect.overlay"] = TapOverlay("NewBingoItemEffect"),
 			["BingoChestRewardItemEffect.overlay"] = TapOverlay("BingoChestRewardItemEffect"),
+			// A chest's opening reveals the parts its pop-up shows, flying each out to a place of its own.
+			["OpenChestEffect.parts"] = (Func<object>)ChestParts,
+			["OpenChestEffect.partPositions"] = 3,
+			// A part shows one line a stat bonus, and each part has one.
+			["ChestCustomCreaturePartUI.statTexts"] = 1,
+			["AvatarTabUI.partInfoStatTextList"] = 1,
 			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
 			["CoopThanksListItem.uiLayout"] = Self,
 			["AncientBingoUI.bingoItems"] = 9,

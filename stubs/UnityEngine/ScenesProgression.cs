@@ -139,6 +139,25 @@ namespace UnityEngine
 			return overlay.AddComponent<tk2dUIItem>();
 		};
 
+		// The parts of the chest pop-up whose opening effect is being built, made here when the pop-up holds none yet.
+		static object ChestParts()
+		{
+			var popUp = SceneFiller.chain[SceneFiller.chain.Count - 2];
+			if (!(Get(popUp, "chestCustomCreatureParts") is Array parts) || parts.Length == 0)
+			{
+				var type = Resources.FindType("ChestCustomCreaturePartUI");
+				parts = Array.CreateInstance(type, 3);
+				for (int i = 0; i < parts.Length; i++)
+				{
+					var part = new GameObject("chestCustomCreatureParts[" + i + "]");
+					part.transform.SetParent(popUp.transform, false);
+					parts.SetValue(part.AddComponent(type), i);
+				}
+				Set(popUp, "chestCustomCreatureParts", parts);
+			}
+			return parts;
+		}
+
 		// The burrow crab button the UI manager holds.
 		static object UiBurrowCrabButton()
 		{
