@@ -109,6 +109,7 @@ namespace UnityEngine
 			finally { if (c != null) chain.Remove(c); }
 			if (c != null && c.GetType().Name == Scenes.PoolsOwner) Scenes.AddPools(c.gameObject);
 			if (c != null) Scenes.AddToContainers(c);
+			if (c != null) Scenes.AddPopUpTexts(c);
 			if (c != null) Scenes.AddButtons(c);
 		}
 

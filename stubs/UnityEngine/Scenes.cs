@@ -54,6 +54,22 @@ namespace UnityEngine
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
 				+ "AncientScarabPopup OfflineProgressPopUp EvmevanCrabOfferPopUp EvmevanCrabOfferPopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
 
+		// Texts the scene wrote on pop-ups that hold no field for them: the pop-up's kind = its texts, each its name, then its key.
+		static readonly Dictionary<string, string[]> PopUpTexts = new Dictionary<string, string[]>
+		{
+			["CHEATER"] = new[] { "titleText ui_popup_cheater_title", "messageText ui_popup_cheater_message" },
+			["TOURNAMENT_LEAVE_CONFIRM"] = new[] { "messageText ui_popup_tournamentleave_message" },
+		};
+
+		internal static void AddPopUpTexts(Component holder)
+		{
+			if (holder.GetType().Name != "PopUpManager") return;
+			var popUps = (Array)Get(holder, "popUpListValues");
+			foreach (var kind in PopUpTexts)
+				foreach (var text in kind.Value)
+					SceneText(popUps.GetValue(Array.IndexOf(PopUpKinds, kind.Key)) as Component, text.Split(' ')[0], text.Split(' ')[1]);
+		}
+
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
 		// The transform of a button the UI manager holds, for a field that points at it.
@@ -278,6 +294,16 @@ namespace UnityEngine
 			["CreditsPopUp.logoPrefabPath"] = "Credits/Logo",
 			["CreditsPopUp.endLogoPrefabPath"] = "Credits/EndLogo",
 			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
+			["ChangeNamePopUp.messageTextObj"] = (Func<object>)(() => ((Component)FieldText("ChangeNamePopUp", "messageTextObj", "ui_popup_changename_message")()).gameObject),
+			["ServerGiftPopUp.titleText"] = FieldText("ServerGiftPopUp", "titleText", "ui_popup_gift_title_0"),
+			// The server gift's button takes the gift as it closes the pop-up.
+			["ServerGiftPopUp.closeButton"] = (Func<object>)(() =>
+			{
+				var button = new GameObject("closeButton");
+				if (Building("ServerGiftPopUp", "closeButton") is Component popUp) button.transform.SetParent(popUp.transform, false);
+				SceneText(button.transform, "buttonText", "ui_text_collectreward");
+				return button.AddComponent(Resources.FindType("SpriteButton"));
+			}),
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
 			["NukePowerUp.defaultDuration"] = 2f, ["NukePowerUp.defaultCooldown"] = 300f,
@@ -315,13 +341,9 @@ namespace UnityEngine
 			["SkillTreeManager.lockedPopUp"] = SkillTreeMessage("lockedPopUp", "ui_popup_skilltreelocked"),
 			["SkillTreeManager.skillLabLockedPopUp"] = SkillTreeMessage("skillLabLockedPopUp", "ui_popup_skilllablocked"),
 			["SkillTreeManager.skillLabUnlockedPopUp"] = SkillTreeMessage("skillLabUnlockedPopUp", "ui_popup_skilllabunlocked"),
-			["GeneralMessagePopUp.closeButtonText"] = (Func<object>)(() =>
-			{
-				var text = new GameObject("closeButtonText").AddComponent<tk2dTextMesh>();
-				if (Building("GeneralMessagePopUp", "closeButtonText") is Component popUp) text.transform.SetParent(popUp.transform, false);
-				SceneText(text, "ui_text_ok");
-				return text;
-			}),
+			["GeneralMessagePopUp.closeButtonText"] = FieldText("GeneralMessagePopUp", "closeButtonText", "ui_text_ok"),
+			["SkillTreeManager.resetButton"] = ResetButton("SkillTreeManager", true), ["ResetSkillTreePopUp.resetButton"] = ResetButton("ResetSkillTreePopUp", false),
+			["ArtifactSetCompleteEffect.textMesh"] = FieldText("ArtifactSetCompleteEffect", "textMesh", "ui_text_artifactset_complete"),
 			["SkillTreeManager.skillNodes"] = (Func<object>)SkillNodes, ["SkillTreeManager.shadowBigScale"] = (Func<object>)SkillTreeLayout,
 			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
 			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,

@@ -192,9 +192,6 @@ namespace UnityEngine
 			return nodes;
 		}
 
-		// The skill tree's objects nested as the scene holds them: all under skillTreeObject, the tree's and the lab's
-		// under their tabs, the node panel's under its sliding transform. Given on the manager's last field, once the
-		// others are made; the value is that field's.
 		// A text the scene wrote on a text mesh: the mesh shows its key's text in the player's language.
 		static void SceneText(object mesh, string key)
 		{
@@ -203,6 +200,29 @@ namespace UnityEngine
 			Set(localized, "Id", key);
 			Set(localized, "SheetName", "Game");
 		}
+
+		// A new text mesh under the parent with the text the scene wrote on it.
+		static tk2dTextMesh SceneText(Component parent, string name, string key)
+		{
+			var text = new GameObject(name).AddComponent<tk2dTextMesh>();
+			if (parent != null) text.transform.SetParent(parent.transform, false);
+			SceneText(text, key);
+			return text;
+		}
+
+		// The text mesh of a field of the holder being built, with the text the scene wrote on it.
+		static Func<object> FieldText(string holder, string field, string key) => () => SceneText(Building(holder, field), field, key);
+
+		// The skill tree's reset buttons with what the scene wrote on them: the price of a reset, and the label shown when it's free.
+		static Func<object> ResetButton(string holder, bool withPrice) => () =>
+		{
+			var button = new GameObject("resetButton");
+			if (Building(holder, "resetButton") is Component h) button.transform.SetParent(h.transform, false);
+			var buy = button.AddComponent(Resources.FindType("BuyButton"));
+			if (withPrice) SceneText(Get(Get(buy, "costIconText"), "textMesh"), "ui_text_skilltree_resetcost");
+			SceneText(Get(buy, "zeroCostText"), "ui_text_skilltree_resetfree");
+			return buy;
+		};
 
 		// A message pop-up of the skill tree with the title and message the scene wrote on it.
 		static Func<object> SkillTreeMessage(string field, string key) => () =>
@@ -216,6 +236,9 @@ namespace UnityEngine
 			return message;
 		};
 
+		// The skill tree's objects nested as the scene holds them: all under skillTreeObject, the tree's and the lab's
+		// under their tabs, the node panel's under its sliding transform. Given on the manager's last field, once the
+		// others are made; the value is that field's.
 		static object SkillTreeLayout()
 		{
 			var manager = Holder("SkillTreeManager");
