@@ -40,7 +40,7 @@ public class ModesCoopTests
 	static CoopGameManager.GameState State { get { return CoopGameManager.Instance.CurrentGameState; } }
 
 	// Into a fight from the hub; won by crabs sent at the reptile, or lost by waiting.
-	static void Fight(bool win, string fightButton = "CoopReptilePopUp(Clone)/fightButton")
+	static void Fight(bool win, string fightButton = "CoopReptilePopUp(Clone)/cooldownReadyPanel/fightButton")
 	{
 		Player.Command("click coopButton");
 		Player.Command("click CoopMainPopUp(Clone)/fightButton");
@@ -185,6 +185,8 @@ public class ModesCoopTests
 		Player.RunSeconds(6f);
 		Assert.Equal(4 + 3, CustomCreatureManager.Instance.TotalPartLevels);
 		Assert.Equal(0, CoopManager.Instance.UnopenedChests);
+		var chest = (CoopChestPopUp)PopUpManager.Instance.GetPopUp(PopUpType.COOP_CHEST);
+		Assert.All(chest.chestCustomCreatureParts, part => Assert.NotEmpty(part.statTexts.Single(text => text.gameObject.activeInHierarchy).text));
 
 		Player.Command("click chestIAPItemList[1]/buyButton");
 		Player.RunSeconds(1f);
@@ -218,6 +220,7 @@ public class ModesCoopTests
 		Assert.Same(starter, creatures.PlayerCustomCreatureData.bodyPartSettings);
 		Player.Command("click avatarTabUI/customCreaturePartsUiContainer/customCreaturePartsUiPrefab(Clone)/uiItem " + (bodies.IndexOf(owned) + 1));
 		Assert.Same(owned.PartSettings, creatures.PlayerCustomCreatureData.bodyPartSettings);
+		Assert.NotEmpty(UnityEngine.Object.FindObjectOfType<AvatarTabUI>().partInfoStatTextList.Single().text);
 	}
 
 	[Fact]
@@ -279,11 +282,23 @@ public class ModesCoopTests
 		Assert.False(ModesTests.IsOpen(PopUpType.EVENTINSTANTCHEST));
 		Player.Command("click claimButton");
 		Assert.Equal(20, (int)PlayerSystem.Instance.Gems);
+		// A claimed milestone's button is gone.
+		Player.Command("click claimButton");
+		Assert.Equal(20, (int)PlayerSystem.Instance.Gems);
 
+		// A win once the last milestone is reached shows the event's complete sticker until a tap.
 		MissionManager.Instance.TriggerMissionObjective(MissionManager.Objective.Coop2Fragments, 20);
 		Player.Command("click Coop2EventPopUp(Clone)/closeButton");
+		Player.Command("click CoopMainPopUp(Clone)/closeButton");
+		Fight(true);
+		Assert.False(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
+		Player.Command("tap 540 960");
+		Player.RunSeconds(2f);
+		Assert.True(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
+		Player.Command("click doneButton");
+		Player.RunSeconds(5f);
 		Player.Command("click event2Button");
-		Player.Command("click claimButton 2");
+		Player.Command("click claimButton");
 		Player.RunSeconds(3f);
 		int parts = CustomCreatureManager.Instance.TotalPartLevels;
 		Player.Command("click EventInstantChestPopUp(Clone)/uiItem");
@@ -292,7 +307,7 @@ public class ModesCoopTests
 		Player.Command("click EventInstantChestPopUp(Clone)/uiItem");
 		Player.RunSeconds(3f);
 
-		Player.Command("click claimButton 3");
+		Player.Command("click claimButton");
 		Player.Command("click rewardPopUpItems[2]/uiItem");
 		Player.Command("click DynamicRewardPopUp(Clone)/claimButton");
 		Assert.Equal(3, (int)SkillManager.Instance.SkillPoints);

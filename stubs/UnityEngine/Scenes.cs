@@ -2,6 +2,7 @@
 // (array sizes, resource paths, plain values) that the scenes give. Game types are named by string.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -52,6 +53,22 @@ namespace UnityEngine
 				+ "EventInstantChestPopUp DynamicRewardPopUp IdolQuestPopup DailyDungeonBattleFailPopUp "
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
 				+ "AncientScarabPopup OfflineProgressPopUp EvmevanCrabOfferPopUp EvmevanCrabOfferPopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
+
+		// Texts the scene wrote on pop-ups that hold no field for them: the pop-up's kind = its texts, each its name, then its key.
+		static readonly Dictionary<string, string[]> PopUpTexts = new Dictionary<string, string[]>
+		{
+			["CHEATER"] = new[] { "titleText ui_popup_cheater_title", "messageText ui_popup_cheater_message" },
+			["TOURNAMENT_LEAVE_CONFIRM"] = new[] { "messageText ui_popup_tournamentleave_message" },
+		};
+
+		internal static void AddPopUpTexts(Component holder)
+		{
+			if (holder.GetType().Name != "PopUpManager") return;
+			var popUps = (Array)Get(holder, "popUpListValues");
+			foreach (var kind in PopUpTexts)
+				foreach (var text in kind.Value)
+					SceneText(popUps.GetValue(Array.IndexOf(PopUpKinds, kind.Key)) as Component, text.Split(' ')[0], text.Split(' ')[1]);
+		}
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
 
@@ -277,6 +294,16 @@ namespace UnityEngine
 			["CreditsPopUp.logoPrefabPath"] = "Credits/Logo",
 			["CreditsPopUp.endLogoPrefabPath"] = "Credits/EndLogo",
 			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
+			["ChangeNamePopUp.messageTextObj"] = (Func<object>)(() => ((Component)FieldText("ChangeNamePopUp", "messageTextObj", "ui_popup_changename_message")()).gameObject),
+			["ServerGiftPopUp.titleText"] = FieldText("ServerGiftPopUp", "titleText", "ui_popup_gift_title_0"),
+			// The server gift's button takes the gift as it closes the pop-up.
+			["ServerGiftPopUp.closeButton"] = (Func<object>)(() =>
+			{
+				var button = new GameObject("closeButton");
+				if (Building("ServerGiftPopUp", "closeButton") is Component popUp) button.transform.SetParent(popUp.transform, false);
+				SceneText(button.transform, "buttonText", "ui_text_collectreward");
+				return button.AddComponent(Resources.FindType("SpriteButton"));
+			}),
 
 			// Abilities, prestige, skill tree, creature details, artifacts, tutorials.
 			["NukePowerUp.defaultDuration"] = 2f, ["NukePowerUp.defaultCooldown"] = 300f,
@@ -314,20 +341,17 @@ namespace UnityEngine
 			["SkillTreeManager.lockedPopUp"] = SkillTreeMessage("lockedPopUp", "ui_popup_skilltreelocked"),
 			["SkillTreeManager.skillLabLockedPopUp"] = SkillTreeMessage("skillLabLockedPopUp", "ui_popup_skilllablocked"),
 			["SkillTreeManager.skillLabUnlockedPopUp"] = SkillTreeMessage("skillLabUnlockedPopUp", "ui_popup_skilllabunlocked"),
-			["GeneralMessagePopUp.closeButtonText"] = (Func<object>)(() =>
-			{
-				var text = new GameObject("closeButtonText").AddComponent<tk2dTextMesh>();
-				if (Building("GeneralMessagePopUp", "closeButtonText") is Component popUp) text.transform.SetParent(popUp.transform, false);
-				SceneText(text, "ui_text_ok");
-				return text;
-			}),
+			["GeneralMessagePopUp.closeButtonText"] = FieldText("GeneralMessagePopUp", "closeButtonText", "ui_text_ok"),
+			["SkillTreeManager.resetButton"] = ResetButton("SkillTreeManager", true), ["ResetSkillTreePopUp.resetButton"] = ResetButton("ResetSkillTreePopUp", false),
+			["ArtifactSetCompleteEffect.textMesh"] = FieldText("ArtifactSetCompleteEffect", "textMesh", "ui_text_artifactset_complete"),
 			["SkillTreeManager.skillNodes"] = (Func<object>)SkillNodes, ["SkillTreeManager.shadowBigScale"] = (Func<object>)SkillTreeLayout,
 			["SkillTreeNodeItem.uiItem"] = Self, ["SkillTreeNodeItem.circleCollider"] = Self,
 			["PlayerCreatureDetailsPopUp.evolutionItems"] = 2, ["PlayerCreatureDetailsPopUp.evolutionDetailsStatsText"] = 2,
 			["PlayerCreatureEvolutionChoiceItem.evolutionBonusStats"] = 2,
+			["GemRerollEffect.overlay"] = TapOverlay("GemRerollEffect"), ["EvolutionGildEffect.overlayUiItem"] = TapOverlay("EvolutionGildEffect", "overlayUiItem"),
 			["ArtifactUpgradeListItem.uiLayout"] = Self, ["ArtifactUpgradeList.layoutContainerSizer"] = (Func<object>)ArtifactRows,
 			["UIManager.newArtifactEffect"] = HiddenUi("newArtifactEffect", "NewArtifactEffect"),
-			["NewArtifactEffect.overlay"] = (Func<object>)ArtifactOverlay, ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
+			["NewArtifactEffect.overlay"] = TapOverlay("NewArtifactEffect"), ["NewArtifactEffect.artifactUpgradeList"] = (Func<object>)UiArtifactList,
 			["KingMount.defaultCooldown"] = 1800f,
 			["SkillManager.shopSkillList"] = (Func<object>)ShopSkills,
 
@@ -372,6 +396,7 @@ namespace UnityEngine
 			["OfflineGoldEffect.coinCount"] = 10,
 			["OfflineGoldEffect.spawnDuration"] = 0.5f,
 			["OfflineGoldEffect.randomCoinSprite"] = 1,
+			["EasterEventRewardEffect.overlay"] = TapOverlay("EasterEventRewardEffect"),
 
 			// Daily dungeon, tournament, co-op, idol quest, monthly event.
 			["CoopInputManager.tapCollider"] = new Vector3(100000, 100000, 1),
@@ -417,6 +442,15 @@ namespace UnityEngine
 			["CoopChestPopUp.chestIAPItemList"] = 3,
 			["CoopEventChestPopUp.eventChestIAPItems"] = 1,
 			["EventInstantChestPopUp.chestCustomCreatureParts"] = 3,
+			["CoopReptileEventCompleteEffect.overlay"] = TapOverlay("CoopReptileEventCompleteEffect"),
+			["NewBingoItemEffect.overlay"] = TapOverlay("NewBingoItemEffect"),
+			["BingoChestRewardItemEffect.overlay"] = TapOverlay("BingoChestRewardItemEffect"),
+			// A chest's opening reveals the parts its pop-up shows, flying each out to a place of its own.
+			["OpenChestEffect.parts"] = (Func<object>)ChestParts,
+			["OpenChestEffect.partPositions"] = 3,
+			// A part shows one line a stat bonus, and each part has one.
+			["ChestCustomCreaturePartUI.statTexts"] = 1,
+			["AvatarTabUI.partInfoStatTextList"] = 1,
 			["DynamicRewardPopUp.rewardPopUpItems"] = 3,
 			["CoopThanksListItem.uiLayout"] = Self,
 			["AncientBingoUI.bingoItems"] = 9,
@@ -540,6 +574,54 @@ namespace UnityEngine
 				button.sendMessageTarget = holder.gameObject;
 				button.SendMessageOnClickMethodName = method;
 			}
+		}
+
+		// The tournament pop-ups' mission panel: its in-progress and complete groups, inside the mission's container.
+		static readonly string[] TournamentMission =
+		{
+			"missionInProgressGroup missionIconSprite missionProgressBar missionProgressText missionRewardAmountText missionProgressBarToggleSprite",
+			"missionCompleteRewardGroup missionRewardIconText", "missionContainer missionCompleteText missionInProgressGroup missionCompleteRewardGroup",
+		};
+
+		// Objects the scene holds inside a container of their holder, so that hiding the container hides them:
+		// the holder's type (or a kind it comes from) = its containers, each the container's field, then the fields of what sits in it.
+		public static readonly Dictionary<string, string[]> Containers = new Dictionary<string, string[]>
+		{
+			// Shop, offers, VIP, fairies, offline gold, ads, skins, butterfly event.
+			["MonsterGoldBoostPopUp"] = new[] { "activeGroup timeText" },
+			["BuySkinPopUp"] = new[] { "buyButtonObject yesButton" },
+			["EasterEventPopUp"] = new[] { "claimButtonObject claimButton", "progressObject progressText", "lockedObject lockedText" },
+
+			// Daily dungeon, tournament, co-op, idol quest, monthly event.
+			["TournamentPopUp"] = new[]
+			{
+				"joinContainer joinPrizeItems timeLeftToJoinText joinEndTimeLabelObject joinStartTimeLabelObject joinButton showPrizeListButton",
+				"prizeContainer prizeItems prizeListBackButton",
+				"leaderboardContainer leaderboardItemContainer ellipsisObject",
+				"currentRankingContainer showPrizeListButton2 currentRankingPrizeItem nextRankingPrizeItem timeUntilEndLabel timeUntilEndText continueButton lastUpdatedText leaveButton",
+				"resultContainer rewardPrizeItem resultProgressText claimRewardButton claimRewardButtonText shareButton",
+			}.Concat(TournamentMission).ToArray(),
+			["TournamentClaimOldPopUp"] = TournamentMission,
+			["DailyDungeonPopUp"] = new[] { "cooldownGroupObject cooldownTimeText", "tomorrowGroupObject tomorrowTimeText" },
+			["CoopMainPopUp"] = new[] { "timeLeftPanel timeLeftText", "chestAlertObject chestAlertText" },
+			["CoopChestPopUp"] = new[] { "chestAlertObject chestAlertText" },
+			["CoopReptilePopUp"] = new[] { "cooldownReadyPanel fightButton", "cooldownNotReadyPanel cooldownTimeText fightNowButton confirmFightNowButton" },
+			["CoopEventChestPopUp"] = new[] { "claimMissionRewardButtonObject claimMissionRewardButton", "missionProgressObject missionProgressText", "lockedObject lockedText" },
+			["EventChestIAPItem"] = new[] { "buyButtonObject buyButton buttonText" },
+			["EventMissionItem"] = new[] { "claimButtonObject claimButton", "targetPanel targetAmountText" },
+		};
+
+		internal static void AddToContainers(Component holder)
+		{
+			Transform Of(object v) { return v is GameObject go ? go.transform : (v as Component)?.transform; }
+			for (var type = holder.GetType(); type != null; type = type.BaseType)
+				foreach (var fields in Containers.TryGetValue(type.Name, out var containers) ? containers : new string[0])
+				{
+					var names = fields.Split(' ');
+					for (int i = 1; i < names.Length; i++)
+						foreach (var v in Get(holder, names[i]) as Array ?? new[] { Get(holder, names[i]) })
+							if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(Of(Get(holder, names[0])), false);
+				}
 		}
 
 		// The concrete kind a scene holds for a field of an abstract component type.

@@ -28,7 +28,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static object Get(object o, string field) { return o.GetType().GetField(field).GetValue(o); }
+		static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
 		static void Set(object o, string field, object v) { o.GetType().GetField(field).SetValue(o, v); }
 
 		// The colossal crab that the Nuke ability sends up from below the screen through the monster: hidden until it is used.
@@ -130,13 +130,32 @@ namespace UnityEngine
 			return list == null ? null : list.GetComponent(Resources.FindType("ArtifactUpgradeList"));
 		}
 
-		// The new artifact's full-screen overlay: a tap anywhere dismisses the reveal.
-		static object ArtifactOverlay()
+		// An effect's full-screen overlay: a tap anywhere dismisses the effect (or steps it on), as on the new artifact's reveal.
+		static Func<object> TapOverlay(string type, string field = "overlay") => () =>
 		{
-			var overlay = new GameObject("overlay");
-			if (Building("NewArtifactEffect", "overlay") is Component effect) overlay.transform.SetParent(effect.transform, false);
+			var overlay = new GameObject(field);
+			if (Building(type, field) is Component effect) overlay.transform.SetParent(effect.transform, false);
 			overlay.AddComponent<BoxCollider>().size = new Vector3(1080, 1920, 10);
 			return overlay.AddComponent<tk2dUIItem>();
+		};
+
+		// The parts of the chest pop-up whose opening effect is being built, made here when the pop-up holds none yet.
+		static object ChestParts()
+		{
+			var popUp = SceneFiller.chain[SceneFiller.chain.Count - 2];
+			if (!(Get(popUp, "chestCustomCreatureParts") is Array parts) || parts.Length == 0)
+			{
+				var type = Resources.FindType("ChestCustomCreaturePartUI");
+				parts = Array.CreateInstance(type, 3);
+				for (int i = 0; i < parts.Length; i++)
+				{
+					var part = new GameObject("chestCustomCreatureParts[" + i + "]");
+					part.transform.SetParent(popUp.transform, false);
+					parts.SetValue(part.AddComponent(type), i);
+				}
+				Set(popUp, "chestCustomCreatureParts", parts);
+			}
+			return parts;
 		}
 
 		// The burrow crab button the UI manager holds.
@@ -173,9 +192,6 @@ namespace UnityEngine
 			return nodes;
 		}
 
-		// The skill tree's objects nested as the scene holds them: all under skillTreeObject, the tree's and the lab's
-		// under their tabs, the node panel's under its sliding transform. Given on the manager's last field, once the
-		// others are made; the value is that field's.
 		// A text the scene wrote on a text mesh: the mesh shows its key's text in the player's language.
 		static void SceneText(object mesh, string key)
 		{
@@ -184,6 +200,29 @@ namespace UnityEngine
 			Set(localized, "Id", key);
 			Set(localized, "SheetName", "Game");
 		}
+
+		// A new text mesh under the parent with the text the scene wrote on it.
+		static tk2dTextMesh SceneText(Component parent, string name, string key)
+		{
+			var text = new GameObject(name).AddComponent<tk2dTextMesh>();
+			if (parent != null) text.transform.SetParent(parent.transform, false);
+			SceneText(text, key);
+			return text;
+		}
+
+		// The text mesh of a field of the holder being built, with the text the scene wrote on it.
+		static Func<object> FieldText(string holder, string field, string key) => () => SceneText(Building(holder, field), field, key);
+
+		// The skill tree's reset buttons with what the scene wrote on them: the price of a reset, and the label shown when it's free.
+		static Func<object> ResetButton(string holder, bool withPrice) => () =>
+		{
+			var button = new GameObject("resetButton");
+			if (Building(holder, "resetButton") is Component h) button.transform.SetParent(h.transform, false);
+			var buy = button.AddComponent(Resources.FindType("BuyButton"));
+			if (withPrice) SceneText(Get(Get(buy, "costIconText"), "textMesh"), "ui_text_skilltree_resetcost");
+			SceneText(Get(buy, "zeroCostText"), "ui_text_skilltree_resetfree");
+			return buy;
+		};
 
 		// A message pop-up of the skill tree with the title and message the scene wrote on it.
 		static Func<object> SkillTreeMessage(string field, string key) => () =>
@@ -197,6 +236,9 @@ namespace UnityEngine
 			return message;
 		};
 
+		// The skill tree's objects nested as the scene holds them: all under skillTreeObject, the tree's and the lab's
+		// under their tabs, the node panel's under its sliding transform. Given on the manager's last field, once the
+		// others are made; the value is that field's.
 		static object SkillTreeLayout()
 		{
 			var manager = Holder("SkillTreeManager");
