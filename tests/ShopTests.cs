@@ -197,6 +197,7 @@ public class ShopTests
 		int gems = PlayerSystem.Instance.Gems;
 		TapFairy();
 		Assert.True(IsOpen(PopUpType.FAIRY_AD));
+		Assert.DoesNotContain("{", UnityEngine.Object.FindObjectsOfType<FairyAdPopUp>().Single().titleText.text);
 		Player.Command("click FairyAdPopUp(Clone)/yesButton");
 		Player.Command("click FairyAdPopUp(Clone)/collectRewardButton");
 		Assert.False(IsOpen(PopUpType.FAIRY_AD));
