@@ -41,8 +41,8 @@ public class ModesEventTests
 	{
 		PlayerSystem player = PlayerSystem.Instance;
 		IdolQuestManager idols = IdolQuestManager.Instance;
-		bool isGoldenRayGiven = false;
-		PowerUpManager.Instance.massiveGoldSpecialPowerUp.OnActivated += () => isGoldenRayGiven = true;
+		BigNumber goldBeforeRay = -BigNumber.ONE;
+		PowerUpManager.Instance.massiveGoldSpecialPowerUp.OnActivated += () => goldBeforeRay = player.Gold;
 		player.IncreaseProgress(60);
 		Player.Command("click idolQuestButton");
 		Assert.False(ModesTests.IsOpen(PopUpType.IDOLQUEST));
@@ -71,7 +71,8 @@ public class ModesEventTests
 			Assert.Equal(quest == IdolQuestManager.IdolQuests.BurrowerCrabIdol, player.Progress >= progress + 100);
 			if (quest == IdolQuestManager.IdolQuests.GoldenRayIdol)
 			{
-				Assert.True(isGoldenRayGiven);
+				// The Golden Ray pays far more than the few monsters killed meanwhile.
+				Assert.True(goldBeforeRay >= BigNumber.ZERO && (BigNumber)player.Gold - goldBeforeRay > player.GetCurrentLevelMonsterGold() * 100f);
 				// After a prestige the next idols drop at any distance.
 				game.Prestige(true);
 				Player.RunSeconds(8f);
