@@ -384,7 +384,8 @@ namespace UnityEngine
 			["MassiveGoldSpecialPowerUp.monsterGoldMultiplier"] = 200f,
 			["AutoTapSpecialPowerUp.defaultDuration"] = 30f,
 			["GoldenMonsterBoostPowerUp.defaultDuration"] = 30f,
-			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "PowerUp", 30f)),
+			["PowerUpManager.speedBoostPowerUp"] = (Func<object>)(() => ManagerPowerUp("speedBoostPowerUp", "SpeedBoostPowerUp", 30f)),
+			["SpeedBoostPowerUp.speedIncrease"] = 50,
 			// A shop row is a list item of its own, holding its buy buttons.
 			["ShopMenuListItem.uiLayout"] = (Func<object>)(() =>
 			{
