@@ -59,6 +59,13 @@ namespace UnityEngine
 		{
 			["CHEATER"] = new[] { "titleText ui_popup_cheater_title", "messageText ui_popup_cheater_message" },
 			["TOURNAMENT_LEAVE_CONFIRM"] = new[] { "messageText ui_popup_tournamentleave_message" },
+			["WELCOME_MESSAGE"] = new[] { "titleText ui_popup_welcome_title", "messageText ui_popup_welcome_message" },
+			["ERROR"] = new[] { "titleText ui_text_genericerror_title", "messageText ui_text_genericerror_desc" },
+			["INTERNET_REQUIRED"] = new[] { "titleText ui_popup_internetrequired_title", "messageText ui_popup_internetrequired_message" },
+			["RESTORE_SUCCESSFUL"] = new[] { "titleText ui_popup_restore_title", "messageText ui_popup_restore_message" },
+			["TOURNAMENT_INTERNET_REQUIRED"] = new[] { "titleText ui_popup_tournament_text_connectionerror", "messageText ui_popup_tournamentinternet_message" },
+			["COOP_EVENTCHEST_ENDED"] = new[] { "titleText ui_popup_eventchestended_title", "messageText ui_popup_eventchestended_message" },
+			["TOURNAMENT_TIER_UPDATE"] = new[] { "titleText ui_popup_tierupdate_title", "messageText ui_popup_tierupdate_message" },
 		};
 
 		internal static void AddPopUpTexts(Component holder)
