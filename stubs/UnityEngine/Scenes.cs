@@ -626,9 +626,13 @@ namespace UnityEngine
 				foreach (var fields in Containers.TryGetValue(type.Name, out var containers) ? containers : new string[0])
 				{
 					var names = fields.Split(' ');
+					var container = Of(Get(holder, names[0]));
 					for (int i = 1; i < names.Length; i++)
-						foreach (var v in Get(holder, names[i]) as Array ?? new[] { Get(holder, names[i]) })
-							if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(Of(Get(holder, names[0])), false);
+					{
+						var value = Get(holder, names[i]);
+						foreach (var v in value as Array ?? new[] { value })
+							if (Of(v) is Transform t && t.parent == holder.transform) t.SetParent(container, false);
+					}
 				}
 		}
 

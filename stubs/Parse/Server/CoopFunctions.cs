@@ -144,7 +144,7 @@ namespace Parse
 				throw new ParseException(ParseException.ErrorCode.ScriptFailed, "Invalid contribution token");
 			user.Remove("contributionToken");
 			long amount = FormulaCalculations.CalculateMonsterExp((int)values["difficulty"], (bool)values["isBoss"] ? Monster.Type.CoopBoss : Monster.Type.CoopNormal) * 20 / 100;
-			if (LocalServer.Rows("Events").Any(e => (string)e["eventCode"] == "2XEXP" && LocalServer.DateOf(e["startDate"]) <= LocalServer.Now && LocalServer.Now <= LocalServer.DateOf(e["endDate"])))
+			if (LocalServer.Rows("Events").Any(e => (string)e["eventCode"] == "2XEXP" && GameFunctions.IsRunning(e)))
 				amount *= 2;
 			LocalServer.Insert(Contributions, new JObject
 			{

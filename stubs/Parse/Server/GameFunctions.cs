@@ -16,23 +16,28 @@ namespace Parse
 		}
 
 		// Events for this game version (rows may give a "minVersion") whose dates pass the test.
-		static object Events(CloudRequest r, Func<DateTime, DateTime, bool> when)
+		static object Events(CloudRequest r, Func<JObject, bool> when)
 		{
 			long version = (long?)r.Params["gameVersionCode"] ?? 0;
-			return LocalServer.Encrypt(LocalServer.Rows("Events")
-				.Where(e => ((long?)e["minVersion"] ?? 0) <= version && when(LocalServer.DateOf(e["startDate"]), LocalServer.DateOf(e["endDate"]))));
+			return LocalServer.Encrypt(LocalServer.Rows("Events").Where(e => ((long?)e["minVersion"] ?? 0) <= version && when(e)));
+		}
+
+		// Whether an event row runs now.
+		internal static bool IsRunning(JObject e)
+		{
+			return LocalServer.DateOf(e["startDate"]) <= LocalServer.Now && LocalServer.Now <= LocalServer.DateOf(e["endDate"]);
 		}
 
 		[CloudFunction("getActiveEvents2")]
 		static object GetActiveEvents(CloudRequest r)
 		{
-			return Events(r, (start, end) => start <= LocalServer.Now && LocalServer.Now <= end);
+			return Events(r, IsRunning);
 		}
 
 		[CloudFunction("getFutureEvents")]
 		static object GetFutureEvents(CloudRequest r)
 		{
-			return Events(r, (start, end) => start > LocalServer.Now);
+			return Events(r, e => LocalServer.DateOf(e["startDate"]) > LocalServer.Now);
 		}
 
 		/// <summary>Gifts started since the caller last checked; "0" when there is none.</summary>
