@@ -15,6 +15,7 @@ public class CriticalPowerUp : PowerUp
     private Stat talentSlowAttackCooldownBuff;
     private Stat talentCriticalDamageBuff;
     private Stat activatedCount;
+    private float nextPoisonTime;
 
     protected override bool Init() {
         if (base.Init()) {
@@ -82,6 +83,17 @@ public class CriticalPowerUp : PowerUp
         GlobalStatSystem.Instance.AddStat(activatedCount);
 
         AudioManager.Instance.PlaySoundEffect(Audio.SMOKESCREEN_START);
+    }
+
+    protected override void Update() {
+        base.Update();
+        // Poison Cloud: each second the monster in view takes ConstantDamageToMonster hundredths
+        // of the crabs' average damage, the measure the spiky vines' hits use.
+        Monster monster = MonsterSystem.Instance.ActiveMonster;
+        if (GlobalStatSystem.Instance.ConstantDamageToMonster > 0 && monster != null && Time.time >= nextPoisonTime) {
+            nextPoisonTime = Time.time + 1f;
+            monster.ReceiveDamage(PlayerCreatureSystem.Instance.AverageDamage * (GlobalStatSystem.Instance.ConstantDamageToMonster / 100f));
+        }
     }
 
     public override void Deactivate() {

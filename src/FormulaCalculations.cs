@@ -84,7 +84,7 @@ public static class FormulaCalculations
         BigNumber damage;
         if (usePlayerCreatureFormula)
         {
-            percent += stats.AllPlayerCreatureArtifactDamageIncrease;
+            percent += stats.AllPlayerCreatureArtifactDamageIncrease + stats.AllPlayerCreatureSkillDamageIncrease;
             FormulaSettings.PlayerCreatureDamageVariables vars = ForFamily(Settings.playerCreatureDamageVars, slot);
             damage = slot.BaseDamage * vars.multiplier * (vars.a * level + vars.b) * Pow(vars.x, level - 1);
         }

@@ -137,6 +137,27 @@ public class ProgressionTests
 	}
 
 	[Fact]
+	public void ExtraCrabsRaiseTheCrabsDamageAndPoisonCloudHurtsTheMonsterEachSecond()
+	{
+		PastTheTutorials();
+		var powerUps = MonoSingleton<PowerUpManager>.Instance.powerUps;
+		var critical = (CriticalPowerUp)powerUps[2];
+		critical.Upgrade(1);
+		powerUps[4].Upgrade(2);
+		critical.selectedTalent = CriticalPowerUp.Talent.ConstantDamageToMonster;
+		var crab = PlayerCreatureSystem.Instance.CreatureSlots[0];
+		BigNumber before = crab.FinalDamage;
+		Player.Command("click skillButtons[4]");
+		Assert.True(crab.FinalDamage > before);
+
+		BigNumber damage = new BigNumber();
+		MonsterSystem.Instance.ActiveMonster.OnDamaged += (monster, amount) => damage += amount;
+		Player.Command("click skillButtons[2]");
+		Player.RunSeconds(2);
+		Assert.True(damage >= PlayerCreatureSystem.Instance.AverageDamage * 0.5f);
+	}
+
+	[Fact]
 	public void TalentLearnedFromTheAbilitysDetailsAndResetForFiftyGemsOrRefusedWithFewer()
 	{
 		PastTheTutorials();
