@@ -666,7 +666,8 @@ public class GameManager : MonoSingleton<GameManager>
 
     /// <summary>
     /// The player's own gifts and the server-wide gifts started since the last check are given
-    /// and shown. The server marks a gift claimed once sent, so it is saved as pending first.
+    /// and shown, the server-wide ones in one pop-up with each message and their summed amounts.
+    /// The server marks a gift claimed once sent, so it is saved as pending first.
     /// </summary>
     void CheckGifts()
     {
@@ -680,14 +681,13 @@ public class GameManager : MonoSingleton<GameManager>
         });
         MonoSingleton<CloudSaveManager>.Instance.GetServerGifts(serverGifts =>
         {
-            foreach (ServerGiftData serverGift in serverGifts)
-            {
-                Dictionary<RewardType, int> amounts = GiveGifts(serverGift.giftDataList);
-                PlayerSystem.Instance.SetLastGiftCheckDate(serverGift.giftDate);
-                ((ServerGiftPopUp)popUpManager.GetPopUp(PopUpManager.PopUpType.SERVER_GIFT)).SetGift(amounts.GetValueOrDefault(RewardType.Gem),
-                    amounts.GetValueOrDefault(RewardType.Crystal), amounts.GetValueOrDefault(RewardType.SkillPoint), serverGift.message);
-                popUpManager.ShowPopUp(PopUpManager.PopUpType.SERVER_GIFT);
-            }
+            List<GiftData> gifts = new List<GiftData>();
+            serverGifts.ForEach(serverGift => gifts.AddRange(serverGift.giftDataList));
+            Dictionary<RewardType, int> amounts = GiveGifts(gifts);
+            serverGifts.ForEach(serverGift => PlayerSystem.Instance.SetLastGiftCheckDate(serverGift.giftDate));
+            ((ServerGiftPopUp)popUpManager.GetPopUp(PopUpManager.PopUpType.SERVER_GIFT)).SetGift(amounts.GetValueOrDefault(RewardType.Gem),
+                amounts.GetValueOrDefault(RewardType.Crystal), amounts.GetValueOrDefault(RewardType.SkillPoint), string.Join("\n", serverGifts.ConvertAll(serverGift => serverGift.message)));
+            popUpManager.ShowPopUp(PopUpManager.PopUpType.SERVER_GIFT);
             SaveGame(true);
         });
     }

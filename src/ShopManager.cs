@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -8,9 +9,10 @@ using UnityEngine;
 /// {"vipPackOriginalValueItem": id, "items": [ShopItem fields, plus "kind" (the ShopItem class)
 /// and "listed" (shown in the shop tab)]}. Gold and gem prices are taken from the player; real-money
 /// items go to the store, whose product prices are fed back through SetIAPProduct. A paid item is
-/// delivered, then OnShopItemPurchased and the caller's callback run.
+/// delivered, then OnShopItemPurchased and the caller's callback run. The VIP subscription's start
+/// and claimed days are saved under "Shop".
 /// </summary>
-public class ShopManager : MonoSingleton<ShopManager>
+public class ShopManager : MonoSingleton<ShopManager>, ISaveGameDataHandler
 {
 	private const string CATALOGUE_PATH = "Settings/ShopItems";
 	private static readonly Dictionary<ShopItem.ItemType, RewardItemData.RewardType> REWARD_TYPES = new Dictionary<ShopItem.ItemType, RewardItemData.RewardType>
@@ -74,6 +76,7 @@ public class ShopManager : MonoSingleton<ShopManager>
 			}
 		}
 		VipPackOriginalValueItem = FindItem((string)catalogue["vipPackOriginalValueItem"]);
+		SaveGameSystem.Instance.RegisterSaveGameData("Shop", this);
 		IAPAgent.Instance.requestProducts(listedPrices, products =>
 		{
 			foreach (IAPProduct product in products)
@@ -276,5 +279,21 @@ public class ShopManager : MonoSingleton<ShopManager>
 		reward.type = type;
 		reward.amount = amount;
 		MonoSingleton<RewardManager>.Instance.GiveReward(reward);
+	}
+
+	public string GetSaveGameData()
+	{
+		return JsonConvert.SerializeObject(new ShopManagerSaveData
+		{
+			VipStartDate = VipPackShopItem.startDate,
+			VipCollectedDays = VipPackShopItem.collectedDays
+		});
+	}
+
+	public void LoadSaveGameData(int versionNumber, string dataString)
+	{
+		ShopManagerSaveData shopManagerSaveData = JsonConvert.DeserializeObject<ShopManagerSaveData>(dataString);
+		VipPackShopItem.startDate = shopManagerSaveData.VipStartDate;
+		VipPackShopItem.collectedDays = shopManagerSaveData.VipCollectedDays;
 	}
 }

@@ -177,6 +177,13 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void ServerCrystalGiftIsShownGivenAndItsGemsCounted()
 	{
+		// Two new gifts in one check are shown together, each with its message.
+		Parse.LocalServer.Insert("ServerGifts", JObject.FromObject(new
+		{
+			startDate = Parse.LocalServer.Date(DateTime.UtcNow.AddMinutes(-2)),
+			messageEN = "Sorry for the wait",
+			giftData = "[{'type': 'Gem', 'amount': 40}]"
+		}));
 		Parse.LocalServer.Insert("ServerGifts", JObject.FromObject(new
 		{
 			startDate = Parse.LocalServer.Date(DateTime.UtcNow.AddMinutes(-1)),
@@ -187,10 +194,12 @@ public class MenuTests : IDisposable
 		Player.RunSeconds(1f);
 		var gift = Shown<ServerGiftPopUp>(PopUpManager.PopUpType.SERVER_GIFT);
 		Assert.Equal("2", gift.crystalText.textMesh.text);
+		Assert.Equal("90", gift.gemText.textMesh.text);
+		Assert.Equal("Sorry for the wait\nFor every player", gift.messageText.text);
 		Assert.Equal(2, MonoSingleton<CrystalManager>.Instance.TotalCrystalCount);
 		Click("ServerGiftPopUp(Clone)/closeButton");
 		Player.RunSeconds(3f);
-		Assert.Equal(50, PlayerSystem.Instance.DisplayedGems);
+		Assert.Equal(90, PlayerSystem.Instance.DisplayedGems);
 
 		Click("settingsMenuButton", "ShowCrystalsPopUp");
 		var crystals = Shown<CrystalsPopUp>(PopUpManager.PopUpType.CRYSTAL);

@@ -121,6 +121,17 @@ public class ShopTests
 		Assert.True(IsOpen(PopUpType.VIP_PACK_CLAIM));
 		Player.Command("click claimButton");
 		Assert.Equal(100, (int)PlayerSystem.Instance.Gems);
+
+		// Bought a day earlier: after a restart the second day is claimed.
+		vip.startDate = vip.startDate.Value.AddDays(-1);
+		MonoSingleton<GameManager>.Instance.SaveGame(true);
+		TestGame.Restart();
+		TestGame.StartFromLoadingScreen();
+		Player.Command("click uiMenuTabButtons[4]");
+		Player.Command("click actionButton");
+		Player.Command("click claimButton");
+		Assert.Equal(200, (int)PlayerSystem.Instance.Gems);
+		Assert.Equal(2, (int)MonoSingleton<ShopManager>.Instance.VipPackShopItem.collectedDays);
 	}
 
 	[Fact]
