@@ -54,11 +54,12 @@ namespace UnityEngine
 				+ "DailyDungeonBattleWinPopUp PremiumBurstSpawnPopup EventBugRewardPopup BuyKingMountSkillPopup "
 				+ "AncientScarabPopup OfflineProgressPopUp EvmevanCrabOfferPopUp EvmevanCrabOfferPopUp VipPackOfferPopUp VipPackClaimPopUp VipPackOfferPopUp TournamentTierInfoPopUp TournamentTierPromotionPopUp PopUp PopUp").Split(' ');
 
-		// Texts the scene wrote on pop-ups that hold no field for them: the pop-up's kind = its texts, each its name, then its key.
+		// Texts the scene wrote on pop-ups that hold no field for them: the pop-up's kind = its texts, each its name (after the
+		// button it sits on, if any), then its key.
 		static readonly Dictionary<string, string[]> PopUpTexts = new Dictionary<string, string[]>
 		{
 			["CHEATER"] = new[] { "titleText ui_popup_cheater_title", "messageText ui_popup_cheater_message" },
-			["TOURNAMENT_LEAVE_CONFIRM"] = new[] { "messageText ui_popup_tournamentleave_message" },
+			["TOURNAMENT_LEAVE_CONFIRM"] = new[] { "messageText ui_popup_tournamentleave_message", "yesButton/buttonText ui_text_yes", "noButton/buttonText ui_text_no" },
 			["WELCOME_MESSAGE"] = new[] { "titleText ui_popup_welcome_title", "messageText ui_popup_welcome_message" },
 			["ERROR"] = new[] { "titleText ui_text_genericerror_title", "messageText ui_text_genericerror_desc" },
 			["INTERNET_REQUIRED"] = new[] { "titleText ui_popup_internetrequired_title", "messageText ui_popup_internetrequired_message" },
@@ -66,6 +67,9 @@ namespace UnityEngine
 			["TOURNAMENT_INTERNET_REQUIRED"] = new[] { "titleText ui_popup_tournament_text_connectionerror", "messageText ui_popup_tournamentinternet_message" },
 			["COOP_EVENTCHEST_ENDED"] = new[] { "titleText ui_popup_eventchestended_title", "messageText ui_popup_eventchestended_message" },
 			["TOURNAMENT_TIER_UPDATE"] = new[] { "titleText ui_popup_tierupdate_title", "messageText ui_popup_tierupdate_message" },
+			["RESTART"] = new[] { "titleText ui_popup_restart_title", "messageText ui_popup_restart_message" },
+			["CHANGE_ACCOUNT"] = new[] { "titleText ui_popup_changeaccount_title", "messageText ui_popup_changeaccount_message",
+				"yesButton/buttonText ui_text_yes", "noButton/buttonText ui_text_no" },
 		};
 
 		internal static void AddPopUpTexts(Component holder)
@@ -74,7 +78,12 @@ namespace UnityEngine
 			var popUps = (Array)Get(holder, "popUpListValues");
 			foreach (var kind in PopUpTexts)
 				foreach (var text in kind.Value)
-					SceneText(popUps.GetValue(Array.IndexOf(PopUpKinds, kind.Key)) as Component, text.Split(' ')[0], text.Split(' ')[1]);
+				{
+					var popUp = popUps.GetValue(Array.IndexOf(PopUpKinds, kind.Key)) as Component;
+					var name = text.Split(' ')[0];
+					int slash = name.LastIndexOf('/');
+					SceneText(slash < 0 ? popUp : popUp.transform.Find(name.Remove(slash)), name.Substring(slash + 1), text.Split(' ')[1]);
+				}
 		}
 
 		static readonly string IdolSubMissions = "['Missions/IdolSub/Clicks', 'Missions/IdolSub/Depth', 'Missions/IdolSub/Fairies', 'Missions/IdolSub/Abilities', 'Missions/IdolSub/Upgrades']";
@@ -303,6 +312,8 @@ namespace UnityEngine
 			["CreditsPopUp.creditData"] = "[{'titleLocalizedId': 'ui_popup_credits_title_developer', 'names': ['Evmevan']}]",
 			["ChangeNamePopUp.messageTextObj"] = (Func<object>)(() => ((Component)FieldText("ChangeNamePopUp", "messageTextObj", "ui_popup_changename_message")()).gameObject),
 			["ServerGiftPopUp.titleText"] = FieldText("ServerGiftPopUp", "titleText", "ui_popup_gift_title_0"),
+			// The personal gift's button label, which it keeps as the gift passes none.
+			["GiftPopUp.buttonText"] = FieldText("GiftPopUp", "buttonText", "ui_text_collectreward"),
 			// The server gift's button takes the gift as it closes the pop-up.
 			["ServerGiftPopUp.closeButton"] = (Func<object>)(() =>
 			{

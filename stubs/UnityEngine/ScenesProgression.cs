@@ -213,7 +213,8 @@ namespace UnityEngine
 		// The text mesh of a field of the holder being built, with the text the scene wrote on it.
 		static Func<object> FieldText(string holder, string field, string key) => () => SceneText(Building(holder, field), field, key);
 
-		// The skill tree's reset buttons with what the scene wrote on them: the price of a reset, and the label shown when it's free.
+		// The skill tree's reset buttons with what the scene wrote on them: the price of a reset, and the label shown when
+		// it's free, hidden until the button is given a zero cost.
 		static Func<object> ResetButton(string holder, bool withPrice) => () =>
 		{
 			var button = new GameObject("resetButton");
@@ -221,6 +222,7 @@ namespace UnityEngine
 			var buy = button.AddComponent(Resources.FindType("BuyButton"));
 			if (withPrice) SceneText(Get(Get(buy, "costIconText"), "textMesh"), "ui_text_skilltree_resetcost");
 			SceneText(Get(buy, "zeroCostText"), "ui_text_skilltree_resetfree");
+			((Component)Get(buy, "zeroCostText")).gameObject.SetActive(false);
 			return buy;
 		};
 
