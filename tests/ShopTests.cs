@@ -234,16 +234,33 @@ public class ShopTests
 		PlayerSystem.Instance.IncreaseProgress(60);
 		SpawnFairy(Fairy.Type.Offer);
 		TapFairy();
-		FairyOfferPopUp offer = UnityEngine.Object.FindObjectsOfType<FairyOfferPopUp>().Single();
-		int price = int.Parse(offer.costText.text);
-		Player.Command("click " + offer.name + "/yesButton");
-		Player.Command("click " + offer.name + "/confirmButton");
-		Assert.True(IsOpen(PopUpType.NOT_ENOUGH_GEM));
+		Player.Command("click " + UnityEngine.Object.FindObjectsOfType<FairyOfferPopUp>().Single().name + "/noButton");
+		// Every offer opens with its words and price; without gems a gem deal asks to buy more, and an IAP deal stays unpaid.
+		FairyOfferPopUp offer = null;
+		foreach (Fairy.Offer kind in Enum.GetValues(typeof(Fairy.Offer)))
+		{
+			PopUpType type = MonoSingleton<FairyManager>.Instance.GetFairyOfferData(kind).popUpType;
+			MonoSingleton<UIManager>.Instance.ShowFairyOfferPopUp(kind, type);
+			offer = (FairyOfferPopUp)MonoSingleton<PopUpManager>.Instance.GetPopUp(type);
+			Assert.DoesNotContain("fairyoffer_", offer.titleText.text + offer.descriptionText.text);
+			Assert.Matches(kind < Fairy.Offer.IAP_GemOffer1 ? @"^\d+$" : @"^\$\d+\.\d\d$", offer.costText.text);
+			Player.Command("click " + offer.name + "/yesButton");
+			Player.Command("click " + offer.name + "/confirmButton");
+			Player.RunFrames(2);
+			Assert.Equal(kind < Fairy.Offer.IAP_GemOffer1, IsOpen(PopUpType.NOT_ENOUGH_GEM));
+			Assert.True(offer.gameObject.activeSelf);
+			MonoSingleton<PopUpManager>.Instance.HideAllPopUps();
+		}
+		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 
-		GiveGems(price);
+		MonoSingleton<UIManager>.Instance.ShowFairyOfferPopUp(Fairy.Offer.Gem_TapperCrab, PopUpType.FAIRY_OFFER);
+		offer = (FairyOfferPopUp)MonoSingleton<PopUpManager>.Instance.GetPopUp(PopUpType.FAIRY_OFFER);
+		GiveGems(int.Parse(offer.costText.text));
+		Player.Command("click " + offer.name + "/yesButton");
 		Player.Command("click " + offer.name + "/confirmButton");
 		Assert.Equal(0, (int)PlayerSystem.Instance.Gems);
 		Assert.False(offer.gameObject.activeSelf);
+		Assert.True(MonoSingleton<PowerUpManager>.Instance.autoTapSpecialPowerUp.IsActive);
 	}
 
 	[Fact]
