@@ -40,7 +40,7 @@ public class Achievement
     /// <summary>
     /// Gets the progress of this achievement. If the current target level is not available then return 0.
     /// </summary>
-    public float ProgressPercentage { get { if (data.targets.HasIndex(currentLevel)) { return Convert.ToSingle(Math.Min(CurrentProgress / NextTarget, 1)); } else { return 0f; } } }
+    public float ProgressPercentage { get { if (data.targets.HasIndex(currentLevel)) { if (type == AchievementProgressType.Lower) { return CurrentProgress <= NextTarget ? 1f : Convert.ToSingle(NextTarget / CurrentProgress); } return Convert.ToSingle(Math.Min(CurrentProgress / NextTarget, 1)); } else { return 0f; } } }
     /// <summary>
     /// Gets the current value of this achievement.
     /// </summary>
