@@ -124,8 +124,14 @@ public class AdManager : MonoSingleton<AdManager>, ISaveGameDataHandler
         // again.
         GameAnalytics.SetEnabledManualSessionHandling(true);
 
+		bool adDone = false;
 		var onAdFinished = new Action<bool>((success) =>
 		{
+			if (adDone)
+			{
+				return;
+			}
+			adDone = true;
 			EnableAfterAd();
 
 		    GameAnalytics.SetEnabledManualSessionHandling(false);
@@ -175,6 +181,11 @@ public class AdManager : MonoSingleton<AdManager>, ISaveGameDataHandler
             // receives TIMEOUT.
             MonoSingleton<TimeoutHelper>.Instance.SetTimeout("ShowVideoAds", 30f, () =>
 			{
+				if (adDone)
+				{
+					return;
+				}
+				adDone = true;
 				EnableAfterAd();
 
                 GameAnalytics.SetEnabledManualSessionHandling(false);
