@@ -54,7 +54,7 @@ public class AlertIcon : MonoBehaviour
         
         if (AlertIcon.firstSequence != null)
         {
-            this.sequence.Goto(AlertIcon.firstSequence.Elapsed());
+            this.sequence.Goto(AlertIcon.firstSequence.Elapsed(), true);
         }
         else
         {
