@@ -65,9 +65,12 @@ public abstract class Area : MonoBehaviour {
     }
 
     /// <summary>
-    /// Removes the entry by name, which also removes the entry of the first area with that name.
+    /// Removes the entry by name, only when that entry belongs to this area.
     /// </summary>
     void OnDestroy() {
-        areas.Remove(AreaName);
+        Area registered;
+        if (areas.TryGetValue(AreaName, out registered) && registered == this) {
+            areas.Remove(AreaName);
+        }
     }
 }
