@@ -170,12 +170,13 @@ public class ArtifactUpgradeList : MonoBehaviour
 	}
 
     private void ResetList() {
-        // Always removes entry 0, because each removal shifts the remaining entries down.
-        while (scrollableArea.ContentLayoutContainer.layoutItems.Count > 0) {
-            tk2dUILayout item = scrollableArea.ContentLayoutContainer.layoutItems[0].layout;
+        // Always removes entry 2, because each removal shifts the remaining entries down; the two leading entries stay.
+        while (scrollableArea.ContentLayoutContainer.layoutItems.Count > 2) {
+            tk2dUILayout item = scrollableArea.ContentLayoutContainer.layoutItems[2].layout;
             scrollableArea.ContentLayoutContainer.RemoveLayout(item);
             UnityEngine.Object.Destroy(item.gameObject);
         }
+        allListItems.Clear();
     }
 
     public void PrestigeReset() {
