@@ -48,6 +48,7 @@ public class AutoCreatureUpgradeList : MonoBehaviour
 	private void OnDestroy()
 	{
 		PlayerSystem.Instance.OnDisplayedGoldUpdated -= PlayerGoldUpdatedHandler;
+		AutoCreatureSystem.Instance.OnGameDataLoaded -= GameDataLoadedHandler;
 	}
 
 	private void OnEnable()
