@@ -334,7 +334,7 @@ public class BackgroundManager : MonoSingleton<BackgroundManager> {
     public void PrestigeReset() {
         // DESTROY EXISTING TILES
         foreach (var tile in backgroundTiles) {
-            Destroy(tile);
+            Destroy(tile.gameObject);
         }
         // Clearing the array makes the next load rebuild the pool.
         backgroundTiles = null;
@@ -354,7 +354,7 @@ public class BackgroundManager : MonoSingleton<BackgroundManager> {
             coopBackgroundTiles = new SpriteRenderer[Mathf.FloorToInt(screenHeight / tileSize) + 1];
 
             // POSITION TILES
-            var startingY = -(Mathf.CeilToInt(tileSize * coopBackgroundTiles.Length / 2) - tileSize / 2f);
+            var startingY = -(tileSize * coopBackgroundTiles.Length / 2f - tileSize / 2f);
             for (var i = 0; i < coopBackgroundTiles.Length; i++) {
                 // SET UP TILE
                 var newTile = Instantiate(backgroundTilePrefab);
