@@ -206,14 +206,14 @@ public class BingoCard<T> where T: BingoCard.IBingoItem {
             lineList.Add(itemColumnLine);
         }
 
-        if (CheckIsTopLeftDiagonalItem(rowIndex, columnIndex)) {
+        if (Width == Height && CheckIsTopLeftDiagonalItem(rowIndex, columnIndex)) {
             var itemTopLeftDiagonalLine = GetBingoLine(BingoCard.LineAxis.DiagonalTopLeft, 0);
             if (itemTopLeftDiagonalLine.IsCompleted) {
                 lineList.Add(itemTopLeftDiagonalLine);
             }
         }
 
-        if (CheckIsTopRightDiagonalItem(rowIndex, columnIndex)) {
+        if (Width == Height && CheckIsTopRightDiagonalItem(rowIndex, columnIndex)) {
             var itemRopRightDiagonalLine = GetBingoLine(BingoCard.LineAxis.DiagonalTopRight, 0);
             if (itemRopRightDiagonalLine.IsCompleted) {
                 lineList.Add(itemRopRightDiagonalLine);
