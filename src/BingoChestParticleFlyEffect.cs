@@ -42,6 +42,7 @@ public class BingoChestParticleFlyEffect : VisualEffect
         this.gameObject.SetActiveWithCheck(true);
 
         var sequence = DOTween.Sequence();
+        sequence.SetDelay(delay);
 
         // The move takes 1s, eased to start and end slowly.
         sequence.Append(this.transform.DOMove(target, movementDuration).SetEase(Ease.InOutCubic));
@@ -50,7 +51,7 @@ public class BingoChestParticleFlyEffect : VisualEffect
             StopEmittingParticleEffect();
         });
         // The 2s wait lets particles already emitted fade out, so the object hides 3s after the
-        // start.
+        // move starts.
         sequence.AppendInterval(2);
         sequence.OnComplete(() =>
         {
