@@ -66,6 +66,7 @@ public class BossObstacle : MonoBehaviour
 			isAttackEnabled = false;
 		}
 		obstacleTransform.DOKill();
+		obstacleTransform.localScale = Vector3.one;
 		// Parked at y 800 until the next Show tweens it back to 0.
 		obstacleTransform.SetLocalPositionY(800f);
 	}
