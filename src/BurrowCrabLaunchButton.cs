@@ -53,6 +53,7 @@ public class BurrowCrabLaunchButton : SlideButton
 
 	private void ShowBackground()
 	{
+		isWaitingToHideBackground = false;
 		if (!isBackgroundAppearing)
 		{
 			// Kills a running fade-out, which shares this id, so its OnComplete can't deactivate
@@ -101,6 +102,10 @@ public class BurrowCrabLaunchButton : SlideButton
 		while(isBackgroundAppearing)
 		{
 			yield return null;
+		}
+		if (!isWaitingToHideBackground)
+		{
+			yield break;
 		}
 		isWaitingToHideBackground = false;
 		HideBackgroundInternal();
