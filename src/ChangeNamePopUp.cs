@@ -84,10 +84,10 @@ public class ChangeNamePopUp : PopUp
 
 	public override void HidePopUp(bool isSilent = false)
 	{
-		// The base hide runs only when the slide-out completes, and isSilent is not passed on.
+		// The base hide runs only when the slide-out completes, and isSilent is passed on.
 		contentTransform.DOMoveY(1400f, 0.5f).SetEase(Ease.InBack).OnComplete(delegate
 		{
-			base.HidePopUp();
+			base.HidePopUp(isSilent);
 		});
 	}
 }
