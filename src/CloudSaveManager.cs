@@ -68,7 +68,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
     public string UserFacebookId {
         get {
             string facebookId = string.Empty;
-            if (IsUserGameServiceLinked && !ParseUser.CurrentUser.TryGetValue<string>(FACEBOOKID_KEY, out facebookId))
+            if (IsUserFacebookLinked && !ParseUser.CurrentUser.TryGetValue<string>(FACEBOOKID_KEY, out facebookId))
                 facebookId = string.Empty;
             if (string.IsNullOrEmpty(facebookId))
                 facebookId = string.Empty;
@@ -228,7 +228,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
 
             if (saveTask.IsFaulted || saveTask.IsCanceled)
             {
-                Debug.Log("UploadToCloudInternal Exception : " + saveTask.Exception.InnerExceptions[0].Message);
+                Debug.Log("UploadToCloudInternal Exception : " + (saveTask.Exception != null ? saveTask.Exception.InnerExceptions[0].Message : string.Empty));
             }
             else
             {
@@ -760,13 +760,13 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
                     }
                     else
                     {
+                        IsLoginInProgress = false;
                         if (linkCallback != null)
                         {
                             linkCallback(CloudResult.ACCOUNT_ALREADY_LINKED);
                             linkCallback = null;
                         }
 
-                        IsLoginInProgress = false;
                         yield break;
                     }
                 }
@@ -1873,12 +1873,9 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
 
             if (mergeUserTask.IsCanceled || mergeUserTask.IsFaulted)
             {
-                Debug.Log("MergeUser CloudCode Exception : " + mergeUserTask.Exception.InnerExceptions[0].Message);
+                Debug.Log("MergeUser CloudCode Exception : " + (mergeUserTask.Exception != null ? mergeUserTask.Exception.InnerExceptions[0].Message : string.Empty));
 				if (callback != null) {
-					if (isOtherVersionHigher)
-						callback(CloudResult.REQUIRE_RESTART);
-					else
-						callback(CloudResult.SUCCESS);
+					callback(CloudResult.FAILED);
 				}
                 yield break;
             }
@@ -1947,6 +1944,9 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
 					}
 					yield break;
 				}
+			}
+			else if (callback != null) {
+				callback(CloudResult.FAILED);
 			}
         }
     }
@@ -2032,7 +2032,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
                 }
                 else
                 {
-                    MonoSingleton<CloudSaveManager>.Instance.LinkWithFacebook(LinkCompleteCallback);
+                    MonoSingleton<CloudSaveManager>.Instance.LinkWithFacebook(FacebookLinkCompleteCallback);
                 }
             }
             else if (MonoSingleton<FBAgent>.Instance.UserId == MonoSingleton<CloudSaveManager>.Instance.UserFacebookId)
@@ -2073,6 +2073,25 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
                 }
             });
         }
+    }
+
+    private void FacebookLinkCompleteCallback(CloudResult linkResult) {
+        if (linkResult != CloudResult.ACCOUNT_ALREADY_LINKED) {
+            LinkCompleteCallback(linkResult);
+            return;
+        }
+        MonoSingleton<CloudSaveManager>.Instance.IsCloudSaveEnabled = false;
+        MonoSingleton<CloudSaveManager>.Instance.Logout((logoutResult) => {
+            if (logoutResult == CloudResult.SUCCESS) {
+                MonoSingleton<CloudSaveManager>.Instance.LoginWithFacebook((loginResult) => {
+                    if (loginResult == CloudResult.SUCCESS || loginResult == CloudResult.REQUIRE_RESTART) {
+                        SaveGameSystem.Instance.IsSaveEnabled = false;
+                        SaveGameSystem.Instance.ClearSaveData();
+                        MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.RESTART, false);
+                    }
+                });
+            }
+        });
     }
 
     public void UploadCheatAttempts(List<string> cheatAttempts, Action<List<string>> callback) {
