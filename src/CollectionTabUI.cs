@@ -391,7 +391,7 @@ public class CollectionTabUI : MonoBehaviour
 
 		for(int i = 0; i < setList.Count; i++)
 		{
-			if(collectionItemUIList[i] != null)
+			if(i < collectionItemUIList.Count && collectionItemUIList[i] != null)
 			{
 				if(setDataDict.ContainsKey(setList[i].shortKey))
 				{
