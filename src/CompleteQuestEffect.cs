@@ -27,6 +27,7 @@ public class CompleteQuestEffect : VisualEffect
 				effectsParticleSystem.Stop();
 			})
 			.Insert(2.5f, DOTweenUtils.DOToAlpha(background, 0f, 1f))
+			.SetTarget(this)
 			.OnComplete(delegate
 			{
 				base.gameObject.SetActive(false);
