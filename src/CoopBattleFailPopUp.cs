@@ -42,7 +42,7 @@ public class CoopBattleFailPopUp : PopUp
             PlayerSystem.Instance.AddDisplayedGems(-100);
             MonoSingleton<CoopGameManager>.Instance.TriggerRevive();
 
-            AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 50, "CoopMode", "CoopRevive");
+            AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 100, "CoopMode", "CoopRevive");
 
             if (EventsManager.Instance.CheckIsEventActive("EASTER2018_COOP", true))
                 AnalyticsManager.SendUniqueDesignEvent("EASTER2018_COOP_PAY", string.Format("Events:{0}:PayingUser", "EASTER2018_COOP"));
