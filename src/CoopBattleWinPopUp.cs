@@ -370,6 +370,11 @@ public class CoopBattleWinPopUp : PopUp
                         MonoSingleton<UIManager>.Instance.HideProcessingOverlay();
                         break;
                 }
+                if (coopResult != CoopManager.ServerResult.SUCCESS)
+                {
+                    this.watchAdButton.IsEnabled = true;
+                    this.doneButton.IsEnabled = true;
+                }
             });
 
             // Sent once the battle has been requested, whatever the server result turns out to be.
