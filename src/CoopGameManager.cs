@@ -1004,6 +1004,8 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 							showBattleWinPopUpCallback();
 						}
 					}, null);
+				} else {
+					showBattleWinPopUpCallback();
 				}
 			} else {
 				showBattleWinPopUpCallback();
