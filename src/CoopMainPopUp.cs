@@ -360,8 +360,10 @@ public class CoopMainPopUp : PopUp
                     }
                 });
             }
-
-            claimWarRewardButton.IsEnabled = true;
+            else
+            {
+                claimWarRewardButton.IsEnabled = true;
+            }
         });
     }
 
