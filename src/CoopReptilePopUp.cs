@@ -109,18 +109,15 @@ public class CoopReptilePopUp : PopUp
     private void ConfirmFightNowButtonClickHandler()
     {
         // Both the displayed and the stored gem totals must cover 100, and both are lowered
-        // together so they stay in step.
+        // together once the server accepts, so they stay in step.
         if (PlayerSystem.Instance.DisplayedGems >= 100 &&
             PlayerSystem.Instance.Gems >= 100)
         {
-            PlayerSystem.Instance.AddGems(-100);
-            PlayerSystem.Instance.AddDisplayedGems(-100);
-
             // A paid entry skips the free-entry guard and does not consume a free entry in the
             // callback.
             StartCoopBattle(true);
 
-            AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 50f, "CoopMode", "CoopFightNow");
+            AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Sink, "Pearl", 100f, "CoopMode", "CoopFightNow");
 
             if (MonoSingleton<EventsManager>.Instance.CheckIsEventActive("EASTER2018_COOP", true))
             {
@@ -276,6 +273,8 @@ public class CoopReptilePopUp : PopUp
                         bool isEntrySuccess = false;
                         if (isPaidEntry)
                         {
+                            PlayerSystem.Instance.AddGems(-100);
+                            PlayerSystem.Instance.AddDisplayedGems(-100);
                             isEntrySuccess = true;
                         }
                         else if (MonoSingleton<CoopManager>.Instance.GiveFreeEntry())
