@@ -55,7 +55,7 @@ public class CrackerBomb : MonoBehaviour
 
                     if (!creature.AttackedByMonster())
                     {
-                        break;
+                        continue;
                     }
 
                     creature.Die();
