@@ -38,8 +38,8 @@ public class CrackerUtility
 			Setup(orthoCamera);
 		}
 
-		// Unfilled slots hold (0,0), so cell (0,0) already counts as taken. That leaves 35 usable
-		// cells, and a crackerNo above 35 loops forever.
+		// Only filled slots are checked, so all 36 cells are usable, and a crackerNo above 36
+		// loops forever.
 		Vector2[] genValues = new Vector2[crackerNo];
         Vector3[] allowedPositions = new Vector3[crackerNo];
 
@@ -49,7 +49,7 @@ public class CrackerUtility
 		while (crackerPointIndex < crackerNo)
 		{
 			Vector2 coordinates = new Vector2(Random.Range(0, 6), Random.Range(0, 6));
-			if (!genValues.Contains(coordinates))
+			if (System.Array.IndexOf(genValues, coordinates, 0, crackerPointIndex) < 0)
 			{
 				genValues[crackerPointIndex] = coordinates;
 				// With size 600, xDivision is 112 and xShortCalc is 280, so cell x = 5 lands 280
