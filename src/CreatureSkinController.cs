@@ -33,6 +33,14 @@ public class CreatureSkinController : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if (creature != null)
+		{
+			creature.OriginCreatureSlot.OnCreatureChanged -= CreatureSlotCreatureChangedHandler;
+		}
+	}
+
 	private void CreatureSlotCreatureChangedHandler(CreatureSlot creatureSlot)
 	{
 		ApplySkinFromCreatureSlot(creatureSlot);
