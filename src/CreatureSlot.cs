@@ -257,8 +257,7 @@ public class CreatureSlot : ISaveGameDataHandler {
   }
 
   /// <summary>
-  /// Only these five bonus fields are zeroed. DamageVsBoss, the skill, SelfDestruct and Thorn
-  /// values and statList keep their contents.
+  /// All bonus fields are zeroed and statList is emptied.
   /// </summary>
   public virtual void Reset() {
     // Reset variables.
@@ -269,6 +268,12 @@ public class CreatureSlot : ISaveGameDataHandler {
     CriticalDamageIncrease = 0;
     DodgeChanceIncrease = 0;
     SpeedIncrease = 0;
+    DamageVsBoss = 0;
+    SkillDamageIncrease = 0;
+    SkillSpeedIncrease = 0;
+    SelfDestruct = 0;
+    Thorn = 0;
+    statList.Clear();
 
     // Trigger event.
     if (OnStatsChanged != null) { OnStatsChanged(this); }
