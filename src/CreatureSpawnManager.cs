@@ -809,7 +809,7 @@ public class CreatureSpawnManager : MonoSingleton<CreatureSpawnManager> {
 			MonoSingleton<EffectsManager>.Instance.PlayEffect (EffectsManager.Effects.GunnerCrabHit, destinationPosition);
 
 			var monster = MonsterSystem.Instance.ActiveMonster;
-			if (monster != null && monster.CurrentState == Monster.State.Invulnerable) {
+			if (monster != null && monster.CurrentState != Monster.State.Invulnerable) {
 				bool isCriticalDamage = false;
 				isCriticalDamage = RandomEx.Chance (slot.FinalCriticalChance, 100);
 				BigNumber criticalDamage = slot.FinalDamage;
