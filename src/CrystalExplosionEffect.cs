@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,12 +21,18 @@ public class CrystalExplosionEffect : VisualEffect
     }
 
     /// <summary>
-    /// OnEnable fires the burst and then deactivates the object at once, so every PlayEffect
+    /// OnEnable fires the burst and then deactivates the object on the next frame, so every PlayEffect
     /// activation gives exactly one burst.
     /// </summary>
     void OnEnable()
     {
         DoExplosionEffect();
+        StartCoroutine(DeactivateNextFrame());
+    }
+
+    IEnumerator DeactivateNextFrame()
+    {
+        yield return null;
         gameObject.SetActive(false);
     }
 
