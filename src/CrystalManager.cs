@@ -466,6 +466,7 @@ public class CrystalManager : MonoSingleton<CrystalManager>, ISaveGameDataHandle
 		}
 		while (randomCrystalAcquired.crystalIndex == maxCrystalUsed.crystalIndex);
 		crystalsByIndex[maxCrystalUsed.crystalIndex].crystalCount--;
+		TotalCrystalCount--;
 		AcquireCrystal(randomCrystalAcquired);
 	}
 
@@ -477,6 +478,7 @@ public class CrystalManager : MonoSingleton<CrystalManager>, ISaveGameDataHandle
 		maxCrystalUsed = RandomEx.Choice(maxCrystals).Clone();
 		minCrystalAcquired = RandomEx.Choice(minCrystals).Clone();
 		crystalsByIndex[maxCrystalUsed.crystalIndex].crystalCount--;
+		TotalCrystalCount--;
 		AcquireCrystal(minCrystalAcquired);
 	}
 
