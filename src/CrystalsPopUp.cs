@@ -94,7 +94,7 @@ public class CrystalsPopUp : PopUp
 
     public override void HidePopUp(bool isSilent = false)
     {
-        base.HidePopUp(false);
+        base.HidePopUp(isSilent);
 
         // Clears the manager's new flags along with every alert icon, so reopening shows no alerts
         // until another crystal arrives.
