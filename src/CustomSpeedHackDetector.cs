@@ -55,15 +55,17 @@ public class CustomSpeedHackDetector : MonoBehaviour
     private bool isInitializing = false;
     private bool isChecking = false;
     private bool isGettingServerTime = false;
+    private bool lastFetchSucceeded = false;
 
     /// <summary>
-    /// serverUtcTime and timeOffset change only on success. On a 30 s timeout, a cancel or a fault
+    /// serverUtcTime and serverInitialTime change only on success. On a 30 s timeout, a cancel or a fault
     /// they keep their previous values.
     /// </summary>
     IEnumerator GetServerUtcTimeCoroutine()
     {
         Task<string> tsk = null;
         this.isGettingServerTime = true;
+        this.lastFetchSucceeded = false;
 
         try
         {
@@ -111,7 +113,8 @@ public class CustomSpeedHackDetector : MonoBehaviour
                     DateTime serverTimeRetrieved = DateTime.Parse(result).ToUniversalTime();
                     serverUtcTime = serverTimeRetrieved;
                     // Pairs the local realtime clock with the server time just received.
-                    this.timeOffset = Time.realtimeSinceStartup;
+                    this.serverInitialTime = Time.realtimeSinceStartup;
+                    this.lastFetchSucceeded = true;
                 }
             }
         }
@@ -140,8 +143,14 @@ public class CustomSpeedHackDetector : MonoBehaviour
             yield return new WaitUntil(() => !this.isGettingServerTime);
         }
 
-        // If the fetch failed, the reference is whatever serverUtcTime already held.
+        // If the fetch failed, the previous reference is kept.
+        if (!this.lastFetchSucceeded)
+        {
+            isInitializing = false;
+            yield break;
+        }
         this.initialUtcTime = this.serverUtcTime;
+        this.timeOffset = this.serverInitialTime;
         isInitialized = true;
 
         Debug.LogWarning("Server Initial Time : " + initialUtcTime);
@@ -175,6 +184,12 @@ public class CustomSpeedHackDetector : MonoBehaviour
         else
         {
             yield return new WaitUntil(() => !this.isGettingServerTime);
+        }
+
+        if (!this.lastFetchSucceeded)
+        {
+            isChecking = false;
+            yield break;
         }
 
         float realTimeSinceStartUp = Time.realtimeSinceStartup;
