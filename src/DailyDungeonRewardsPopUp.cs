@@ -62,6 +62,10 @@ public class DailyDungeonRewardsPopUp : PopUp
 
 	private void CollectReward()
 	{
+		if (currentReward == null)
+		{
+			return;
+		}
 		// Gem rewards are granted at once. Crystal rewards are granted only when the first crystal
 		// particle reaches its target.
 		if (currentReward.type == DailyDungeonManager.RewardType.Gem)
