@@ -54,5 +54,6 @@ public class DailyDungeonSideButton : SpriteButton
     {
         this.incompleteObject.SetActiveWithCheck(false);
         this.completedObject.SetActiveWithCheck(true);
+        this.availableEffectObject.SetActiveWithCheck(false);
     }
 }
