@@ -58,7 +58,7 @@ public class DisplayTextWithTimer : MonoBehaviour
 
             // After 3 s of unpaused display the notice switches to Simple. isAutoSwitching blocks
             // a restart while that slide runs.
-            if (this.elapsedTime > timeToWait)
+            if (this.elapsedTime > timeToWait && this.currentMode == Mode.Complex)
             {
                 this.StartAutoSwitchToSimple();
             }
