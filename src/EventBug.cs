@@ -320,11 +320,13 @@ public class EventBug : Drop
     public override void Pause()
     {
         thisTransform.DOPause();
+        waitSequence.Pause();
     }
 
     public override void Resume()
     {
         thisTransform.DOPlay();
+        waitSequence.Play();
     }
 
     public void SetActive(bool isActive)
