@@ -471,8 +471,6 @@ public class EventBugManager : MonoSingleton<EventBugManager>, ISaveGameDataHand
                 MonoSingleton<UIManager>.Instance.DisplayDamageNumber(actualDamage, damagePosition, isCritical);
             }
 
-            monster.ReceiveDamage(PlayerCreatureSystem.Instance.GetAverageDamage());
-
         } else {
             damagePosition = new Vector3(0, 1450f + MonoSingleton<GameManager>.Instance.gameCamera.transform.position.y + UnityEngine.Random.Range(-150, -100), 0);
             ShowChainLightning(lightningBug.GetLightningPointPos(), damagePosition, 0.15f);
