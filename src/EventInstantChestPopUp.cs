@@ -128,6 +128,7 @@ public class EventInstantChestPopUp : PopUp
 			if (chestCount <= 0) 
 			{
 				// finish chest opening
+				CustomCreatureManager.Instance.ResetThisChestNewSetCount();
 				for (int i = 0; i < acquiredChestParts.Count; i++) 
 				{
 					CustomCreatureManager.Instance.AcquireNewPart(acquiredChestParts[i]);
@@ -142,9 +143,12 @@ public class EventInstantChestPopUp : PopUp
 			}
 			
 			// Read after the parts were acquired on the final opening.
-			int chestCompleteAmount = CustomCreatureManager.Instance.ThisChestNewSetCount;
-            setCompleteText.SetText(string.Format(Language.Get("ui_text_collection_complete", "Game"), chestCompleteAmount), true);
-			setCompleteText.gameObject.SetActive(true);
+			if (chestCount <= 0)
+			{
+				int chestCompleteAmount = CustomCreatureManager.Instance.ThisChestNewSetCount;
+	            setCompleteText.SetText(string.Format(Language.Get("ui_text_collection_complete", "Game"), chestCompleteAmount), true);
+				setCompleteText.gameObject.SetActive(true);
+			}
 			
 			
 			// The next tap, which closes the chest, is allowed only after the effect finishes.
