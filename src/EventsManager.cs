@@ -142,6 +142,8 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 		{
 			List<JsonObject> list = SecureUtils.DecryptParseObjectList(task.Result);
 			List<EventsManager.CachedEvent> list2 = new List<EventsManager.CachedEvent>(list.Count);
+			activeEventsList.Clear();
+			activeEventsByEventCode.Clear();
 			for (int i = 0; i < list.Count; i++)
 			{
 				EventsManager.Event evt = new EventsManager.Event(list[i]);
@@ -367,7 +369,7 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 	private void RecalculateTimeout()
 	{
 		DateTime maxValue = DateTime.MaxValue;
-		for (int i = 0; i < activeEventsList.Count; i++)
+		for (int i = activeEventsList.Count - 1; i >= 0; i--)
 		{
 			EventsManager.Event evt = activeEventsList[i];
 			EventsManager.EventStatus eventStatus = CheckEventStatus(evt);
