@@ -103,7 +103,7 @@ public class EvolutionPopUp : PopUp
 
 	public override void HidePopUp(bool isSilent = false)
 	{
-		base.HidePopUp(false);
+		base.HidePopUp(isSilent);
 		
 		// New-evolution markers on every item are cleared once the popup is closed.
 		for (int i = 0; i < amethystItems.Length; i++)
