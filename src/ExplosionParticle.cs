@@ -122,7 +122,7 @@ public class ExplosionParticle : MonoBehaviour
         if (explosionSpeed >= 1f)
             explosionSpeed = startingExplosionSpeed * Mathf.Pow(explosionDecay, Time.time - explosionTime);
 
-        if (Mathf.Approximately(explosionSpeed, 1f))
+        if (explosionSpeed < 1f || Mathf.Approximately(explosionSpeed, 1f))
             explosionSpeed = 0f;
     }
 
