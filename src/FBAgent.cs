@@ -149,7 +149,7 @@ public class FBAgent : MonoSingleton<FBAgent>
             callback.Invoke(true);
         else
         {
-            _loginCallback = callback;
+            _loginCallback = (isLogin) => callback.Invoke(isLogin && CheckWritePermissions());
             FB.LogInWithPublishPermissions(FBSettings.AppWritePermissions, new FacebookDelegate<ILoginResult>(OnLoginCallback));
         }
     }
