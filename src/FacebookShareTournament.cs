@@ -77,6 +77,7 @@ public class FacebookShareTournament : MonoBehaviour
         // camera change.
         Texture2D screenshot = ScreenshotUtils.GetScreenshot(targetCamera, width, height);
         byte[] screenshotBytes = screenshot.EncodeToPNG();
+        Destroy(screenshot);
 
         UIManager.Instance.ShowProcessingOverlay();
         UIManager.Instance.HideBlackOverlay();
