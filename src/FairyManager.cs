@@ -645,10 +645,10 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 			break;
 		}
 		case Fairy.Bonus.Player_GemSmall:
-			arg = ((int)this.settings.smallGemAmount).ToString();
+			arg = ((int)this.settings.smallGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
 			break;
 		case Fairy.Bonus.Player_GemLarge:
-			arg = ((int)this.settings.largeGemAmount).ToString();
+			arg = ((int)this.settings.largeGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
 			break;
 		case Fairy.Bonus.Skill_AutoSpawn:
 			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
