@@ -91,7 +91,7 @@ public class FairyOfferPopUp : OptionPopUp {
 	}
 
 	public override void HidePopUp(bool isSilent = false) {
-		base.HidePopUp(false);
+		base.HidePopUp(isSilent);
 		// Removing the handler on hide pairs with the subscription in ShowPopUp, so gem changes
 		// stop updating a hidden pop-up.
 		if (this.currentGemsText != null) {
