@@ -301,7 +301,7 @@ public class GServiceAndroid : GServiceBase
                 if (status == SavedGameRequestStatus.Success)
                 {
                     TimeSpan totalPlaytime = game.TotalTimePlayed;
-                    totalPlaytime.Add(TimeSpan.FromSeconds(Time.time));
+                    totalPlaytime = totalPlaytime.Add(TimeSpan.FromSeconds(Time.time));
                     
                     SaveGame(game, saveData, totalPlaytime);
                     saveData = null;
