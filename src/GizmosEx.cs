@@ -25,10 +25,10 @@ public static class GizmosEx
         float anglePerPoint = 360f / pointsInCircumference;
         // Crossing with forward gives a radius perpendicular to normal. When normal is parallel to
         // forward the cross is zero, so up is used instead.
-        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal) * radius;
+        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal).normalized * radius;
         if (firstRadiusPoint.sqrMagnitude == 0)
         {
-            firstRadiusPoint = Vector3.Cross(Vector3.up, normal) * radius;
+            firstRadiusPoint = Vector3.Cross(Vector3.up, normal).normalized * radius;
         }
         for (int i = 0; i < pointsInCircumference; i++)
         {
@@ -48,10 +48,10 @@ public static class GizmosEx
         const int pointsInCircumference = 8;
         Vector3 v, p;
         float anglePerPoint = 360f / pointsInCircumference;
-        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal) * radius;
+        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal).normalized * radius;
         if (firstRadiusPoint.sqrMagnitude == 0)
         {
-            firstRadiusPoint = Vector3.Cross(Vector3.up, normal) * radius;
+            firstRadiusPoint = Vector3.Cross(Vector3.up, normal).normalized * radius;
         }
         for (int i = 0; i < pointsInCircumference; i++)
         {
