@@ -4,8 +4,8 @@
  * UpdateStat, which adds it into the matching field and reports whether that type is handled. Only
  * on success do they change the list and raise OnStatsChanged with the type, so the list always
  * names exactly the Stats whose amounts are counted. The list also blocks applying the same Stat
- * twice. PrestigeReset drops every held Stat except MonsterGoldBoost ones and zeroes a fixed set
- * of totals by direct assignment, without raising the event.
+ * twice. PrestigeReset drops every held Stat except those whose totals it keeps and zeroes a fixed
+ * set of totals by direct assignment, without raising the event.
  */
 using System;
 using System.Collections.Generic;
@@ -84,7 +84,7 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
     /// </summary>
     public int GoldDropped = 0;
     /// <summary>
-    /// The only total PrestigeReset keeps, and its Stats stay in statList too. After a reset they
+    /// PrestigeReset keeps this total, and its Stats stay in statList too. After a reset they
     /// still count once, re-adding one is ignored as a duplicate, and RemoveStat can still subtract
     /// it.
     /// </summary>
@@ -191,8 +191,7 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
     public int AutoUniqueCreature = 0;
     /// <summary>
     /// Its Stat.Type case sits with the King Mount cases in UpdateStat. It is not among the fields
-    /// PrestigeReset zeroes, so its total carries over a reset even though its Stats are removed
-    /// from statList.
+    /// PrestigeReset zeroes, so its total carries over a reset and its Stats stay in statList.
     /// </summary>
     public int KingMountCreature = 0;
     public int SpikyVines = 0;
@@ -205,10 +204,10 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
     //custom
     public int CustomCreatureDamageIncrease = 0;
     /// <summary>
-    /// From CustomCreatureDamageIncrease through the last field, PrestigeReset zeroes no total, yet
-    /// it still drops the matching Stats from statList. So after a reset these totals keep their
-    /// values, and adding the same Stat again adds its amount a second time. Example: a
-    /// CustomCreatureSpeedIncrease of 5 held before a reset becomes 10 after it is re-added.
+    /// From CustomCreatureDamageIncrease through the last field, PrestigeReset zeroes no total, and
+    /// it keeps the matching Stats in statList. So after a reset these totals keep their values,
+    /// and adding the same Stat again is ignored as a duplicate. Example: a
+    /// CustomCreatureSpeedIncrease of 5 held before a reset stays 5 after it is re-added.
     /// </summary>
     public int CustomCreatureCriticalChanceIncrease = 0;
     public int CustomCreatureCriticalDamageIncrease = 0;
@@ -872,7 +871,7 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
     }
 
     /// <summary>
-    /// Starts a new run. It removes every held Stat except MonsterGoldBoost ones, then zeroes
+    /// Starts a new run. It removes every held Stat whose total it zeroes, then zeroes
     /// totals by assignment rather than through RemoveStat, so neither UpdateStat nor
     /// OnStatsChanged is called. Removed Stats are forgotten, so they count again only when AddStat
     /// is called for them, which succeeds because they are no longer in the list.
@@ -884,9 +883,9 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
         // i=0, leaving [B].
         for (int i = statList.Count - 1; i >= 0; i--)
         {
-            // Only the type is checked, so every MonsterGoldBoost Stat stays regardless of its
-            // amount or source.
-            if (statList[i].type != Stat.Type.MonsterGoldBoost)
+            // Only the type is checked, so every MonsterGoldBoost Stat, and every Stat whose total
+            // is not zeroed below, stays regardless of its amount or source.
+            if (statList[i].type != Stat.Type.MonsterGoldBoost && !KeepsTotalOnPrestige(statList[i].type))
             {
                 statList.RemoveAt(i);
             }
@@ -1032,5 +1031,57 @@ public class GlobalStatSystem : MonoSingleton<GlobalStatSystem>
         // This is the last total cleared. Totals declared after this one keep their values through
         // the reset, as noted at their declarations.
         SpecialCreatureSkillTreeDamageIncrease = 0;
+    }
+
+    private static bool KeepsTotalOnPrestige(Stat.Type type)
+    {
+        switch (type)
+        {
+            case Stat.Type.KingMountCreature:
+            case Stat.Type.CustomCreatureDamageIncrease:
+            case Stat.Type.CustomCreatureCriticalChanceIncrease:
+            case Stat.Type.CustomCreatureCriticalDamageIncrease:
+            case Stat.Type.CustomCreatureDodgeChanceIncrease:
+            case Stat.Type.CustomCreatureSpeedIncrease:
+            case Stat.Type.CoopEXPMultiplier:
+            case Stat.Type.CoopAllyEXPMultiplier:
+            case Stat.Type.CustomCreatureSkillDamageIncrease:
+            case Stat.Type.CustomCreatureSkillSpeedIncrease:
+            case Stat.Type.ExtraCustomCreature:
+            case Stat.Type.CustomCreatureBubbleShield:
+            case Stat.Type.CustomCreatureDodgeDamage:
+            case Stat.Type.CustomCreatureBoost:
+            case Stat.Type.AllyCustomCreatureDamageIncrease:
+            case Stat.Type.CustomCreatureDamageVsBoss:
+            case Stat.Type.CustomCreatureAutoSpawn:
+            case Stat.Type.ContributionExpRewardIncrease:
+            case Stat.Type.BodyPartsAllCreatureDamageIncrease:
+            case Stat.Type.LegPartsAllCreatureDamageIncrease:
+            case Stat.Type.LClawPartsAllCreatureDamageIncrease:
+            case Stat.Type.RClawPartsAllCreatureDamageIncrease:
+            case Stat.Type.TapperCrabDurationIncrease:
+            case Stat.Type.EvmevanCrabSpawnSpeedIncrease:
+            case Stat.Type.CoopTimerAndCostReduction:
+            case Stat.Type.IdleAutoAdvanceProgress:
+            case Stat.Type.CoopHonorRateIncrease:
+            case Stat.Type.MoreDnaWhenSuperEcdysis:
+            case Stat.Type.PearlDropsFromFairies:
+            case Stat.Type.GoldenRayGoldBoost:
+            case Stat.Type.ClawOfMidasBoost:
+            case Stat.Type.SkillActiveCreatureDamageBuff:
+            case Stat.Type.ActivatedSkillCount:
+            case Stat.Type.KingMountSkillCooldownReduce:
+            case Stat.Type.KingMountSkillDurationIncrease:
+            case Stat.Type.KingMountDamageIncrease:
+            case Stat.Type.KingMountLaserCount:
+            case Stat.Type.AllCreatureMonthlySkillDamageIncrease:
+            case Stat.Type.AllAmethystMonthlySkillDamageIncrease:
+            case Stat.Type.AllEmeraldMonthlySkillDamageIncrease:
+            case Stat.Type.AllGarnetMonthlySkillDamageIncrease:
+            case Stat.Type.MonthlySkillGoldDroppedIncrease:
+                return true;
+            default:
+                return false;
+        }
     }
 }
