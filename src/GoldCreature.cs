@@ -149,7 +149,7 @@ public class GoldCreature : MonoBehaviour
 		{
 			offset = 0.8f + referenceSize - thisTransform.localScale.x;
 		}
-		float time = offset / referenceSize * referenceTime;
+		float time = Mathf.Abs (offset / referenceSize) * referenceTime;
         mainAnimator.Play(flyAnimationName);
         if (bodyAnimator != null)
         {
@@ -258,6 +258,8 @@ public class GoldCreature : MonoBehaviour
 		MonsterSystem.Instance.OnMonsterDied -= MonsterDiedHandler;
 		MonsterSystem.Instance.OnMonsterSettled -= MonsterSettledHandler;
 		MonsterSystem.Instance.OnMonsterDeactivated -= MonsterDiedHandler;
+		thisTransform.DOKill ();
+		attachedTransform = null;
 		gameObject.SetActive (false);
 
 		MonoSingleton<AudioManager>.Instance.StopLoopSound(LoopAudio.GOLDEN_LEECH_WINGS_LOOP, 0f);
