@@ -127,7 +127,7 @@ public class GoldPowerUp : PowerUp
 		// A total under 1 pays no gold and deals no damage.
 		if (totalGold >= BigNumber.ONE)
 		{
-			if (currentInstanceTalent == Talent.DamageByGold)
+			if (currentInstanceTalent == Talent.DamageByGold && MonsterSystem.Instance.ActiveMonster != null)
 			{
 				// Damage scales with the whole stored total and is applied before the gold is
 				// awarded.
