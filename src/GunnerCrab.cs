@@ -196,6 +196,7 @@ public class GunnerCrab : MonoBehaviour {
   public void MoveToSide() {
     // This also kills the endless sway started by MoveToCenter.
     thisTransform.DOKill();
+    if (currentState == State.Movement) { currentState = State.Idle; StopBodyAnimation(); }
     thisTransform.DOLocalMoveX(-450, 0.5f);
   }
 
