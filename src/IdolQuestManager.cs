@@ -167,7 +167,7 @@ public class IdolQuestManager : MonoSingleton<IdolQuestManager> {
 				if((int)PlayerSystem.Instance.Progress >= 50 && (int)PlayerSystem.Instance.Progress < 450) {
 					MonoSingleton<MissionManager>.Instance.idolQuestActivated = IdolQuests.GoldenRayIdol;
 					ReceiveIdolQuestHandler(CurrentIdolQuest);
-				} else if((int)PlayerSystem.Instance.Progress >= 450) {
+				} else if((int)PlayerSystem.Instance.Progress >= 450 && !MonoSingleton<MissionManager>.Instance.burrowerCrabIdolQuest.MainMission.IsMissionComplete) {
 					MonoSingleton<MissionManager>.Instance.idolQuestActivated = IdolQuests.BurrowerCrabIdol;
 					ReceiveIdolQuestHandler(CurrentIdolQuest);
 				}
