@@ -278,6 +278,11 @@ public class IdolQuestSpriteButton : SpriteButton
 
     }
 
+    protected virtual void OnDisable()
+    {
+        hasCalledOnObtainEffectRoutine = false;
+    }
+
     protected virtual void OnDestroy()
     {
         StopCoroutine(OnObtainEffectRoutine());
