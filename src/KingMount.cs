@@ -176,6 +176,7 @@ public class KingMount : MonoBehaviour {
         // Making activeDuration equal to currentDuration stops a later Resume from restarting an
         // attack.
         activeDuration = currentDuration;
+        isAttackInterrupted = false;
     }
 
     public void InitOnLoad(float savedPreviousAttackTime)
@@ -467,6 +468,7 @@ public class KingMount : MonoBehaviour {
 
     public bool isPaused = false;
     private float activeDuration;
+    private bool isAttackInterrupted;
     private Sequence emptyCooldownSequence;
 
     public virtual void Pause()
@@ -488,7 +490,7 @@ public class KingMount : MonoBehaviour {
         // Restarts an attack only if one was cut short by Pause. Reset sets activeDuration to
         // currentDuration to prevent this. ActivateAttackSkill ignores the call while the previous
         // routine is still winding down.
-        if (activeDuration < currentDuration)
+        if (isAttackInterrupted && activeDuration < currentDuration)
         {
             ActivateAttackSkill(true);
         }
@@ -659,6 +661,7 @@ public class KingMount : MonoBehaviour {
                 }
                 yield return new WaitForEndOfFrame();
             }
+            isAttackInterrupted = isPaused;
             MonoSingleton<AudioManager>.Instance.StopLoopSound(LoopAudio.JADE_LASER_LOOP, 0f);
         }
         else
@@ -674,7 +677,7 @@ public class KingMount : MonoBehaviour {
                     Monster targetLowestMonster = MonsterSystem.Instance.ActiveMonster;
                     if (targetLowestMonster != null && targetLowestMonster.CurrentState == Monster.State.Alive)
                     {
-                        DealDamage(targetLowestMonster, damageCount);
+                        DealDamage(targetLowestMonster, 1f / damageCount);
                         doneDamageCount++;
                     }
                 }
@@ -696,7 +699,7 @@ public class KingMount : MonoBehaviour {
         ToggleLightningPoints(true);
         Tween tween = MoveToFrontTweenFix(0.5f);
         if (tween != null) {
-            tween.WaitForCompletion();
+            yield return tween.WaitForCompletion();
         }
         yield return new WaitForSeconds(0.3f);
         MoveToCenter(false, 1.5f);
