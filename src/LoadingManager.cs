@@ -265,7 +265,7 @@ public class LoadingManager : MonoSingleton<LoadingManager>
                     isAudioDoneLoading = true;
                     MonoSingleton<AudioManager>.Instance.ChangeBGM(Music.BGM_INTRO, 0.0f, 0.0f, true);
                     // Switches from the intro track to the loop track 15 s after the intro starts.
-                    DOVirtual.DelayedCall(15.0f, () => MonoSingleton<AudioManager>.Instance.ChangeBGM(Music.BGM_LOOP, 0.0f, 0.0f, loop: false)); 
+                    DOVirtual.DelayedCall(15.0f, () => MonoSingleton<AudioManager>.Instance.ChangeBGM(Music.BGM_LOOP, 0.0f, 0.0f, loop: true)); 
                 });
         }
         else
