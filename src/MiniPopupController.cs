@@ -53,8 +53,8 @@ public class MiniPopupController : MonoBehaviour
 
 
     /// <summary>
-    /// Init always calls this, so the left and right anchors replace the x bounds taken from the
-    /// bound transforms. The y bounds still come from those transforms.
+    /// Init calls this when overrideWithCameraAnchors is set, so the left and right anchors replace
+    /// the x bounds taken from the bound transforms. The y bounds still come from those transforms.
     /// </summary>
     void ReadjustBoundsBasedOnAnchor()
     {
@@ -83,7 +83,7 @@ public class MiniPopupController : MonoBehaviour
 
             MiniPopupPool.poolContainer = popupContainer;
 
-            ReadjustBoundsBasedOnAnchor();
+            if (overrideWithCameraAnchors) { ReadjustBoundsBasedOnAnchor(); }
             // Whether a config exists is checked only once. A config assigned after Init is
             // ignored.
             hasCustomConfig = config != null;
