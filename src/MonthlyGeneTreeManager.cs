@@ -164,7 +164,7 @@ public class MonthlyGeneTreeManager : MonoSingleton<MonthlyGeneTreeManager>
                 if(skillNodes[i].Skill == null)
                 {
                     Debug.LogWarning("skill is null");
-                    break; 
+                    continue; 
                 }
                 if (chosenPossibleSkillList[0] != null)
                 {
