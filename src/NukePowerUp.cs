@@ -52,6 +52,8 @@ public class NukePowerUp : PowerUp
 
     private int remainingCrabCount;
 
+    private bool crabCoroutineRunning;
+
     public const float ENHANCED_MULTIPLIER = 10f;
 
     private ObjectPool _crabChildPool;
@@ -118,12 +120,16 @@ public class NukePowerUp : PowerUp
 
     /// <summary>
     /// When the ability is already active, the base call only extends the duration. The added crabs
-    /// join the queue only while the coroutine is still looping.
+    /// join the queue, and the coroutine is started again if it has already finished.
     /// </summary>
     public override void StackableActivate()
     {
         remainingCrabCount += 1 + MonoSingleton<GlobalStatSystem>.Instance.SkillNukeEnhance;
         base.StackableActivate();
+        if (!crabCoroutineRunning && remainingCrabCount > 0)
+        {
+            StartCoroutine(ActivateCoroutine());
+        }
     }
 
     protected override void ActivateInternal ()
@@ -295,6 +301,7 @@ public class NukePowerUp : PowerUp
     {
         // Each pass sends one crab. The count is re-read every pass, so crabs added mid-run are
         // also sent.
+        crabCoroutineRunning = true;
         while (remainingCrabCount > 0)
         {
             yield return null;
@@ -365,6 +372,7 @@ public class NukePowerUp : PowerUp
         // This runs only after the last queued crab has finished.
         MonoSingleton<CreatureSpawnManager>.Instance.PlayKingMountMoveCenter();
         crabTransform.gameObject.SetActive(false);
+        crabCoroutineRunning = false;
     }
 
     /// <summary>
