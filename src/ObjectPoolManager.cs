@@ -24,7 +24,7 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager>
         {
             if (!allPools[i].IsInit)
             {
-                AddPool(allPools[i]);
+                if (!objectPools.ContainsValue(allPools[i])) AddPool(allPools[i]);
                 yield return StartCoroutine(allPools[i].LoadAsyncCoroutine());
                 yield return null;
             }
@@ -34,10 +34,11 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager>
 	private void AddPool(ObjectPool objectPool)
     {
 		// Empty or taken names become "ObjectPool" plus (Count + 1), so with 2 pools a duplicate
-		// becomes "ObjectPool3". The loop repeats if that name is also taken.
+		// becomes "ObjectPool3". The loop tries the next number if that name is also taken.
+		int suffix = objectPools.Count;
 		while (objectPools.ContainsKey(objectPool.poolName) || objectPool.poolName == string.Empty)
 		{
-			string name = "ObjectPool" + (objectPools.Count + 1);
+			string name = "ObjectPool" + (++suffix);
 			Debug.LogWarning("ObjectPool named [" + objectPool.poolName + "] already exists. It has been renamed to " + name);
 			objectPool.poolName = name;
 		}
