@@ -52,10 +52,11 @@ public class OptionPopUp : PopUp
 		yesButton.IsEnabled = false;
 		if (onOptionYesCallback != null)
 		{
-			onOptionYesCallback();
-			// Cleared after running so a later tap cannot repeat it. Any callbacks the yes action
-			// sets through SetCallbacks are cleared here too.
+			System.Action yesCallback = onOptionYesCallback;
+			// Cleared before running so a later tap cannot repeat it. Any callbacks the yes action
+			// sets through SetCallbacks are kept.
 			onOptionYesCallback = null;
+			yesCallback();
 		}
         //don't need to hide the option in yes button => still have time to execute other trigger
     }
