@@ -9,7 +9,11 @@ public class PlatformDependentObject : MonoBehaviour
 
     void Awake ()
     {
-        // Only the android flag is read. The object stays active exactly when it is set.
+        // The flag for the current platform is read. The object stays active exactly when it is set.
+#if UNITY_IOS
+        gameObject.SetActive(iOS);
+#else
         gameObject.SetActive(android);
+#endif
     }
 }
