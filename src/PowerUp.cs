@@ -409,7 +409,9 @@ public class PowerUp : MonoBehaviour, ISaveGameDataHandler
          // Covers activation paths that run before Start.
          if (!isInit)
         {
+            var instanceDuration = currentInstanceDuration;
             Init();
+            currentInstanceDuration = instanceDuration;
         }
     
         if (OnActivated != null)
