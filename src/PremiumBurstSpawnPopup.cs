@@ -53,14 +53,14 @@ public class PremiumBurstSpawnPopup : OptionPopUp
     {
         isPremiumSpawning = true;
         yesButton.IsEnabled = false;
-        confirmButton.IsEnabled = false;
+        if (confirmButton != null) confirmButton.IsEnabled = false;
     }
 
     void OnSpawnEnd()
     {
         isPremiumSpawning = false;
         yesButton.IsEnabled = true;
-        confirmButton.IsEnabled = true;
+        if (confirmButton != null) confirmButton.IsEnabled = true;
     }
 
     void ConfirmButtonClickHandler()
