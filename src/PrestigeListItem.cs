@@ -35,6 +35,10 @@ public class PrestigeListItem : MonoBehaviour {
         nameText.SetText(string.Format(Language.Get("ui_textformat_prestigerank"), PlayerSystem.Instance.PrestigeCount));
     }
 
+    private void OnDestroy() {
+        PlayerCreatureSystem.Instance.OnCreatureLevelUpgraded -= CreatureLevelUpgradedHandler;
+    }
+
     private void CreatureLevelUpgradedHandler() {
         CheckPrestigeCondition();
     }
