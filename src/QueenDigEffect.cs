@@ -13,6 +13,7 @@ public class QueenDigEffect : VisualEffect
   public override void PlayEffect(Action onCompleteHandler, Action onTriggerHandler)
   {
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
+    this.sprite.DOKill();
     this.sprite.SetAlpha(1f);
     this.animator.Play();
     // The 3s fade ends by calling StopEffect, which hides the object.
