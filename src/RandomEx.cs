@@ -276,6 +276,15 @@ public static class RandomEx
             // A unique draw needs at least n values in [min, max). For example, min 0 and max 5
             // allow n up to 5.
             if (max - min < n) throw new System.ArgumentOutOfRangeException ("n", "Not enough unique number within range");
+            if (excludedSet != null)
+            {
+                int allowed = max - min;
+                foreach (int excluded in excludedSet)
+                {
+                    if (excluded >= min && excluded < max) allowed--;
+                }
+                if (allowed < n) throw new System.ArgumentOutOfRangeException ("n", "Not enough unique number within range");
+            }
             if (n >= 20 || excludedSet != null)
             {
 				// If n is big and we really need to check, use HashSet instead of List because it's much faster for lookup.
