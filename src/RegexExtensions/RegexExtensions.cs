@@ -20,7 +20,7 @@ namespace RegexExtensions
         
         public static String EscapeMetaCharFormat(this String input)
         {
-            Regex validateMetaChar = new Regex(@"[\. \[ \] \{ \} \( \) \\ \^ \$ \| \? \* \+]+", RegexOptions.IgnorePatternWhitespace);
+            Regex validateMetaChar = new Regex(@"[\.\[\]\{\}\(\)\\\^\$\|\?\*\+]", RegexOptions.IgnorePatternWhitespace);
             
             // Input with no matched character is returned unchanged.
             if (!validateMetaChar.IsMatch(input)) return input;
