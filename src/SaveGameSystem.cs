@@ -155,10 +155,12 @@ public class SaveGameSystem
         }
 
         loadedGameDataDictionary = JsonConvert.DeserializeObject<Dictionary<string, string>>(gameData);
+        loadedGameDataVersion = 0;
 
         // Newer saves return before any handler or OnGameLoaded runs.
         if (LoadedGameDataVersion > currentGameDataVersion)
         {   
+            loadedGameDataDictionary = null;
             return false;
         }
 
