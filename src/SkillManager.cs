@@ -123,6 +123,8 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
 
 	private List<int> learnedSkillIds = new List<int>();
 
+	private int count = 0;
+
     public ObscuredInt SkillPoints { get; private set; }
     public int SkillPointsSpent { get; private set; }
 	public bool HasFreeReset { get; private set; }
@@ -212,7 +214,7 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
 
 		AddSkillPoints (skillPoints);
 
-		learnedSkillIds.Clear ();
+		learnedSkillIds.RemoveAll (id => id > 0);
 		SkillPointsSpent = 0;
 	}
 
@@ -228,8 +230,6 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
 
 	public void AddSkillPoints (int value)
 	{
-		int count = 0;
-
 		// The balance is floored at zero, so subtracting more than the balance empties it.
 		int total = SkillPoints + value;
 
@@ -241,7 +241,9 @@ public class SkillManager : MonoSingleton<SkillManager>, ISaveGameDataHandler
 		count++;
 
 		if (count >= 5) {
-			SkillPoints.RandomizeCryptoKey ();
+			ObscuredInt points = SkillPoints;
+			points.RandomizeCryptoKey ();
+			SkillPoints = points;
 			count = 0;
 		}
 
