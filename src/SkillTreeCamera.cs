@@ -465,6 +465,9 @@ public class SkillTreeCamera : MonoBehaviour
 
     private void ToggleZoom(Vector2 tapPosition)
     {
+        // The zoom below replaces any running snap tween, whose completion callback will not run.
+        isSnapping = false;
+
         if (isZoomedIn)
         {
             // Zoom out to the whole thing
@@ -513,8 +516,8 @@ public class SkillTreeCamera : MonoBehaviour
 
     private void SnapZoom()
     {
-        // isSnapping is cleared only by the zoom tween's completion callback, so further snap
-        // requests before then are ignored.
+        // isSnapping is cleared by the zoom tween's completion callback, or by ToggleZoom when its
+        // zoom replaces that tween, so further snap requests before then are ignored.
         if (isSnapping)
         {
             return;
