@@ -50,6 +50,16 @@ public class SpecialCreatureUpgradeListItem : MonoBehaviour
 	{
 	}
 
+	private void OnDestroy()
+	{
+		if (ownerSlot != null)
+		{
+			ownerSlot.OnStatsRecalculated -= OwnerSlotStatsRecalculatedHandler;
+			ownerSlot.OnCreatureChanged -= OwnerSlotCreatureChangedHandler;
+			ownerSlot.OnSkinUnlocked -= OwnerSlotSkinUnlockedHandler;
+		}
+	}
+
 	/// <summary>
 	/// Slot events only set flags, so any number of recalculations in one frame cause a single
 	/// refresh here.
