@@ -12,6 +12,7 @@ public class TestCrack : MonoBehaviour
     public bool hasLaunch = false;
     private Vector3 initialPos;
     private Quaternion initialRot;
+    private bool hasInitialPose = false;
 
     public int noOfCracker = 5;
     public float bodyRadius = 380f;
@@ -43,6 +44,7 @@ public class TestCrack : MonoBehaviour
     {
         initialPos = transform.position;
         initialRot = transform.rotation;
+        hasInitialPose = true;
     }
 
     /// <summary>
@@ -50,6 +52,7 @@ public class TestCrack : MonoBehaviour
     /// </summary>
     private void Reset()
     {
+        if (!hasInitialPose) return;
         transform.position = this.initialPos;
         transform.rotation = this.initialRot;
     }
