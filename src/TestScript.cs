@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -57,7 +59,7 @@ public class TestScript : MonoBehaviour
             // Exponents 0 to 306 stay inside double range, which tops out near 1.8E308.
             for(int i = 0; i < 307; ++i)
             {
-                Debug.Log(NumberUtils.ToGameDisplayString(double.Parse("1.23456789E+" + i)));
+                Debug.Log(NumberUtils.ToGameDisplayString(double.Parse("1.23456789E+" + i, CultureInfo.InvariantCulture)));
                 Debug.Log(NumberUtils.ToGameDisplayString(new BigNumber(1.234567901f, i)));
             }
 
@@ -184,13 +186,16 @@ public class TestScript : MonoBehaviour
 
     void GetStringTable()
     {
-        WWW www = new WWW("https://docs.google.com/spreadsheets/d/e/SPREADSHEET_ID_PLACEHOLDER/pubhtml");
+        StartCoroutine(LoadStringTable());
+    }
 
-        while (!www.isDone)
+    private IEnumerator LoadStringTable()
+    {
+        using (WWW www = new WWW("https://docs.google.com/spreadsheets/d/e/SPREADSHEET_ID_PLACEHOLDER/pubhtml"))
         {
+            yield return www;
+
+            text.text = www.text;
         }
-
-
-        text.text = www.text;
     }
 }
