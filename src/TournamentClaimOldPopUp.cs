@@ -84,6 +84,10 @@ public class TournamentClaimOldPopUp : PopUp
 
 	private void ShareButtonClickHandler()
 	{
+		if (!MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex))
+		{
+			return;
+		}
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		MonoSingleton<GameManager>.Instance.ShareFacebookTournamentResult(tournamentRankingData.rank, tournamentRankingData.progress);
 	}
@@ -330,6 +334,10 @@ public class TournamentClaimOldPopUp : PopUp
 	/// </summary>
 	private void ClaimReward()
 	{
+		if (!MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex))
+		{
+			return;
+		}
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		TournamentPrizeSettings prizeSetting = MonoSingleton<TournamentManager>.Instance.GetPrizeSetting(MonoSingleton<TournamentManager>.Instance.PlayerTier, tournamentRankingData.rank);
 		PlayerSystem.Instance.AddGems((int)prizeSetting.gemRewardAmount);
