@@ -604,7 +604,10 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 	{
         if (!HasFirstBossTimerExpired)
         {
-            StartCoroutine(StartTutorial_FirstBossTimerExpired());
+            if (!isTutorialRunning)
+            {
+                StartCoroutine(StartTutorial_FirstBossTimerExpired());
+            }
         }
         else
         {
@@ -1837,7 +1840,17 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
 
         public bool MoveNext()
         {
-            return !hasClicked && !HasTimeRunOut();
+            if (!hasClicked && HasTimeRunOut())
+            {
+                for (int i = 0; i < uiItemList.Length; ++i)
+                {
+                    uiItemList[i].OnClick -= UiItemClickHandler;
+                }
+
+                return false;
+            }
+
+            return !hasClicked;
         }
 
         public void Reset()
