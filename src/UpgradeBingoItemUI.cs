@@ -23,7 +23,8 @@ public class UpgradeBingoItemUI : BingoItemUI
 	public void UpdateLevelText()
 	{
 		// Stops a punch still running on the level text before starting a new one.
-		levelText.transform.DOKill();
+		levelText.transform.DOKill(true);
+		activeIcon.transform.DOKill(true);
 		// The level number is hidden while the level is 0 or less.
 		levelText.gameObject.SetActiveWithCheck(GetMonthlyUpgradeSkill().UpgradeLevel > 0);
 		levelText.transform.DOPunchScale(new Vector2(0.1f, 0.5f), 0.2f);
