@@ -33,6 +33,18 @@ public class tk2dUIDraggableObject : MonoBehaviour
 		uiItem.OnRelease += UiItemReleaseHandler;
 	}
 	
+	void OnDestroy()
+	{
+		if (isButtonHeldDown)
+		{
+			isButtonHeldDown = false;
+			if (tk2dUIManager.Instance != null)
+			{
+				tk2dUIManager.Instance.OnInputUpdate -= MoveObject;
+			}
+		}
+	}
+	
 	void UiItemReleaseHandler ()
 	{
 		// The flag keeps the OnInputUpdate subscription paired with the one added on down.
