@@ -40,6 +40,7 @@ public class tk2dUIItemEx : MonoBehaviour
 		{
 			if(OnDoubleClick != null) OnDoubleClick();
 			if(OnDoubleClickUIItem != null) OnDoubleClickUIItem(uiItem);
+			uiItemPreviousClickTime = -999f;
 		}
 		else
 		{
@@ -51,7 +52,7 @@ public class tk2dUIItemEx : MonoBehaviour
 	private void Update()
 	{
 		// Fires on every frame the item stays held past longPressMinTime, not just once.
-		if(uiItem.IsPressed && uiItemDownTime + longPressMinTime <= Time.time)
+		if(uiItem != null && uiItem.IsPressed && uiItemDownTime + longPressMinTime <= Time.time)
 		{
 			if(OnLongPress != null) OnLongPress();
 			if(OnLongPressUIItem != null) OnLongPressUIItem(uiItem);
