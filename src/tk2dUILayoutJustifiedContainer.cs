@@ -62,7 +62,7 @@ public class tk2dUILayoutJustifiedContainer : tk2dUILayoutContainer
 
 			// Transform this layout into the same space as the child and ask 
 			// the child how it would like to fit into this space.
-			Matrix4x4 parentToChild = item.gameObj.transform.localToWorldMatrix * this.transform.worldToLocalMatrix;
+			Matrix4x4 parentToChild = this.transform.worldToLocalMatrix * item.gameObj.transform.localToWorldMatrix;
 
 			// Justify
 			if (horizontal)
