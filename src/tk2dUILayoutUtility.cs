@@ -33,7 +33,7 @@ public static class tk2dUILayoutUtility
 		float parentCenterY = parentBotY + (parentHeight / 2);
 				
 		float childHeight = childLayout.GetBoundsHeight();
-		childLayout.SetBoundsTop(parentCenterY - (childHeight / 2));
-		childLayout.SetBoundsBottom(parentCenterY + (childHeight / 2));
+		childLayout.SetBoundsTop(parentCenterY + (childHeight / 2));
+		childLayout.SetBoundsBottom(parentCenterY - (childHeight / 2));
 	}
 }
