@@ -228,7 +228,7 @@ public class BuyKingMountSkillPopup : OptionPopUp
 
 	public override void HidePopUp(bool isSilent = false)
 	{
-		base.HidePopUp();
+		base.HidePopUp(isSilent);
 		if (currentGemsText != null)
 		{
 			PlayerSystem.Instance.OnDisplayedGemsUpdated -= UpdateCurrentGems;
