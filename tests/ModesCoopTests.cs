@@ -147,6 +147,33 @@ public class ModesCoopTests
 	}
 
 	[Fact]
+	public void FightRefusedByTheServerLeavesTheVictoryScreenUsableAndKeepsThePaidGems()
+	{
+		AsCoopPlayer();
+		Fight(true);
+		// The session runs out, so the server refuses the next fight.
+		LocalServer.Session(ParseUser.CurrentUser.SessionToken)["expiresAt"] = LocalServer.Date(DateTime.UtcNow.AddDays(-1));
+		Player.Command("click watchAdButton");
+		Player.RunSeconds(6f);
+		Assert.True(ModesTests.IsOpen(PopUpType.ERROR));
+		var win = (CoopBattleWinPopUp)PopUpManager.Instance.GetPopUp(PopUpType.COOP_BATTLE_WIN);
+		Assert.True(win.doneButton.IsEnabled && win.watchAdButton.IsEnabled);
+		Player.Command("click PopUp(Clone)/closeButton");
+		Player.Command("click doneButton");
+		Player.RunSeconds(5f);
+		Assert.False(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
+
+		PlayerSystem.Instance.AddGems(100);
+		PlayerSystem.Instance.AddDisplayedGems(100);
+		Player.Command("click CoopMainPopUp(Clone)/fightButton");
+		Player.Command("click fightNowButton");
+		Player.Command("click confirmFightNowButton");
+		Player.RunSeconds(6f);
+		Assert.Equal(100, (int)PlayerSystem.Instance.Gems);
+		Assert.NotEqual(CoopGameManager.GameState.PreGame, State);
+	}
+
+	[Fact]
 	public void LostFightIsRevivedForGemsOnlyWhenThePlayerHasThemOrLeft()
 	{
 		AsCoopPlayer();
@@ -268,6 +295,28 @@ public class ModesCoopTests
 		Player.RunSeconds(6f);
 		Assert.Equal(parts + 3, CustomCreatureManager.Instance.TotalPartLevels);
 		Assert.Equal(0, CoopManager.Instance.UnopenedEventChests);
+	}
+
+	[Fact]
+	public void WinAfterTheEasterMissionIsClaimedStillShowsTheVictoryScreen()
+	{
+		AsCoopPlayer();
+		RunEvent("EASTER2018_COOP");
+		Player.Command("click coopButton");
+		// Its five rounds, each claimed.
+		for (int i = 0; i < 5; i++)
+		{
+			MissionManager.Instance.TriggerMissionObjective(MissionManager.Objective.CoopFragments, 20);
+			Player.Command("click eventChestButton");
+			Player.Command("click claimMissionRewardButton");
+			Player.RunSeconds(3f);
+			Player.Command("click CoopEventChestPopUp(Clone)/closeButton");
+		}
+		Assert.True(MissionManager.Instance.CoopEventMission.IsMissionComplete);
+		Player.Command("click CoopMainPopUp(Clone)/closeButton");
+
+		Fight(true);
+		Assert.True(ModesTests.IsOpen(PopUpType.COOP_BATTLE_WIN));
 	}
 
 	[Fact]
