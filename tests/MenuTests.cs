@@ -141,6 +141,35 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void FacebookAccountOfAnotherPlayerTakesOverAfterARestart()
+	{
+		string first = "menu-fb-" + Guid.NewGuid();
+		Environment.SetEnvironmentVariable("GAME_ACCOUNT", first);
+		Environment.SetEnvironmentVariable("GAME_SERVER_DIR", Directory.CreateTempSubdirectory().FullName);
+		TestGame.StartFromLoadingScreen();
+		Click("settingsMenuButton", "ShowSettingsPopUp", "facebookLoginButton");
+		Player.RunSeconds(2f);
+		Click("gameServiceLoginButton");
+		Player.RunSeconds(2f);
+		string user = MonoSingleton<CloudSaveManager>.Instance.UserId;
+
+		// Another player signed in to the game service, then to the first one's Facebook account.
+		TestGame.Fresh();
+		Environment.SetEnvironmentVariable("GAME_ACCOUNT", "menu-gp-" + Guid.NewGuid());
+		TestGame.StartFromLoadingScreen();
+		Click("settingsMenuButton", "ShowSettingsPopUp", "gameServiceLoginButton");
+		Player.RunSeconds(2f);
+		Assert.NotEqual(user, MonoSingleton<CloudSaveManager>.Instance.UserId);
+		Environment.SetEnvironmentVariable("GAME_ACCOUNT", first);
+		Click("facebookLoginButton");
+		Player.RunSeconds(3f);
+		Shown<RestartPopUp>(PopUpManager.PopUpType.RESTART);
+		Click("RestartPopUp(Clone)/closeButton");
+		TapWhenLoaded();
+		Assert.Equal(user, MonoSingleton<CloudSaveManager>.Instance.UserId);
+	}
+
+	[Fact]
 	public void GermanRestartPlaysLikeAStart()
 	{
 		TestGame.StartFromLoadingScreen();
