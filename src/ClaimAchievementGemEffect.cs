@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -32,11 +33,17 @@ public class ClaimAchievementGemEffect : VisualEffect
 
 	/// <summary>
 	/// PlayEffect only activates the object; enabling fires the burst, and the object switches
-	/// itself off again in the same call.
+	/// itself off again on the next frame.
 	/// </summary>
 	private void OnEnable()
 	{
 		DoExplosionEffect();
+		StartCoroutine(DeactivateNextFrame());
+	}
+
+	private IEnumerator DeactivateNextFrame()
+	{
+		yield return null;
 		base.gameObject.SetActive(false);
 	}
 
