@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class ParticleExplosionEffect : VisualEffect {
@@ -31,13 +32,18 @@ public class ParticleExplosionEffect : VisualEffect {
 	}
 
 	/// <summary>
-	/// Each enable fires the whole burst at once and then disables the object immediately.
+	/// Each enable fires the whole burst at once and then disables the object on the next frame.
 	/// Particles are pooled objects and fly on by themselves. This is why every PlayEffect call
 	/// fires again.
 	/// </summary>
 	void OnEnable () {
 		DoExplosionEffect();
 
+		StartCoroutine(DeactivateNextFrame());
+	}
+
+	IEnumerator DeactivateNextFrame () {
+		yield return null;
 		gameObject.SetActive(false);
 	}
 
