@@ -32,4 +32,31 @@ public class AntiCheatTests
 		TestGame.StartFromLoadingScreen();
 		Assert.Contains("SaveFileEdit", PlayerSystem.Instance.GetCheatAttempts());
 	}
+
+	[Fact]
+	public void SpeedCheckCountsNothingForAnHonestClockOnlineOrOffline()
+	{
+		var detector = new GameObject("SpeedHackDetector").AddComponent<CustomSpeedHackDetector>();
+		detector.threshold = 2;
+		// Frames run as fast as the wall clock, as on a phone, for a few seconds of checks.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (clock.Elapsed.TotalSeconds < 5)
+		{
+			if (Time.realtimeSinceStartup < clock.Elapsed.TotalSeconds) Player.RunFrames(1);
+			else System.Threading.Thread.Sleep(5);
+		}
+		Assert.Equal(0, detector.hacksDetected);
+
+		// Then the server can't be reached for five minutes of play.
+		Parse.ParseClient.Initialize(new Parse.ParseClient.Configuration { Server = "https://unreachable.example/parse" });
+		try
+		{
+			Player.RunSeconds(300f);
+		}
+		finally
+		{
+			Parse.ParseClient.Initialize(new Parse.ParseClient.Configuration());
+		}
+		Assert.Equal(0, detector.hacksDetected);
+	}
 }
