@@ -27,6 +27,19 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void GarnetBulletOfADodgedLobsterHitsTheMonster()
+	{
+		TestGame.StartFromLoadingScreen();
+		var monster = MonsterSystem.Instance.ActiveMonster;
+		Assert.Equal(Monster.State.Alive, monster.CurrentState);
+		BigNumber health = monster.CurrentHealth;
+
+		CreatureSpawnManager.Instance.LaunchGarnetSpecialBullet(monster.GetBodyPosition() + new Vector3(0f, -400f, 0f), Vector3.up, PlayerCreatureSystem.Instance.CreatureSlots[0]);
+		Player.RunSeconds(2f);
+		Assert.True(monster.CurrentHealth < health);
+	}
+
+	[Fact]
 	public void UpgradeAllCreaturesLevelsEveryCrabAndAveragesOnlyTheUnlockedOnes()
 	{
 		var crabs = PlayerCreatureSystem.Instance;
