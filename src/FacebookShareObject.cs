@@ -208,6 +208,7 @@ public class FacebookShareObject : MonoBehaviour
         // The capture is taken before any overlay or camera state changes below.
         Texture2D screenshot = ScreenshotUtils.GetScreenshot(targetCamera, width, height);
         byte[] screenshotBytes = screenshot.EncodeToPNG();
+        Destroy(screenshot);
 
         UIManager.Instance.ShowProcessingOverlay();
         UIManager.Instance.HideBlackOverlay();
