@@ -55,10 +55,10 @@ public static class MathUtils
     {
         var result = new Vector3[pointsInCircumference];
         float anglePerPoint = 360f / pointsInCircumference;
-        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal) * radius;
+        Vector3 firstRadiusPoint = Vector3.Cross(Vector3.forward, normal).normalized * radius;
         if (firstRadiusPoint.sqrMagnitude == 0)
         {
-            firstRadiusPoint = Vector3.Cross(Vector3.up, normal) * radius;
+            firstRadiusPoint = Vector3.Cross(Vector3.up, normal).normalized * radius;
         }
         for (int i = 0; i < pointsInCircumference; i++)
         {
