@@ -211,6 +211,7 @@ public class LaserCrab : MonoBehaviour {
 	public void MoveToSide() {
 		// DOKill also stops the endless sway started by MoveToCenter.
 		thisTransform.DOKill();
+		if (this.currentState == State.Movement) { this.currentState = State.Idle; this.StopBodyAnimation(); }
 		thisTransform.DOLocalMoveX(450, 0.5f);
 	}
 
