@@ -1186,6 +1186,7 @@ public class KingMount : MonoBehaviour {
             return;
         }
         transform.DOKill();
+        if (currentState == State.Movement) { currentState = State.Idle; StopBodyAnimation(); }
         transform.DOLocalMoveY(-1560, 0.5f).OnComplete(() =>
         {
             UpdateButtonYPosToPoint();
