@@ -47,4 +47,21 @@ public class GameFlowTests
 		Assert.Equal(2, player.PrestigeCount);
 		Assert.NotNull(MonsterSystem.Instance.ActiveMonster);
 	}
+
+	[Fact]
+	public void PrestigeKeepsTheCustomCrabsPartBonusesCountedOnce()
+	{
+		var game = TestGame.StartFromLoadingScreen();
+		var customCreatures = MonoSingleton<CustomCreatureManager>.Instance;
+		var stats = MonoSingleton<GlobalStatSystem>.Instance;
+		customCreatures.UnlockPlayerCustomCreature();
+		int damageIncrease = stats.CustomCreatureDamageIncrease;
+		Assert.True(damageIncrease > 0);
+
+		game.Prestige(true);
+		Player.RunSeconds(8f);
+		// Equipping the body it wears applies the parts' bonuses again.
+		customCreatures.EquipPart(customCreatures.GetAllPartsDictionary()[customCreatures.PlayerCustomCreatureData.bodyPartSettings.shortKey]);
+		Assert.Equal(damageIncrease, stats.CustomCreatureDamageIncrease);
+	}
 }
