@@ -82,6 +82,27 @@ public class ModesEventTests
 		Assert.True(MissionManager.Instance.evmevanMiniCrabIdolQuest.MainMission.IsMissionComplete);
 	}
 
+	[Fact]
+	public void BurrowerIdolDoneBeforeAnyPrestigeDoesNotDropAgainPastItsDistance()
+	{
+		IdolQuestManager idols = IdolQuestManager.Instance;
+		PlayerSystem.Instance.IncreaseProgress(460);
+		Player.RunSeconds(3f);
+		MonsterSystem.Instance.ActiveMonster.ReceiveDamage(MonsterSystem.Instance.ActiveMonster.CurrentHealth);
+		Player.RunSeconds(3f);
+		Assert.Equal(IdolQuestManager.IdolQuests.BurrowerCrabIdol, idols.CurrentIdolQuest);
+		foreach (MissionManager.Objective task in new[] { MissionManager.Objective.Clicks, MissionManager.Objective.DepthAdvanced, MissionManager.Objective.FairiesCollected, MissionManager.Objective.AbilitiesUsed, MissionManager.Objective.CrabLevelUpgraded })
+			MissionManager.Instance.TriggerMissionObjective(task, 300);
+		Player.Command("click idolQuestButton");
+		Player.RunSeconds(25f);
+		Assert.True(MissionManager.Instance.burrowerCrabIdolQuest.MainMission.IsMissionComplete);
+
+		// The next kill leaves the finished quest finished.
+		MonsterSystem.Instance.ActiveMonster.ReceiveDamage(MonsterSystem.Instance.ActiveMonster.CurrentHealth);
+		Player.RunSeconds(3f);
+		Assert.Equal(IdolQuestManager.IdolQuests.None, idols.CurrentIdolQuest);
+	}
+
 	// A player past the event's distance after a prestige, in the monthly event the server runs: its
 	// gene phase, then its war phase once that is over, or a new month's war. New sessions start to
 	// see the server's events.
