@@ -158,6 +158,26 @@ public class ProgressionTests
 	}
 
 	[Fact]
+	public void ColossalCrabStackedAfterTheFirstCrabHasGoneIsStillSent()
+	{
+		PastTheTutorials();
+		var nuke = (NukePowerUp)MonoSingleton<PowerUpManager>.Instance.powerUps[0];
+		nuke.Upgrade(1);
+		Player.Command("click skillButtons[0]");
+		// Leaving the normal game stops the ability's clock, while its crab flies on and goes.
+		MonoSingleton<GameManager>.Instance.PauseGame();
+		Player.RunSeconds(3);
+		Assert.True(nuke.IsActive);
+		Assert.False(nuke.crabTransform.gameObject.activeSelf);
+
+		// All Powers stacks every ability: the crab it adds is sent.
+		MonoSingleton<PowerUpManager>.Instance.StackableActivateAllPowerUps();
+		MonoSingleton<GameManager>.Instance.ResumeGame();
+		Player.RunSeconds(1);
+		Assert.True(nuke.crabTransform.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void TalentLearnedFromTheAbilitysDetailsAndResetForFiftyGemsOrRefusedWithFewer()
 	{
 		PastTheTutorials();
