@@ -178,8 +178,10 @@ public class TournamentPopUp : PopUp
 
 	private void ShareButtonClickHandler()
 	{
-		// Reads the player's entry by index without a bounds check, so the ranking list must
-		// already contain it when the share button is pressed.
+		if (!MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex))
+		{
+			return;
+		}
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		MonoSingleton<GameManager>.Instance.ShareFacebookTournamentResult(tournamentRankingData.rank, tournamentRankingData.progress);
 	}
@@ -705,11 +707,15 @@ public class TournamentPopUp : PopUp
 	/// <summary>
 	/// Grants the prize for the player's tier and rank: gems, one random new crystal per crystal
 	/// counted, skill points, a statistic update and trophies. It then resets the tournament and
-	/// plays the reward effect. Unlike UpdateReward, it indexes the ranking list without a bounds
-	/// check.
+	/// plays the reward effect. Like UpdateReward, it does nothing until the ranking list holds the
+	/// player's index.
 	/// </summary>
 	private void ClaimReward()
 	{
+		if (!MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex))
+		{
+			return;
+		}
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		TournamentPrizeSettings prizeSetting = MonoSingleton<TournamentManager>.Instance.GetPrizeSetting(MonoSingleton<TournamentManager>.Instance.PlayerTier, tournamentRankingData.rank);
 		PlayerSystem.Instance.AddGems((int)prizeSetting.gemRewardAmount);
