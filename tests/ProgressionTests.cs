@@ -73,6 +73,31 @@ public class ProgressionTests
 	}
 
 	[Fact]
+	public void BossTimerHintWaitsWhileTheFirstQueenTutorialGuidesThePlayer()
+	{
+		Welcome();
+		var tutorials = MonoSingleton<TutorialManager>.Instance;
+		Gold(new BigNumber(1e6));
+		Player.RunSeconds(1);
+		Player.Command(CrabUpgrade);
+		Assert.True(tutorials.tutorialOverlay.activeSelf);
+
+		// A boss runs out of time while the queen tutorial waits for its tab.
+		player.IncreaseProgress(8);
+		var monster = MonsterSystem.Instance.ActiveMonster;
+		monster.ReceiveDamage(monster.CurrentHealth);
+		Player.RunSeconds(50);
+		Assert.Equal(Monster.Type.Normal, MonsterSystem.Instance.ActiveMonster.type);
+		Assert.True(tutorials.tutorialArrowTransform.gameObject.activeSelf);
+		Assert.False(tutorials.HasFirstBossTimerExpired);
+
+		Player.Command("click uiMenuTabButtons[1]");
+		Player.Command("click scrollableArea/contentContainer/listItemTemplate(Clone)/upgradeButton");
+		Assert.True(tutorials.HasUnlockedFirstQueen);
+		Assert.False(tutorials.tutorialOverlay.activeSelf);
+	}
+
+	[Fact]
 	public void CrabDetailsShowItsEvolutionStages()
 	{
 		PastTheTutorials();
