@@ -13,6 +13,7 @@ public class TestLaunch : MonoBehaviour
     public bool hasLaunch = false;
     private Vector3 initialPos;
     private Quaternion initialRot;
+    private bool hasInitialPose = false;
 
     public int noOfLaunch = 5;
 
@@ -37,10 +38,12 @@ public class TestLaunch : MonoBehaviour
     {
         initialPos = transform.position;
         initialRot = transform.rotation;
+        hasInitialPose = true;
     }
 
     private void Reset()
     {
+        if (!hasInitialPose) return;
         transform.position = this.initialPos;
         transform.rotation = this.initialRot;
     }
