@@ -138,7 +138,7 @@ public class BuySkinPopUp : OptionPopUp
 
 	public override void HidePopUp(bool isSilent = false)
 	{
-		base.HidePopUp();
+		base.HidePopUp(isSilent);
 		if (currentGemsText != null)
 		{
 			PlayerSystem.Instance.OnDisplayedGemsUpdated -= UpdateCurrentGems;
