@@ -73,6 +73,31 @@ public class ProgressionTests
 	}
 
 	[Fact]
+	public void BossTimerHintWaitsWhileTheFirstQueenTutorialGuidesThePlayer()
+	{
+		Welcome();
+		var tutorials = MonoSingleton<TutorialManager>.Instance;
+		Gold(new BigNumber(1e6));
+		Player.RunSeconds(1);
+		Player.Command(CrabUpgrade);
+		Assert.True(tutorials.tutorialOverlay.activeSelf);
+
+		// A boss runs out of time while the queen tutorial waits for its tab.
+		player.IncreaseProgress(8);
+		var monster = MonsterSystem.Instance.ActiveMonster;
+		monster.ReceiveDamage(monster.CurrentHealth);
+		Player.RunSeconds(50);
+		Assert.Equal(Monster.Type.Normal, MonsterSystem.Instance.ActiveMonster.type);
+		Assert.True(tutorials.tutorialArrowTransform.gameObject.activeSelf);
+		Assert.False(tutorials.HasFirstBossTimerExpired);
+
+		Player.Command("click uiMenuTabButtons[1]");
+		Player.Command("click scrollableArea/contentContainer/listItemTemplate(Clone)/upgradeButton");
+		Assert.True(tutorials.HasUnlockedFirstQueen);
+		Assert.False(tutorials.tutorialOverlay.activeSelf);
+	}
+
+	[Fact]
 	public void CrabDetailsShowItsEvolutionStages()
 	{
 		PastTheTutorials();
@@ -155,6 +180,26 @@ public class ProgressionTests
 		Player.Command("click skillButtons[2]");
 		Player.RunSeconds(2);
 		Assert.True(damage >= PlayerCreatureSystem.Instance.AverageDamage * 0.5f);
+	}
+
+	[Fact]
+	public void ColossalCrabStackedAfterTheFirstCrabHasGoneIsStillSent()
+	{
+		PastTheTutorials();
+		var nuke = (NukePowerUp)MonoSingleton<PowerUpManager>.Instance.powerUps[0];
+		nuke.Upgrade(1);
+		Player.Command("click skillButtons[0]");
+		// Leaving the normal game stops the ability's clock, while its crab flies on and goes.
+		MonoSingleton<GameManager>.Instance.PauseGame();
+		Player.RunSeconds(3);
+		Assert.True(nuke.IsActive);
+		Assert.False(nuke.crabTransform.gameObject.activeSelf);
+
+		// All Powers stacks every ability: the crab it adds is sent.
+		MonoSingleton<PowerUpManager>.Instance.StackableActivateAllPowerUps();
+		MonoSingleton<GameManager>.Instance.ResumeGame();
+		Player.RunSeconds(1);
+		Assert.True(nuke.crabTransform.gameObject.activeSelf);
 	}
 
 	[Fact]
