@@ -109,16 +109,15 @@ public class Creature : MonoBehaviour
 		if (isMoveEnabled)
 		{
 			Vector3 up = thisTransform.up;
-			float num = 1f;
 			// Speed is FinalSpeed, or moveSpeed when there is no slot, ×2 ×
 			// variableSpeedMultiplier. For example, FinalSpeed 4 gives 8 units/s and a clip at
 			// 8/2×0.05 = 0.2 fps.
-			num = ((OriginCreatureSlot == null) ? (moveSpeed * 2f * variableSpeedMultiplier) : (OriginCreatureSlot.FinalSpeed * 2f * variableSpeedMultiplier));
+			float speed = ((OriginCreatureSlot == null) ? (moveSpeed * SPEED_MULTIPLIER * variableSpeedMultiplier) : (OriginCreatureSlot.FinalSpeed * SPEED_MULTIPLIER * variableSpeedMultiplier));
 			if (animator != null)
 			{
-				animator.ClipFps = num / 2f * 0.05f;
+				animator.ClipFps = speed / SPEED_MULTIPLIER * CLIP_FPS_MULTIPLIER;
 			}
-			up *= num;
+			up *= speed;
 			thisTransform.position += up * Time.deltaTime;
 		}
 	}
@@ -128,8 +127,8 @@ public class Creature : MonoBehaviour
 		// Atan2(dx, dy) gives degrees clockwise from +Y. It is negated for a counterclockwise Z
 		// rotation so that up faces the target. A target straight right gives 90°, a rotation of
 		// -90°, and up becomes +X.
-		float num = Mathf.Atan2(targetPosition.x - thisTransform.position.x, targetPosition.y - thisTransform.position.y) * 57.29578f;
-		thisTransform.rotation = Quaternion.AngleAxis(0f - num, Vector3.forward);
+		float angle = Mathf.Atan2(targetPosition.x - thisTransform.position.x, targetPosition.y - thisTransform.position.y) * 57.29578f;
+		thisTransform.rotation = Quaternion.AngleAxis(0f - angle, Vector3.forward);
 	}
 
 	public void Die()
@@ -237,45 +236,43 @@ public class Creature : MonoBehaviour
 	/// </summary>
 	public void DealDamage(Monster monster)
 	{
-		bool flag = false;
-		BigNumber bigNumber = OriginCreatureSlot.FinalDamage;
-		flag = RandomEx.Chance(OriginCreatureSlot.FinalCriticalChance);
-		if (flag)
+		BigNumber damage = OriginCreatureSlot.FinalDamage;
+		bool isCritical = RandomEx.Chance(OriginCreatureSlot.FinalCriticalChance);
+		if (isCritical)
 		{
-			float num = 0f;
-			bigNumber = bigNumber * (OriginCreatureSlot.FinalCriticalDamageMultiplier + num) + OriginCreatureSlot.FinalCriticalExtraDamage;
+			damage = damage * OriginCreatureSlot.FinalCriticalDamageMultiplier + OriginCreatureSlot.FinalCriticalExtraDamage;
 			CriticalShakeCamera();
 			MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedCriticals, 1.0);
 		}
 		if (currentState == State.Bomb)
 		{
-			bigNumber *= OriginCreatureSlot.SelfDestruct / 100f;
+			damage *= OriginCreatureSlot.SelfDestruct / 100f;
 		}
 		if (hasBubbleShield)
 		{
-			bigNumber *= GetBubbleShieldMultiplier();
+			damage *= GetBubbleShieldMultiplier();
 		}
 		if (isMutated)
 		{
-			bigNumber *= 2f;
+			damage *= 2f;
 		}
 		if (monster.type == Monster.Type.Boss || monster.type == Monster.Type.DailyBoss || monster.type == Monster.Type.GoldenBoss || monster.type == Monster.Type.MiniBoss || monster.type == Monster.Type.CoopBoss)
 		{
 			if (OriginCreatureSlot.FinalDamageVsBossMultiplier > 1f)
 			{
-				bigNumber *= OriginCreatureSlot.FinalDamageVsBossMultiplier;
+				damage *= OriginCreatureSlot.FinalDamageVsBossMultiplier;
 			}
 		}
-		BigNumber bigNumber2 = monster.ReceiveDamage(bigNumber);
+		BigNumber damageTaken = monster.ReceiveDamage(damage);
 		// A number is shown only when the monster reports positive damage taken.
-		if (bigNumber2 > BigNumber.ZERO)
+		if (damageTaken > BigNumber.ZERO)
 		{
-			MonoSingleton<UIManager>.Instance.DisplayDamageNumber(bigNumber2, thisTransform.position, flag);
+			MonoSingleton<UIManager>.Instance.DisplayDamageNumber(damageTaken, thisTransform.position, isCritical);
 		}
 		switch (currentState)
 		{
 		case State.Alive:
-			if (flag)
+			if (isCritical)
 			{
 				MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.CRAB_CRITICAL_HIT);
 			}
@@ -289,12 +286,12 @@ public class Creature : MonoBehaviour
 			break;
 		}
 		// Gold on a critical goes only to non-clone crabs in Normal state, and is at least 1.
-		if (MonoSingleton<GameManager>.Instance.CurrentGameState == GameManager.GameState.Normal && !isClone && flag && OriginCreatureSlot.CreatureFamily == Family.Crab && MonoSingleton<GlobalStatSystem>.Instance.EmeraldSpecialSkillGoldOnCritical > 0)
+		if (MonoSingleton<GameManager>.Instance.CurrentGameState == GameManager.GameState.Normal && !isClone && isCritical && OriginCreatureSlot.CreatureFamily == Family.Crab && MonoSingleton<GlobalStatSystem>.Instance.EmeraldSpecialSkillGoldOnCritical > 0)
 		{
-			BigNumber bigNumber3 = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (MonoSingleton<GlobalStatSystem>.Instance.EmeraldSpecialSkillGoldOnCritical / 100f);
-			bigNumber3 = BigNumber.Max(bigNumber3, BigNumber.ONE);
-			PlayerSystem.Instance.AddGold(bigNumber3);
-			MonoSingleton<CoinManager>.Instance.CreateCoinDrop(bigNumber3, thisTransform.position, MonoSingleton<CoinManager>.Instance.coinDropArea.GetRandomPosition());
+			BigNumber criticalGold = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (MonoSingleton<GlobalStatSystem>.Instance.EmeraldSpecialSkillGoldOnCritical / 100f);
+			criticalGold = BigNumber.Max(criticalGold, BigNumber.ONE);
+			PlayerSystem.Instance.AddGold(criticalGold);
+			MonoSingleton<CoinManager>.Instance.CreateCoinDrop(criticalGold, thisTransform.position, MonoSingleton<CoinManager>.Instance.coinDropArea.GetRandomPosition());
 		}
 		Die();
 		MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.Creature_Hit, thisTransform.position, Quaternion.LookRotation(thisTransform.position - monster.GetBodyPosition()));
@@ -386,14 +383,14 @@ public class Creature : MonoBehaviour
 		}
 		if (OriginCreatureSlot.Thorn > 0)
 		{
-			BigNumber bigNumber = OriginCreatureSlot.FinalDamage;
-			bigNumber *= OriginCreatureSlot.Thorn / 100f;
-			if (bigNumber >= BigNumber.ONE)
+			BigNumber thornDamage = OriginCreatureSlot.FinalDamage;
+			thornDamage *= OriginCreatureSlot.Thorn / 100f;
+			if (thornDamage >= BigNumber.ONE)
 			{
-				BigNumber bigNumber2 = MonsterSystem.Instance.ActiveMonster.ReceiveDamage(bigNumber);
-				if (bigNumber2 > BigNumber.ZERO)
+				BigNumber damageTaken = MonsterSystem.Instance.ActiveMonster.ReceiveDamage(thornDamage);
+				if (damageTaken > BigNumber.ZERO)
 				{
-					MonoSingleton<UIManager>.Instance.DisplayDamageNumber(bigNumber2, thisTransform.position);
+					MonoSingleton<UIManager>.Instance.DisplayDamageNumber(damageTaken, thisTransform.position);
 				}
 				MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.SHADOW_SWARM_COUNTER);
 			}
@@ -487,15 +484,15 @@ public class Creature : MonoBehaviour
 			isMutated = true;
 			if (OriginCreatureSlot.CreatureType == UpgradeSystem.CreatureUpgradeType.PlayerCreature)
 			{
-				GameObject gameObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("Smokescreen_Mutated").RequestObject();
-				AttachEffect("Smokescreen_Mutated", gameObject.GetComponent<AttachedEffect>(), followRotation: true);
-				gameObject.SetActive(value: true);
+				GameObject smokeObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("Smokescreen_Mutated").RequestObject();
+				AttachEffect("Smokescreen_Mutated", smokeObject.GetComponent<AttachedEffect>(), followRotation: true);
+				smokeObject.SetActive(value: true);
 			}
 			else
 			{
-				GameObject gameObject2 = MonoSingleton<ObjectPoolManager>.Instance.GetPool("Smokescreen_Mutated_Queen").RequestObject();
-				AttachEffect("Smokescreen_Mutated_Queen", gameObject2.GetComponent<AttachedEffect>(), followRotation: true);
-				gameObject2.SetActive(value: true);
+				GameObject smokeObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("Smokescreen_Mutated_Queen").RequestObject();
+				AttachEffect("Smokescreen_Mutated_Queen", smokeObject.GetComponent<AttachedEffect>(), followRotation: true);
+				smokeObject.SetActive(value: true);
 			}
 		}
 	}
