@@ -20,7 +20,7 @@ public class CoinManager : MonoSingleton<CoinManager> {
     private ObjectPool relicPool;
     private ObjectPool coinParticlePool;
 
-    private BigNumber pooledGoldAmount = default(BigNumber);
+    private BigNumber pooledGoldAmount;
 
     public void StartGame() {
         coinPool = ObjectPoolManager.Instance.GetPool("Coin");
@@ -34,17 +34,16 @@ public class CoinManager : MonoSingleton<CoinManager> {
     }
 
     public void CreateCoinExplosion(BigNumber totalAmount, int numberOfCoins, Vector3? spawnPosition = null) {
-        BigNumber t = totalAmount;
-        t = BigNumber.Round(t);
+        BigNumber roundedTotal = BigNumber.Round(totalAmount);
         // Capping the count at the rounded total keeps every coin worth at least one.
-        if (numberOfCoins > t) {
-            numberOfCoins = t.ToInt32();
+        if (numberOfCoins > roundedTotal) {
+            numberOfCoins = roundedTotal.ToInt32();
         }
         // The total is split evenly and the remainder is spread one unit at a time. For example,
-        // 10 over 3 coins gives c = 3 and d = 1, so the coins are worth 4, 3 and 3.
-        BigNumber c = BigNumber.Floor(t / numberOfCoins);
-        BigNumber d = BigNumber.Round(t - c * numberOfCoins);
-        int extraCoinCount = d.ToInt32();
+        // 10 over 3 coins gives amountPerCoin = 3 and remainder = 1, so the coins are worth 4, 3 and 3.
+        BigNumber amountPerCoin = BigNumber.Floor(roundedTotal / numberOfCoins);
+        BigNumber remainder = BigNumber.Round(roundedTotal - amountPerCoin * numberOfCoins);
+        int extraCoinCount = remainder.ToInt32();
         BigNumber currentCoinAmount = new BigNumber();
 
         for (int i = 0; i < numberOfCoins; i++) {
@@ -56,7 +55,7 @@ public class CoinManager : MonoSingleton<CoinManager> {
                 currentCoinAmount = BigNumber.ZERO;
             }
             // With no spawn position given, each coin starts at its own random point.
-            CreateCoinDrop(c + currentCoinAmount, spawnPosition == null ? coinSpawnArea.GetRandomPosition() : spawnPosition.Value, endPosition);
+            CreateCoinDrop(amountPerCoin + currentCoinAmount, spawnPosition == null ? coinSpawnArea.GetRandomPosition() : spawnPosition.Value, endPosition);
         }
     }
 
@@ -148,14 +147,13 @@ public class CoinManager : MonoSingleton<CoinManager> {
     }
 
     public void CreateCoinParticleExplosion(BigNumber totalAmount, int numberOfCoins, Vector3 originPosition, float explosionForce, float explosionForceVariance, float startAngle = 0, float endAngle = 360) {
-        BigNumber t = totalAmount;
-        t = BigNumber.Round(t);
-        if (numberOfCoins > t) {
-            numberOfCoins = t.ToInt32();
+        BigNumber roundedTotal = BigNumber.Round(totalAmount);
+        if (numberOfCoins > roundedTotal) {
+            numberOfCoins = roundedTotal.ToInt32();
         }
-        BigNumber c = BigNumber.Floor(t / numberOfCoins);
-        BigNumber d = BigNumber.Round(t - c * numberOfCoins);
-        int extraCoinCount = d.ToInt32();
+        BigNumber amountPerCoin = BigNumber.Floor(roundedTotal / numberOfCoins);
+        BigNumber remainder = BigNumber.Round(roundedTotal - amountPerCoin * numberOfCoins);
+        int extraCoinCount = remainder.ToInt32();
         BigNumber currentCoinAmount = new BigNumber();
 
         for (int i = 0; i < numberOfCoins; i++) {
@@ -169,10 +167,10 @@ public class CoinManager : MonoSingleton<CoinManager> {
             var sprite = coinObject.GetComponent<tk2dBaseSprite>();
             sprite.SetSprite(randomCoinSprite.Choice());
 
-            Transform t2 = coinObject.transform;
-            t2.localEulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(0f, 360f));
-            t2.position = originPosition;
-            coinObject.GetComponent<CoinParticle>().amount = c + currentCoinAmount;
+            Transform coinTransform = coinObject.transform;
+            coinTransform.localEulerAngles = new Vector3(0, 0, UnityEngine.Random.Range(0f, 360f));
+            coinTransform.position = originPosition;
+            coinObject.GetComponent<CoinParticle>().amount = amountPerCoin + currentCoinAmount;
 
             // Setup Diffusion Particle
             var particle = coinObject.GetComponent<ExplosionParticle>();
