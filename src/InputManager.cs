@@ -85,11 +85,11 @@ public class InputManager : MonoSingleton<InputManager> {
 
 			// The tapper effect follows the first finger every frame.
 			if(Input.touchCount > 0) {
-				Vector2 temp = Input.touches[0].position;
-				Vector3 temptap = mainCamera.ScreenToWorldPoint(new Vector3(temp.x, temp.y, 0));
+				Vector2 touchPosition = Input.touches[0].position;
+				Vector3 worldTapPosition = mainCamera.ScreenToWorldPoint(new Vector3(touchPosition.x, touchPosition.y, 0));
 				// Depth is taken from the tap collider so the tap lies in its plane.
-				temptap.z = tapCollider.transform.position.z;
-				MonoSingleton<EffectsManager>.Instance.GetSceneEffect(EffectsManager.Effects.TapperCrab).transform.position = temptap;
+				worldTapPosition.z = tapCollider.transform.position.z;
+				MonoSingleton<EffectsManager>.Instance.GetSceneEffect(EffectsManager.Effects.TapperCrab).transform.position = worldTapPosition;
 			}
 
 			// autoTapCooldown must be above zero, or the loop below never ends. The loop makes up
@@ -107,18 +107,18 @@ public class InputManager : MonoSingleton<InputManager> {
 						isAutoTapStarted = true;
 					}
 					while(previousAutoTapTime + autoTapCooldown <= Time.time) {
-						Vector2 temp = Input.touches[0].position;
+						Vector2 touchPosition = Input.touches[0].position;
 
-						Vector3 temptap = mainCamera.ScreenToWorldPoint(new Vector3(temp.x, temp.y, 0));
-						temptap.z = tapCollider.transform.position.z;
+						Vector3 worldTapPosition = mainCamera.ScreenToWorldPoint(new Vector3(touchPosition.x, touchPosition.y, 0));
+						worldTapPosition.z = tapCollider.transform.position.z;
 
-						Vector3 tempuitap = uiCamera.ScreenToWorldPoint(new Vector3(temp.x, temp.y, 50));
+						Vector3 uiTapPosition = uiCamera.ScreenToWorldPoint(new Vector3(touchPosition.x, touchPosition.y, 50));
 
-						MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.SpecialPowerUp_AutoTap, tempuitap);
+						MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.SpecialPowerUp_AutoTap, uiTapPosition);
 
 						MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedClicks, 1);
 						if(OnTap != null) {
-							OnTap(temptap);
+							OnTap(worldTapPosition);
 						}
 
 						previousAutoTapTime += autoTapCooldown;
