@@ -29,20 +29,20 @@ public class DropsManager : MonoSingleton<DropsManager>
     private void GameManagerGameResumedHandler()
     {
          // Copied so Resume can add or remove drops without breaking the loop.
-         List<Drop> list = new  List<Drop>(allActiveDrops);
-        for (int i = 0; i < list.Count; i++)
+         List<Drop> drops = new  List<Drop>(allActiveDrops);
+        for (int i = 0; i < drops.Count; i++)
         {
-            list[i].Resume();
+            drops[i].Resume();
         }
     }
 
     private void GameManagerGamePausedHandler()
     {
          // Copied so Pause can add or remove drops without breaking the loop.
-         List<Drop> list = new  List<Drop>(allActiveDrops);
-        for (int i = 0; i < list.Count; i++)
+         List<Drop> drops = new  List<Drop>(allActiveDrops);
+        for (int i = 0; i < drops.Count; i++)
         {
-            list[i].Pause();
+            drops[i].Pause();
         }
     }
 
@@ -51,11 +51,11 @@ public class DropsManager : MonoSingleton<DropsManager>
         Vector2 point = new Vector2(tapPosition.x, tapPosition.y);
         // Only colliders with z between -1 and 1 are found. Every collider on dropsLayerMask needs
         // a Drop component.
-        int num = Physics2D.OverlapCircleNonAlloc(point, pickUpRadius, dropsCollider, dropsLayerMask.value, -1f, 1f);
-        for (int i = 0; i < num && i < dropsCollider.Length; i++)
+        int hitCount = Physics2D.OverlapCircleNonAlloc(point, pickUpRadius, dropsCollider, dropsLayerMask.value, -1f, 1f);
+        for (int i = 0; i < hitCount && i < dropsCollider.Length; i++)
         {
-            Drop component = dropsCollider[i].GetComponent<Drop>();
-            component.PickUp(tapPosition);
+            Drop drop = dropsCollider[i].GetComponent<Drop>();
+            drop.PickUp(tapPosition);
             // Cleared so the buffer holds no reference to a picked-up drop.
             dropsCollider[i] = null;
         }
@@ -96,9 +96,8 @@ public class DropsManager : MonoSingleton<DropsManager>
     {
         // Iterates a copy since Kill may call RemoveDrop. The list is cleared afterwards either
         // way.
-        Drop[] array = allActiveDrops.ToArray();
-        Drop[] array2 = array;
-        foreach (Drop drop in array2)
+        Drop[] drops = allActiveDrops.ToArray();
+        foreach (Drop drop in drops)
         {
             drop.Kill();
         }
