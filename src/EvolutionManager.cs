@@ -38,7 +38,7 @@ public class EvolutionManager : MonoSingleton<EvolutionManager>, ISaveGameDataHa
 		for (int i = 0; i < PlayerCreatureSystem.Instance.CreatureSlots.Length; i++)
 		{
 			PlayerCreatureSlot playerCreatureSlot = (PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[i];
-			Dictionary<string, EvolutionCreatureInfo> dictionary = new Dictionary<string, EvolutionCreatureInfo>();
+			Dictionary<string, EvolutionCreatureInfo> evolutionCounter = new Dictionary<string, EvolutionCreatureInfo>();
 			EvolutionCreatureInfo value = new EvolutionCreatureInfo
 			{
 				creatureData = playerCreatureSlot.BaseSetting.creatureData,
@@ -48,8 +48,8 @@ public class EvolutionManager : MonoSingleton<EvolutionManager>, ISaveGameDataHa
 			// The base creature starts at count 1 in evolutionList only. It is never in the slot
 			// counter, so it adds nothing to GetSlotEvolutionCount and is not picked for gilding.
 			evolutionList.Add(playerCreatureSlot.BaseSetting.creatureData.shortKey, value);
-			InitEvolutionCounterRecursive(ref dictionary, ((PlayerCreatureSlotBaseSetting)playerCreatureSlot.BaseSetting).evolutions, i);
-			evolutionCounterList[i] = dictionary;
+			InitEvolutionCounterRecursive(ref evolutionCounter, ((PlayerCreatureSlotBaseSetting)playerCreatureSlot.BaseSetting).evolutions, i);
+			evolutionCounterList[i] = evolutionCounter;
 		}
 		SaveGameSystem.Instance.RegisterSaveGameData("Evolution", this);
 	}
@@ -92,43 +92,43 @@ public class EvolutionManager : MonoSingleton<EvolutionManager>, ISaveGameDataHa
 
 	public void RecordEvolution(int slotIndex, EvolutionData evolutionData)
 	{
-		Dictionary<string, EvolutionCreatureInfo> dictionary = evolutionCounterList[slotIndex];
-		if (dictionary.ContainsKey(evolutionData.creatureData.shortKey))
+		Dictionary<string, EvolutionCreatureInfo> evolutionCounter = evolutionCounterList[slotIndex];
+		if (evolutionCounter.ContainsKey(evolutionData.creatureData.shortKey))
 		{
-			dictionary[evolutionData.creatureData.shortKey].evolutionCount++;
+			evolutionCounter[evolutionData.creatureData.shortKey].evolutionCount++;
 			// Runs before the statistics below so bonus stats match the new count.
 			ReapplyStats();
-			if (dictionary[evolutionData.creatureData.shortKey].evolutionCount == 1)
+			if (evolutionCounter[evolutionData.creatureData.shortKey].evolutionCount == 1)
 			{
-				dictionary[evolutionData.creatureData.shortKey].isNewEvolution = true;
+				evolutionCounter[evolutionData.creatureData.shortKey].isNewEvolution = true;
 			}
 		}
 		int currentTier = ((PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[slotIndex]).CurrentTier;
-		bool flag = false;
-		string text = string.Empty;
+		bool isNewHighestTier = false;
+		string tierEventName = string.Empty;
 		switch (PlayerCreatureSystem.Instance.CreatureSlots[slotIndex].CreatureFamily)
 		{
 		case Creature.Family.Krill:
 			MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestAmethystEvolutions, GetSlotEvolutionCount(slotIndex));
-			flag = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestAmethystEvolutionTier, currentTier);
+			isNewHighestTier = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestAmethystEvolutionTier, currentTier);
 			// Tier is padded to two digits, e.g. tier 7 gives "T07".
-			text = "Evolutions:HighestTier:AmethystT" + currentTier.ToString("D2");
+			tierEventName = "Evolutions:HighestTier:AmethystT" + currentTier.ToString("D2");
 			break;
 		case Creature.Family.Crab:
 			MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestEmeraldEvolutions, GetSlotEvolutionCount(slotIndex));
-			flag = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestEmeraldEvolutionTier, currentTier);
-			text = "Evolutions:HighestTier:EmeraldT" + currentTier.ToString("D2");
+			isNewHighestTier = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestEmeraldEvolutionTier, currentTier);
+			tierEventName = "Evolutions:HighestTier:EmeraldT" + currentTier.ToString("D2");
 			break;
 		case Creature.Family.Lobster:
 			MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestGarnetEvolutions, GetSlotEvolutionCount(slotIndex));
-			flag = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestGarnetEvolutionTier, currentTier);
-			text = "Evolutions:HighestTier:GarnetT" + currentTier.ToString("D2");
+			isNewHighestTier = MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestGarnetEvolutionTier, currentTier);
+			tierEventName = "Evolutions:HighestTier:GarnetT" + currentTier.ToString("D2");
 			break;
 		}
 		// The tier event is sent only when UpdateStatistic reports a change.
-		if (flag)
+		if (isNewHighestTier)
 		{
-			GameAnalyticsSDK.GameAnalytics.NewDesignEvent(text);
+			GameAnalyticsSDK.GameAnalytics.NewDesignEvent(tierEventName);
 		}
 		GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Evolutions:Choice:" + evolutionData.analyticsName);
 	}
@@ -146,16 +146,16 @@ public class EvolutionManager : MonoSingleton<EvolutionManager>, ISaveGameDataHa
 	/// </summary>
 	public int GetSlotEvolutionCount(int slotIndex)
 	{
-		Dictionary<string, EvolutionCreatureInfo> dictionary = evolutionCounterList[slotIndex];
-		int num = 0;
-		foreach (KeyValuePair<string, EvolutionCreatureInfo> item in dictionary)
+		Dictionary<string, EvolutionCreatureInfo> evolutionCounter = evolutionCounterList[slotIndex];
+		int reachedCount = 0;
+		foreach (KeyValuePair<string, EvolutionCreatureInfo> item in evolutionCounter)
 		{
 			if (item.Value.evolutionCount > 0)
 			{
-				num++;
+				reachedCount++;
 			}
 		}
-		return num;
+		return reachedCount;
 	}
 
 	public int GetSlotTotalEvolutionCount(int slotIndex)
