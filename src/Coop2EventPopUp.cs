@@ -61,17 +61,17 @@ public class Coop2EventPopUp : PopUp
 			// One row per target. The rewards array must be at least as long as targets.
 			for (int i = 0; i < coop2EventMission.Data.targets.Length; i++)
 			{
-				GameObject gameObject = Object.Instantiate(missionItemPrefab);
-				gameObject.transform.SetParent(scrollableContentParent);
-				gameObject.transform.localPosition = new Vector3(480f, (float)(i + 1) * -270f + -105f, 0f);
-				EventMissionItem component = gameObject.GetComponent<EventMissionItem>();
-				component.Init(coop2EventMission.Data.rewards[i], (int)coop2EventMission.Data.targets[i], i);
-				component.OnClaimButtonClicked += MissionItemClaimButtonClickedHandler;
-				eventMissionItemList.Add(component);
+				GameObject missionItemObject = Object.Instantiate(missionItemPrefab);
+				missionItemObject.transform.SetParent(scrollableContentParent);
+				missionItemObject.transform.localPosition = new Vector3(480f, (i + 1) * -ITEM_GAP + OFFSET_Y, 0f);
+				EventMissionItem missionItem = missionItemObject.GetComponent<EventMissionItem>();
+				missionItem.Init(coop2EventMission.Data.rewards[i], (int)coop2EventMission.Data.targets[i], i);
+				missionItem.OnClaimButtonClicked += MissionItemClaimButtonClickedHandler;
+				eventMissionItemList.Add(missionItem);
 			}
-			backgroundLine.SetDimensionY((float)coop2EventMission.Data.targets.Length * 270f);
+			backgroundLine.SetDimensionY(coop2EventMission.Data.targets.Length * ITEM_GAP);
 			// One extra gap beyond the rows, to leave room below the last row.
-			rewardsScrollableArea.ContentLength = (float)(coop2EventMission.Data.targets.Length + 1) * 270f;
+			rewardsScrollableArea.ContentLength = (coop2EventMission.Data.targets.Length + 1) * ITEM_GAP;
 			UpdateMission();
 			return true;
 		}
@@ -181,7 +181,7 @@ public class Coop2EventPopUp : PopUp
 	{
 		MissionManager.Mission coop2EventMission = MonoSingleton<MissionManager>.Instance.Coop2EventMission;
 		// Index of the last target reached, or -1 if none has been reached.
-		int num = -1;
+		int lastReachedIndex = -1;
 		for (int i = 0; i < eventMissionItemList.Count; i++)
 		{
 			if (coop2EventMission.CurrentProgress < (int)coop2EventMission.Data.targets[i])
@@ -197,25 +197,25 @@ public class Coop2EventPopUp : PopUp
 			{
 				eventMissionItemList[i].SetStateClaimed();
 			}
-			num = i;
+			lastReachedIndex = i;
 		}
-		float y = (float)(num + 1) * -270f + -105f;
+		float y = (lastReachedIndex + 1) * -ITEM_GAP + OFFSET_Y;
 		// Between two targets the indicator is interpolated. For targets [100, 300] and progress
 		// 200, y = -375 - 100/200 × 270 = -510. Once every target is reached it rests on the last
 		// row.
-		if (num < eventMissionItemList.Count - 1)
+		if (lastReachedIndex < eventMissionItemList.Count - 1)
 		{
-			float num2 = 0f;
-			if (num >= 0)
+			float previousTarget = 0f;
+			if (lastReachedIndex >= 0)
 			{
-				num2 = (int)coop2EventMission.Data.targets[num];
+				previousTarget = (int)coop2EventMission.Data.targets[lastReachedIndex];
 			}
-			y -= (float)(coop2EventMission.CurrentProgress - (int)num2) / ((float)(int)coop2EventMission.Data.targets[num + 1] - num2) * 270f;
+			y -= (float)(coop2EventMission.CurrentProgress - (int)previousTarget) / ((float)(int)coop2EventMission.Data.targets[lastReachedIndex + 1] - previousTarget) * ITEM_GAP;
 		}
 		currentProgressIndicatorTransform.SetLocalPositionY(y);
 		// The highlight runs from the top to the indicator. At y = -510 its height is 510 - 105 =
 		// 405.
-		highlightLine.SetDimensionY(-y + -105f);
+		highlightLine.SetDimensionY(-y + OFFSET_Y);
 		currentProgressAmountText.SetText(coop2EventMission.CurrentProgress.ToString());
 	}
 
@@ -236,19 +236,19 @@ public class Coop2EventPopUp : PopUp
 	private void ScrollToLatest()
 	{
 		MissionManager.Mission coop2EventMission = MonoSingleton<MissionManager>.Instance.Coop2EventMission;
-		int num = 0;
+		int firstUnclaimedIndex = 0;
 		// Finds the first unclaimed reward. If all are claimed, it scrolls to the top.
 		for (int i = 0; i < coop2EventMission.RewardsClaimed.Length; i++)
 		{
 			if (!coop2EventMission.RewardsClaimed[i])
 			{
-				num = i;
+				firstUnclaimedIndex = i;
 				break;
 			}
 		}
-		float num2 = rewardsScrollableArea.ContentLength - rewardsScrollableArea.VisibleAreaLength;
-		float num3 = (float)num * 270f;
+		float scrollRange = rewardsScrollableArea.ContentLength - rewardsScrollableArea.VisibleAreaLength;
+		float rowOffset = firstUnclaimedIndex * ITEM_GAP;
 		// The scroll value is a fraction of the scrollable range, derived from the row offset.
-		rewardsScrollableArea.Value = num3 / num2;
+		rewardsScrollableArea.Value = rowOffset / scrollRange;
 	}
 }
