@@ -82,18 +82,18 @@ public class CoopEventChestPopUp : CoopChestPopUp
 		// the last amount alone sets the particle count.
 		if (coopEventMission.IsTargetComplete)
 		{
-			int num = 0;
+			int eventChestCount = 0;
 			for (int i = 0; i < coopEventMission.Rewards.Length; i++)
 			{
 				RewardData rewardData = MonoSingleton<RewardManager>.Instance.GiveReward(coopEventMission.Rewards[i]);
 				switch (rewardData.type)
 				{
 				case RewardItemData.RewardType.EventChest:
-					num = rewardData.amount;
+					eventChestCount = rewardData.amount;
 					break;
 				}
 			}
-			PlayEventChestParticleEffect(num, claimMissionRewardButton.transform.position);
+			PlayEventChestParticleEffect(eventChestCount, claimMissionRewardButton.transform.position);
 			coopEventMission.Complete();
 			EventsManager.Event eventByEventCode = MonoSingleton<EventsManager>.Instance.GetEventByEventCode("EASTER2018_COOP");
 			if (eventByEventCode != null)
@@ -254,18 +254,18 @@ public class CoopEventChestPopUp : CoopChestPopUp
 		// event pool and the given start position.
 		for (int i = 0; i < particleCount; i++)
 		{
-			GameObject gameObject = pool.RequestObject();
-			ExplosionParticle component = gameObject.GetComponent<ExplosionParticle>();
-			component.transform.position = startPosition;
-			component.SetTarget(chestAlertObject.transform);
+			GameObject particleObject = pool.RequestObject();
+			ExplosionParticle particle = particleObject.GetComponent<ExplosionParticle>();
+			particle.transform.position = startPosition;
+			particle.SetTarget(chestAlertObject.transform);
 			Quaternion rotation = Quaternion.AngleAxis(UnityEngine.Random.Range(startAngle, endAngle), Vector3.forward);
 			Vector3 up = rotation * Vector3.up;
-			component.SetExplosion(up, explosionForce + UnityEngine.Random.Range(0f - explosionForceVariance, explosionForceVariance));
-			component.OnTargetReached += Particle_OnTargetReached;
-			float num = UnityEngine.Random.Range(1f, 3f);
-			float duration = num * UnityEngine.Random.Range(0.5f, 1f);
-			component.transform.DOLocalRotate(new Vector3(0f, 0f, 360f * num * (float)RandomEx.Sign()), duration, RotateMode.LocalAxisAdd).SetEase(Ease.OutCubic);
-			gameObject.SetActive(true);
+			particle.SetExplosion(up, explosionForce + UnityEngine.Random.Range(0f - explosionForceVariance, explosionForceVariance));
+			particle.OnTargetReached += Particle_OnTargetReached;
+			float turns = UnityEngine.Random.Range(1f, 3f);
+			float duration = turns * UnityEngine.Random.Range(0.5f, 1f);
+			particle.transform.DOLocalRotate(new Vector3(0f, 0f, 360f * turns * RandomEx.Sign()), duration, RotateMode.LocalAxisAdd).SetEase(Ease.OutCubic);
+			particleObject.SetActive(true);
 		}
 	}
 }
