@@ -156,29 +156,29 @@ public class ClaimMissionGemEffect : VisualEffect
 		{
 			sequence.InsertCallback(insertTime, delegate
 			{
-				ObjectPool pool2 = MonoSingleton<ObjectPoolManager>.Instance.GetPool("CrystalParticle");
+				ObjectPool crystalPool = MonoSingleton<ObjectPoolManager>.Instance.GetPool("CrystalParticle");
 				for (int j = 0; j < crystalDataList.Count; j++)
 				{
-					GameObject particleObject2 = pool2.RequestObject();
-					ExplosionParticle explosionParticle2 = particleObject2.GetComponent<ExplosionParticle>();
-					CrystalParticle crystalParticle = particleObject2.GetComponent<CrystalParticle>();
+					GameObject crystalParticleObject = crystalPool.RequestObject();
+					ExplosionParticle crystalExplosionParticle = crystalParticleObject.GetComponent<ExplosionParticle>();
+					CrystalParticle crystalParticle = crystalParticleObject.GetComponent<CrystalParticle>();
 					crystalParticle.SetCrystal(crystalDataList[j]);
-					explosionParticle2.transform.position = thisTransform.position;
+					crystalExplosionParticle.transform.position = thisTransform.position;
 					if (crystalDestination != null)
 					{
-						explosionParticle2.SetTarget(crystalDestination);
+						crystalExplosionParticle.SetTarget(crystalDestination);
 					}
 					else if (gravity != 0f)
 					{
-						explosionParticle2.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
-						explosionParticle2.SetPositionLimitY(positionLimitY);
+						crystalExplosionParticle.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
+						crystalExplosionParticle.SetPositionLimitY(positionLimitY);
 					}
-					Quaternion rotation2 = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
-					Vector3 direction2 = rotation2 * Vector3.up;
+					Quaternion crystalRotation = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
+					Vector3 crystalDirection = crystalRotation * Vector3.up;
 					// Crystals launch at half force and half variance: with the defaults, 650 ±
 					// 200 instead of 1300 ± 400.
-					explosionParticle2.SetExplosion(direction2, explosionForce / 2f + Random.Range((0f - explosionForceVariance) / 2f, explosionForceVariance / 2f));
-					particleObject2.SetActive(true);
+					crystalExplosionParticle.SetExplosion(crystalDirection, explosionForce / 2f + Random.Range((0f - explosionForceVariance) / 2f, explosionForceVariance / 2f));
+					crystalParticleObject.SetActive(true);
 				}
 			});
 			insertTime += 0.5f;
@@ -187,26 +187,26 @@ public class ClaimMissionGemEffect : VisualEffect
 		{
 			sequence.InsertCallback(insertTime, delegate
 			{
-				ObjectPool pool3 = MonoSingleton<ObjectPoolManager>.Instance.GetPool("SkillPointParticle");
+				ObjectPool skillPointPool = MonoSingleton<ObjectPoolManager>.Instance.GetPool("SkillPointParticle");
 				// One particle per skill point, and these do not report back to any counter here.
 				for (int k = 0; k < skillPointAmount; k++)
 				{
-					GameObject particleObject3 = pool3.RequestObject();
-					ExplosionParticle explosionParticle3 = particleObject3.GetComponent<ExplosionParticle>();
-					explosionParticle3.transform.position = thisTransform.position;
+					GameObject skillPointParticleObject = skillPointPool.RequestObject();
+					ExplosionParticle skillPointExplosionParticle = skillPointParticleObject.GetComponent<ExplosionParticle>();
+					skillPointExplosionParticle.transform.position = thisTransform.position;
 					if (skillPointDestination != null)
 					{
-						explosionParticle3.SetTarget(skillPointDestination);
+						skillPointExplosionParticle.SetTarget(skillPointDestination);
 					}
 					else if (gravity != 0f)
 					{
-						explosionParticle3.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
-						explosionParticle3.SetPositionLimitY(positionLimitY);
+						skillPointExplosionParticle.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
+						skillPointExplosionParticle.SetPositionLimitY(positionLimitY);
 					}
-					Quaternion rotation3 = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
-					Vector3 direction3 = rotation3 * Vector3.up;
-					explosionParticle3.SetExplosion(direction3, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
-					particleObject3.SetActive(true);
+					Quaternion skillPointRotation = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
+					Vector3 skillPointDirection = skillPointRotation * Vector3.up;
+					skillPointExplosionParticle.SetExplosion(skillPointDirection, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
+					skillPointParticleObject.SetActive(true);
 				}
 			});
 			insertTime += 0.5f;
@@ -215,25 +215,25 @@ public class ClaimMissionGemEffect : VisualEffect
 		{
 			sequence.InsertCallback(insertTime, delegate
 			{
-				ObjectPool pool4 = MonoSingleton<ObjectPoolManager>.Instance.GetPool("ChestParticle");
+				ObjectPool chestPool = MonoSingleton<ObjectPoolManager>.Instance.GetPool("ChestParticle");
 				for (int l = 0; l < chestAmount; l++)
 				{
-					GameObject particleObject4 = pool4.RequestObject();
-					ExplosionParticle explosionParticle4 = particleObject4.GetComponent<ExplosionParticle>();
-					explosionParticle4.transform.position = thisTransform.position;
+					GameObject chestParticleObject = chestPool.RequestObject();
+					ExplosionParticle chestExplosionParticle = chestParticleObject.GetComponent<ExplosionParticle>();
+					chestExplosionParticle.transform.position = thisTransform.position;
 					if (chestDestination != null)
 					{
-						explosionParticle4.SetTarget(chestDestination);
+						chestExplosionParticle.SetTarget(chestDestination);
 					}
 					else if (gravity != 0f)
 					{
-						explosionParticle4.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
-						explosionParticle4.SetPositionLimitY(positionLimitY);
+						chestExplosionParticle.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
+						chestExplosionParticle.SetPositionLimitY(positionLimitY);
 					}
-					Quaternion rotation4 = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
-					Vector3 direction4 = rotation4 * Vector3.up;
-					explosionParticle4.SetExplosion(direction4, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
-					particleObject4.SetActive(true);
+					Quaternion chestRotation = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
+					Vector3 chestDirection = chestRotation * Vector3.up;
+					chestExplosionParticle.SetExplosion(chestDirection, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
+					chestParticleObject.SetActive(true);
 				}
 			});
 			insertTime += 0.5f;
@@ -242,7 +242,7 @@ public class ClaimMissionGemEffect : VisualEffect
 		{
 			sequence.InsertCallback(insertTime, delegate
 			{
-				ObjectPool pool5 = MonoSingleton<ObjectPoolManager>.Instance.GetPool("TrophyParticle");
+				ObjectPool trophyPool = MonoSingleton<ObjectPoolManager>.Instance.GetPool("TrophyParticle");
 				int trophyParticleCount = 0;
 				// The particle count grows more slowly as amounts rise: 20 gives 10, 21 gives 11,
 				// 400 gives 30, 401 gives 38, and 1000 gives 50. A single trophy gives none.
@@ -260,22 +260,22 @@ public class ClaimMissionGemEffect : VisualEffect
 				}
 				for (int i = 0; i < trophyParticleCount; i++)
 				{
-					GameObject particleObject5 = pool5.RequestObject();
-					ExplosionParticle explosionParticle5 = particleObject5.GetComponent<ExplosionParticle>();
-					explosionParticle5.transform.position = thisTransform.position;
+					GameObject trophyParticleObject = trophyPool.RequestObject();
+					ExplosionParticle trophyExplosionParticle = trophyParticleObject.GetComponent<ExplosionParticle>();
+					trophyExplosionParticle.transform.position = thisTransform.position;
 					if (trophyDestination != null)
 					{
-						explosionParticle5.SetTarget(trophyDestination);
+						trophyExplosionParticle.SetTarget(trophyDestination);
 					}
 					else if (gravity != 0f)
 					{
-						explosionParticle5.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
-						explosionParticle5.SetPositionLimitY(positionLimitY);
+						trophyExplosionParticle.SetGravity(gravity + Random.Range(0f - gravityVariance, gravityVariance));
+						trophyExplosionParticle.SetPositionLimitY(positionLimitY);
 					}
-					Quaternion rotation5 = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
-					Vector3 direction5 = rotation5 * Vector3.up;
-					explosionParticle5.SetExplosion(direction5, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
-					particleObject5.SetActive(true);
+					Quaternion trophyRotation = Quaternion.AngleAxis(Random.Range(startAngle, endAngle), Vector3.forward);
+					Vector3 trophyDirection = trophyRotation * Vector3.up;
+					trophyExplosionParticle.SetExplosion(trophyDirection, explosionForce + Random.Range(0f - explosionForceVariance, explosionForceVariance));
+					trophyParticleObject.SetActive(true);
 				}
 			});
 			insertTime += 0.5f;
