@@ -24,9 +24,9 @@ public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 
 	public float FinalSpawnInterval;
 
-	public BigNumber FinalDPS = default(BigNumber);
+	public BigNumber FinalDPS;
 
-	public BigNumber FinalDPSBeforeSkill = default(BigNumber);
+	public BigNumber FinalDPSBeforeSkill;
 
 	public AutoCreatureSlot()
 	{
@@ -38,7 +38,7 @@ public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 	{
 		get
 		{
-			return ((AutoCreatureSlotBaseSetting)(object)base.BaseSetting).spawnInterval;
+			return ((AutoCreatureSlotBaseSetting)base.BaseSetting).spawnInterval;
 		}
 	}
 
@@ -119,7 +119,7 @@ public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 		{
 			if (base.BaseSetting != null)
 			{
-				return ((AutoCreatureSlotBaseSetting)(object)base.BaseSetting).skills;
+				return ((AutoCreatureSlotBaseSetting)base.BaseSetting).skills;
 			}
 			return null;
 		}
@@ -212,15 +212,15 @@ public class AutoCreatureSlot : CreatureSlot, IAutoSpawnCreatureSlot
 
 	public override void Upgrade(int levels)
 	{
-		bool flag = false;
+		bool wasLocked = false;
 		// Level is read before base.Upgrade changes it, so Unlock runs only on the first upgrade
 		// from level 0.
 		if (base.Level == 0)
 		{
-			flag = true;
+			wasLocked = true;
 		}
 		base.Upgrade(levels);
-		if (flag)
+		if (wasLocked)
 		{
 			Unlock();
 		}
