@@ -94,11 +94,11 @@ public class EasterEventPopUp : PopUp
 					break;
 				}
 			}
-			EasterEventRewardEffect obj = MonoSingleton<EffectsManager>.Instance.GetSceneEffect(EffectsManager.Effects.EasterEventReward) as EasterEventRewardEffect;
-			obj.gemAmount = gemAmount;
-			obj.crystalAmount = crystalAmount;
-			obj.skillPointAmount = skillPointAmount;
-			obj.crystalDataList = crystalDataList;
+			EasterEventRewardEffect rewardEffect = MonoSingleton<EffectsManager>.Instance.GetSceneEffect(EffectsManager.Effects.EasterEventReward) as EasterEventRewardEffect;
+			rewardEffect.gemAmount = gemAmount;
+			rewardEffect.crystalAmount = crystalAmount;
+			rewardEffect.skillPointAmount = skillPointAmount;
+			rewardEffect.crystalDataList = crystalDataList;
 			MonoSingleton<EffectsManager>.Instance.PlayEffect(EffectsManager.Effects.EasterEventReward);
 			SpecialCreatureSlot creatureSlot = SpecialCreatureSystem.Instance.GetCreatureSlotByCreatureType(SpecialCreatureSystem.CreatureType.EvmevanCrab);
 			SpecialCreatureSystem.Instance.UnlockSpecialSkins("EASTER2018");
@@ -123,9 +123,9 @@ public class EasterEventPopUp : PopUp
 		EventsManager.Event eventByEventCode = MonoSingleton<EventsManager>.Instance.GetEventByEventCode("EASTER2018_BFLY");
 		// The event stays locked until both the progress and prestige requirement passes and the
 		// event data has loaded from the server.
-		bool flag = eventByEventCode.CheckIsUnlocked((int)PlayerSystem.Instance.Progress, PlayerSystem.Instance.PrestigeCount) && MonoSingleton<EventsManager>.Instance.IsEventLoadedFromServer;
-		ToggleLocked(!flag);
-		if (flag)
+		bool isUnlocked = eventByEventCode.CheckIsUnlocked((int)PlayerSystem.Instance.Progress, PlayerSystem.Instance.PrestigeCount) && MonoSingleton<EventsManager>.Instance.IsEventLoadedFromServer;
+		ToggleLocked(!isUnlocked);
+		if (isUnlocked)
 		{
 			if (!MonoSingleton<MissionManager>.Instance.FairyEventMission.IsTargetComplete)
 			{
@@ -190,29 +190,29 @@ public class EasterEventPopUp : PopUp
 			{
 				isUpdating = false;
 			}
-			timeRemaining -= (double)Time.deltaTime;
+			timeRemaining -= Time.deltaTime;
 		}
 	}
 
 	private void UpdateTimeLeft()
 	{
-		string empty = string.Empty;
+		string timeLeft = string.Empty;
 		// Without server time sync a placeholder is shown, whatever timeRemaining holds.
 		if (!MonoSingleton<TimeManager>.Instance.IsServerTimeSync)
 		{
-			empty = "--:--:--";
+			timeLeft = "--:--:--";
 		}
 		else if (timeRemaining > 0.0)
 		{
-			empty = DateTimeEx.SecondsToHourMinutesString(timeRemaining);
+			timeLeft = DateTimeEx.SecondsToHourMinutesString(timeRemaining);
 		}
 		else
 		{
-			empty = "0:00:00";
+			timeLeft = "0:00:00";
 		}
 		// The format wraps the time in the highlight colour code and then resets to white after
 		// it.
-		timeLeftText.SetText(string.Format("{0} {2}{1}{3}", Language.Get("ui_text_timeleft"), empty, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
+		timeLeftText.SetText(string.Format("{0} {2}{1}{3}", Language.Get("ui_text_timeleft"), timeLeft, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 	}
 
 	private void ToggleLocked(bool isLocked)
