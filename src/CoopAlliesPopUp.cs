@@ -29,7 +29,7 @@ public class CoopAlliesPopUp : PopUp
 		{
 			// Items are created once, hidden and parked under the pop-up until the list needs
 			// them.
-			for (int i = 0; i < 20; i++)
+			for (int i = 0; i < MAX_LIST_ITEMS; i++)
 			{
 				CoopThanksListItem coopThanksListItem = Object.Instantiate(listItemTemplate);
 				coopThanksListItem.gameObject.SetActiveWithCheck(false);
@@ -48,13 +48,13 @@ public class CoopAlliesPopUp : PopUp
 		UpdateList();
 		int newThanksAmount = MonoSingleton<CoopManager>.Instance.NewThanksAmount;
 		// The exp shown is derived only from the new thanks count.
-		int num = FormulaCalculations.CalculateExpForThanks(newThanksAmount);
-		lastClaimedText.SetText(string.Format("{0} {1} {2}", string.Format(Language.Get("ui_textformat_exp_plus_colored"), num, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), ".", string.Format(Language.Get("ui_textformat_thanks_colored"), newThanksAmount, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode())));
+		int exp = FormulaCalculations.CalculateExpForThanks(newThanksAmount);
+		lastClaimedText.SetText(string.Format("{0} {1} {2}", string.Format(Language.Get("ui_textformat_exp_plus_colored"), exp, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), ".", string.Format(Language.Get("ui_textformat_thanks_colored"), newThanksAmount, MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode())));
 	}
 
 	private void UpdateList()
 	{
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < MAX_LIST_ITEMS; i++)
 		{
 			if (MonoSingleton<CoopManager>.Instance.RecentThanksList.HasIndex(i))
 			{
