@@ -29,12 +29,12 @@ public class EvmevanCrabSlot : SpecialCreatureSlot
 		{
 			// The bonus is capped at 50%. Example: 30 turns 7 into 4.9. The result is kept between
 			// 1 s and SpawnInterval.
-			float num = Mathf.Clamp((float)MonoSingleton<GlobalStatSystem>.Instance.EvmevanCrabSpawnSpeedIncrease / 100f, 0f, 0.5f);
-			FinalSpawnInterval = Mathf.Clamp(FinalSpawnInterval - FinalSpawnInterval * num, 1f, SpawnInterval);
+			float speedBonus = Mathf.Clamp(MonoSingleton<GlobalStatSystem>.Instance.EvmevanCrabSpawnSpeedIncrease / 100f, 0f, 0.5f);
+			FinalSpawnInterval = Mathf.Clamp(FinalSpawnInterval - FinalSpawnInterval * speedBonus, 1f, SpawnInterval);
 		}
 		// Damage is average damage × multiplier × (1 + skill tree % / 100). Multiplier 5 with 20%
 		// gives 6× average damage.
-		FinalDamage = PlayerCreatureSystem.Instance.AverageDamage * (BigNumber)DamageMultiplier * (BigNumber)(1f + (float)MonoSingleton<GlobalStatSystem>.Instance.SpecialCreatureSkillTreeDamageIncrease / 100f);
+		FinalDamage = PlayerCreatureSystem.Instance.AverageDamage * DamageMultiplier * (1f + MonoSingleton<GlobalStatSystem>.Instance.SpecialCreatureSkillTreeDamageIncrease / 100f);
 		// The remaining stats copy the player's creature averages.
 		FinalCriticalChance = PlayerCreatureSystem.Instance.AverageCriticalChance;
 		FinalCriticalDamage = PlayerCreatureSystem.Instance.AverageCriticalDamage;
