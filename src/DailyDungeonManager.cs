@@ -97,14 +97,14 @@ public class DailyDungeonManager : MonoSingleton<DailyDungeonManager>, ISaveGame
 				return false;
 			}
 
-			if (bossCurrentHealth > (BigNumber)0 && (LastFightDate.AddMinutes(30.0)).CompareTo(serverUtcTime) <= 0)
+			if (bossCurrentHealth > BigNumber.ZERO && (LastFightDate.AddMinutes(30.0)).CompareTo(serverUtcTime) <= 0)
 			{
 				return true;
 			}
 
 			// Both UTC times are shifted by the device's current offset, so the date comparison
 			// uses the local day.
-			if (bossCurrentHealth <= (BigNumber)0 && LastFightDate.Add(utcOffset).Date.CompareTo(serverUtcTime.Add(utcOffset).Date) < 0)
+			if (bossCurrentHealth <= BigNumber.ZERO && LastFightDate.Add(utcOffset).Date.CompareTo(serverUtcTime.Add(utcOffset).Date) < 0)
 			{
 				return true;
 			}
@@ -130,7 +130,7 @@ public class DailyDungeonManager : MonoSingleton<DailyDungeonManager>, ISaveGame
 		{
 			DateTime serverUtcTime = MonoSingleton<TimeManager>.Instance.ServerUtcTime;
             TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-			return bossCurrentHealth <= (BigNumber)0 && LastFightDate.Add(utcOffset).Date.CompareTo(serverUtcTime.Add(utcOffset).Date) >= 0;
+			return bossCurrentHealth <= BigNumber.ZERO && LastFightDate.Add(utcOffset).Date.CompareTo(serverUtcTime.Add(utcOffset).Date) >= 0;
 		}
 	}
 
@@ -273,10 +273,10 @@ public class DailyDungeonManager : MonoSingleton<DailyDungeonManager>, ISaveGame
 	/// </summary>
 	public void Complete()
 	{
-		string text = "Day" + (CurrentDay + 1);
+		string dayLabel = "Day" + (CurrentDay + 1);
 		ConsecutiveDays++;
 		UncollectedReward = GetReward(ConsecutiveDays);
-		GameAnalytics.NewDesignEvent("DailyDungeon:Cleared:" + text);
+		GameAnalytics.NewDesignEvent("DailyDungeon:Cleared:" + dayLabel);
 		if (this.OnComplete != null)
 		{
 			this.OnComplete();
@@ -289,7 +289,7 @@ public class DailyDungeonManager : MonoSingleton<DailyDungeonManager>, ISaveGame
 
 	public string GetSaveGameData()
 	{
-		DailyDungeonSaveData obj = new DailyDungeonSaveData
+		DailyDungeonSaveData saveData = new DailyDungeonSaveData
 		{
 			Migrate = hasMigratedData,
 			BossHp = bossCurrentHealth,
@@ -297,7 +297,7 @@ public class DailyDungeonManager : MonoSingleton<DailyDungeonManager>, ISaveGame
 			LastFight = LastFightDate,
 			Days = ConsecutiveDays
 		};
-		return JsonConvert.SerializeObject(obj);
+		return JsonConvert.SerializeObject(saveData);
 	}
 
 	public void LoadSaveGameData(int versionNumber, string dataString)
