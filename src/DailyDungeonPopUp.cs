@@ -45,7 +45,7 @@ public class DailyDungeonPopUp : PopUp {
         var localOffset = System.TimeZone.CurrentTimeZone.GetUtcOffset(System.DateTime.Now);
         // The cooldown ends 1800 s after LastFightDate. Example: last fight 10:00, server now
         // 10:20, gives 600 s. It is negative once the cooldown has passed.
-        cooldownTimeRemaining = System.Convert.ToSingle(DailyDungeonManager.Instance.LastFightDate.AddSeconds(1800).Subtract(TimeManager.Instance.ServerUtcTime).TotalSeconds);
+        cooldownTimeRemaining = System.Convert.ToSingle(DailyDungeonManager.Instance.LastFightDate.AddSeconds(DailyDungeonManager.BATTLE_COOLDOWN).Subtract(TimeManager.Instance.ServerUtcTime).TotalSeconds);
         // Seconds until the next local midnight: shift server UTC to local time, take the next
         // day's start, subtract the shifted time. Local 22:30 gives 5400 s.
         tomorrowTimeRemaining = System.Convert.ToSingle(TimeManager.Instance.ServerUtcTime.Add(localOffset).Date.AddDays(1).Subtract(TimeManager.Instance.ServerUtcTime.Add(localOffset)).TotalSeconds);
