@@ -86,7 +86,7 @@ public partial class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHand
         base.init();
 
         //Set to below 7200 to make sure the entry time is valid for the first time
-        lastEntryTime = (-7200);
+        lastEntryTime = -ENTRY_COOLDOWN;
 
         SaveGameSystem.Instance.RegisterSaveGameData("Coop", this);
     }
@@ -324,7 +324,7 @@ public partial class CoopManager : MonoSingleton<CoopManager>, ISaveGameDataHand
         lastFreeEntryDate = System.DateTime.MinValue;
         // Set before recalculating so that entry stays available even when the recalculation
         // returns early on unsynced server time.
-        lastEntryTime = -7200;
+        lastEntryTime = -ENTRY_COOLDOWN;
         RecalculateLastEntryTime();
     }
 
