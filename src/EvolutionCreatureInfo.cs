@@ -17,9 +17,9 @@ public class EvolutionCreatureInfo
 	/// </summary>
 	public string CreatureName {
 		get {
-			string text = string.Format("{0}_{1}", (object)creatureData.shortKey, (object)"name");
+			string nameKey = string.Format("{0}_{1}", creatureData.shortKey, "name");
 
-			return Language.Get(text, "PlayerCreatures");
+			return Language.Get(nameKey, "PlayerCreatures");
 		}
 	}
 }
