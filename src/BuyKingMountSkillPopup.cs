@@ -120,10 +120,10 @@ public class BuyKingMountSkillPopup : OptionPopUp
 		string secLeftText = string.Empty;
 		if (!MonoSingleton<TimeManager>.Instance.IsServerTimeSync)
 		{
-			string empty = "--";
-			secLeftText = empty;
-			minsLeftText = empty;
-			hoursLeftText = empty;
+			string dashes = "--";
+			secLeftText = dashes;
+			minsLeftText = dashes;
+			hoursLeftText = dashes;
 		}
 		else
 		{
@@ -139,10 +139,10 @@ public class BuyKingMountSkillPopup : OptionPopUp
 	private string SecondsToHourMinutesStringCustom(double seconds)
 	{
 		string languageKey = "ui_text_kingmountskill_premium_timeleft";
-		double value = Math.Floor(seconds / 60.0 / 60.0);
-		double value2 = Math.Floor((seconds - value * 60.0 * 60.0) / 60.0);
-		double value3 = Math.Floor(seconds - value * 60.0 * 60.0 - value2 * 60.0);
-		return string.Format(Language.Get(languageKey), string.Format("{0:0}", value), string.Format("{0:00}", value2), string.Format("{0:00}", value3));
+		double hours = Math.Floor(seconds / 60.0 / 60.0);
+		double minutes = Math.Floor((seconds - hours * 60.0 * 60.0) / 60.0);
+		double secs = Math.Floor(seconds - hours * 60.0 * 60.0 - minutes * 60.0);
+		return string.Format(Language.Get(languageKey), string.Format("{0:0}", hours), string.Format("{0:00}", minutes), string.Format("{0:00}", secs));
 	}
 
 	private void ConfirmButtonClickHandler()
