@@ -33,7 +33,7 @@ public class AncientJadeLootbox : MonoBehaviour
 		effectOverlay.gameObject.SetActiveWithCheck(isActive);
 		// With the overlay on, the box sits 1 unit lower in z than its Awake position. Turning it
 		// off restores that z.
-		float z = ((!isActive) ? initialLocalPos.z : (initialLocalPos.z + -1f));
+		float z = ((!isActive) ? initialLocalPos.z : (initialLocalPos.z + ZADJUSTMENT));
 		base.transform.SetLocalPositionZ(z);
 	}
 
@@ -100,22 +100,22 @@ public class AncientJadeLootbox : MonoBehaviour
 	private Sequence ChestSequence(bool isActive)
 	{
 		Sequence s = DOTween.Sequence();
-		float to = 55f;
+		float wingAngle = 55f;
 		float duration = 0.3f;
-		float to2 = 1f;
-		float to3 = -85f;
+		float effectAlpha = 1f;
+		float headY = -85f;
 		if (!isActive)
 		{
-			to = 0f;
+			wingAngle = 0f;
 			duration = 0.3f;
-			to2 = 0f;
-			to3 = 0f;
+			effectAlpha = 0f;
+			headY = 0f;
 		}
-		s.Append(wingLeft.transform.DOLocalRotate(new Vector3(0f, 0f, to), duration));
+		s.Append(wingLeft.transform.DOLocalRotate(new Vector3(0f, 0f, wingAngle), duration));
 		// The right wing mirrors the left.
-		s.Join(wingRight.transform.DOLocalRotate(new Vector3(0f, 0f, 0f - to), duration));
-		s.Append(spriteEffect.DOToAlpha(to2, 0.3f));
-		s.Join(head.transform.DOLocalMoveY(to3, 0.3f));
+		s.Join(wingRight.transform.DOLocalRotate(new Vector3(0f, 0f, 0f - wingAngle), duration));
+		s.Append(spriteEffect.DOToAlpha(effectAlpha, 0.3f));
+		s.Join(head.transform.DOLocalMoveY(headY, 0.3f));
 		return s;
 	}
 
