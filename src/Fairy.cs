@@ -111,13 +111,13 @@ public class Fairy : Drop
                         MonoSingleton<CrystalManager>.Instance.AcquireCrystal(newCrystal);
 
                         // Spawn a new crystal particle.
-                        GameObject newkWorldObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("CrystalParticle").RequestObject();
-                        CrystalParticle crystalParticle = newkWorldObject.GetComponent<CrystalParticle>();
+                        GameObject crystalParticleObject = MonoSingleton<ObjectPoolManager>.Instance.GetPool("CrystalParticle").RequestObject();
+                        CrystalParticle crystalParticle = crystalParticleObject.GetComponent<CrystalParticle>();
                         // playerPosition goes game world → screen → UI world, so the reward
                         // appears where the fairy was seen on screen.
-                        newkWorldObject.transform.position = playerPosition;
+                        crystalParticleObject.transform.position = playerPosition;
                         // Same depth as the gem explosion effect below (-40).
-                        newkWorldObject.transform.SetPositionZ(-40f);
+                        crystalParticleObject.transform.SetPositionZ(-40f);
 
                         // Set the crystal.
                         crystalParticle.SetCrystal(newCrystal);
@@ -135,7 +135,7 @@ public class Fairy : Drop
                         crystalParticle_explosion.SetExplosion(dir, UnityEngine.Random.Range(500f, 800f));
 
                         // Enable the particle.
-                        newkWorldObject.SetActive(true);
+                        crystalParticleObject.SetActive(true);
                     }
                     else
                     {
