@@ -31,7 +31,7 @@ public class EntryGiftPopUp : PopUp
 	{
 		Achievement tournamentsJoinedAchievement = MonoSingleton<AchievementsManager>.Instance.TournamentsJoinedAchievement;
 		// ProgressPercentage is a fraction, so 1.0 means the target is reached.
-		if ((double)tournamentsJoinedAchievement.ProgressPercentage >= 1.0)
+		if (tournamentsJoinedAchievement.ProgressPercentage >= 1.0)
 		{
 			// Disabled right away so it cannot be claimed twice during the 0.8 s before the pop-up
 			// hides.
