@@ -19,7 +19,7 @@ public class CooldownProgressBar : ClippedProgressBar
 
     public void UpdateProgressBar(float ratio)
     {
-		ratio = (float) Math.Round((double) ratio, 2);
+		ratio = (float) Math.Round(ratio, 2);
 
         float clipHeight = this.actualClipHeightRatio * ratio;
 
@@ -29,7 +29,7 @@ public class CooldownProgressBar : ClippedProgressBar
 
     public Tween ResetCooldownTween(float ratio, float duration)
     {
-		ratio = (float) Math.Round((double) ratio, 2);
+		ratio = (float) Math.Round(ratio, 2);
 
         float clipHeight = this.actualClipHeightRatio * ratio;
 
