@@ -77,11 +77,11 @@ public class BurrowCrabEffect : VisualEffect
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.BURROW_CRAB_LAND);
 		})
 			.AppendInterval(0.7f)
-			.Append(effectCamera.DOOrthoSize(effectCameraZoomInSize, 0.5f).SetEase<Tweener>(Ease.InCubic))
-			.Join(DOTweenUtils.DOZoomFactor(gameCamera, gameCameraZoomInSize, 0.5f).SetEase<Tweener>(Ease.InCubic))
-			.Join(GetBackgroundAlphaTween(1f, 0.5f).SetEase<Tween>(Ease.InCubic))
-			.Join(DOTweenUtils.DOToAlpha(overlay, 0.6f, 0.2f).SetEase<Tweener>(Ease.InCubic))
-			.Join(crabSpriteGroup.DOToAlpha(1f, 0.5f).SetEase<Tween>(Ease.InCubic))
+			.Append(effectCamera.DOOrthoSize(effectCameraZoomInSize, 0.5f).SetEase(Ease.InCubic))
+			.Join(DOTweenUtils.DOZoomFactor(gameCamera, gameCameraZoomInSize, 0.5f).SetEase(Ease.InCubic))
+			.Join(GetBackgroundAlphaTween(1f, 0.5f).SetEase(Ease.InCubic))
+			.Join(DOTweenUtils.DOToAlpha(overlay, 0.6f, 0.2f).SetEase(Ease.InCubic))
+			.Join(crabSpriteGroup.DOToAlpha(1f, 0.5f).SetEase(Ease.InCubic))
 			.AppendInterval(0.2f)
 			.AppendCallback(delegate
 			{
@@ -114,9 +114,9 @@ public class BurrowCrabEffect : VisualEffect
 					crabMoveParticleSystems[i].Stop();
 				}
 			})
-			.Append(effectCamera.DOOrthoSize(effectCameraZoomOutSize, 0.5f).SetEase<Tweener>(Ease.InCubic))
-			.Join(DOTweenUtils.DOZoomFactor(gameCamera, gameCameraZoomOutSize, 0.5f).SetEase<Tweener>(Ease.InCubic))
-			.Join(GetBackgroundAlphaTween(0f, 0.5f).SetEase<Tween>(Ease.InCubic))
+			.Append(effectCamera.DOOrthoSize(effectCameraZoomOutSize, 0.5f).SetEase(Ease.InCubic))
+			.Join(DOTweenUtils.DOZoomFactor(gameCamera, gameCameraZoomOutSize, 0.5f).SetEase(Ease.InCubic))
+			.Join(GetBackgroundAlphaTween(0f, 0.5f).SetEase(Ease.InCubic))
 			.Join(DOTweenUtils.DOToAlpha(overlay, 0f, 0.5f))
 			.AppendCallback(delegate
 			{
@@ -154,7 +154,7 @@ public class BurrowCrabEffect : VisualEffect
 		Sequence sequence = DOTween.Sequence();
 		// Each relative loop moves the background down 1342. With 8 loops over 4 s, each lap takes
 		// 0.5 s; the next line snaps it back to 0.
-		sequence.Append(backgroundTransform.DOLocalMoveY(-1342f, duration / (float)loops).SetRelative<Tweener>().SetLoops(loops));
+		sequence.Append(backgroundTransform.DOLocalMoveY(-1342f, duration / loops).SetRelative().SetLoops(loops));
 		sequence.Append(backgroundTransform.DOLocalMoveY(0f, 0f));
 		sequence.SetEase(Ease.InOutSine);
 		return sequence;
