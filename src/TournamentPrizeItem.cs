@@ -31,25 +31,25 @@ public class TournamentPrizeItem : MonoBehaviour
 
 	public void UpdateRankText(int lowerBound, int upperBound)
 	{
-		string text;
+		string rankString;
 		// If either bound is negative, the rank is unknown. Equal bounds show one number, and
 		// otherwise a range is shown, e.g. 4 and 10 give "4-10".
 		if (lowerBound < 0 || upperBound < 0)
 		{
-			text = "?";
+			rankString = UNKNOWN_RANK;
 		}
 		else if (lowerBound == upperBound)
 		{
-			text = lowerBound.ToString();
+			rankString = lowerBound.ToString();
 		}
 		else
 		{
-			text = string.Format("{0}-{1}", lowerBound.ToString(), upperBound.ToString());
+			rankString = string.Format(RANK_STRING_FORMAT, lowerBound.ToString(), upperBound.ToString());
 		}
 		// Every text field is optional, so a prize row can show only some rewards.
 		if (rankText != null)
 		{
-			rankText.SetText(string.Format(Language.Get("ui_textformat_rank"), text), true);
+			rankText.SetText(string.Format(Language.Get("ui_textformat_rank"), rankString), true);
 		}
 	}
 
@@ -58,9 +58,9 @@ public class TournamentPrizeItem : MonoBehaviour
 		if (trophyText != null)
 		{
 			// A negative amount means unknown and shows as "?".
-			string arg = ((amount >= 0) ? amount.ToString() : "?");
-			string format = ((!isAmountTwoLines) ? "{2}{0}{3} {1}" : "{2}{0}{3}\n{1}");
-			trophyText.SetText(string.Format(format, arg, Language.Get("ui_text_trophies"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
+			string amountText = ((amount >= 0) ? amount.ToString() : "?");
+			string format = ((!isAmountTwoLines) ? AMOUNT_TEXT_FORMAT : AMOUNT_TEXT_FORMAT_TWOLINE);
+			trophyText.SetText(string.Format(format, amountText, Language.Get("ui_text_trophies"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
 		}
 	}
 
@@ -68,9 +68,9 @@ public class TournamentPrizeItem : MonoBehaviour
 	{
 		if (gemText != null)
 		{
-			string arg = ((amount >= 0) ? amount.ToString() : "?");
-			string format = ((!isAmountTwoLines) ? "{2}{0}{3} {1}" : "{2}{0}{3}\n{1}");
-			gemText.SetText(string.Format(format, arg, Language.Get("ui_text_gem"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
+			string amountText = ((amount >= 0) ? amount.ToString() : "?");
+			string format = ((!isAmountTwoLines) ? AMOUNT_TEXT_FORMAT : AMOUNT_TEXT_FORMAT_TWOLINE);
+			gemText.SetText(string.Format(format, amountText, Language.Get("ui_text_gem"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
 		}
 	}
 
@@ -78,9 +78,9 @@ public class TournamentPrizeItem : MonoBehaviour
 	{
 		if (crystalText != null)
 		{
-			string arg = ((amount >= 0) ? amount.ToString() : "?");
-			string format = ((!isAmountTwoLines) ? "{2}{0}{3} {1}" : "{2}{0}{3}\n{1}");
-			crystalText.SetText(string.Format(format, arg, Language.Get("ui_text_crystal"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
+			string amountText = ((amount >= 0) ? amount.ToString() : "?");
+			string format = ((!isAmountTwoLines) ? AMOUNT_TEXT_FORMAT : AMOUNT_TEXT_FORMAT_TWOLINE);
+			crystalText.SetText(string.Format(format, amountText, Language.Get("ui_text_crystal"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
 		}
 	}
 
@@ -88,9 +88,9 @@ public class TournamentPrizeItem : MonoBehaviour
 	{
 		if (skillPointText != null)
 		{
-			string arg = ((amount >= 0) ? amount.ToString() : "?");
-			string format = ((!isAmountTwoLines) ? "{2}{0}{3} {1}" : "{2}{0}{3}\n{1}");
-			skillPointText.SetText(string.Format(format, arg, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
+			string amountText = ((amount >= 0) ? amount.ToString() : "?");
+			string format = ((!isAmountTwoLines) ? AMOUNT_TEXT_FORMAT : AMOUNT_TEXT_FORMAT_TWOLINE);
+			skillPointText.SetText(string.Format(format, amountText, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()), true);
 		}
 	}
 }
