@@ -42,7 +42,7 @@ public class TournamentLeaderboardItem : MonoBehaviour
 	public void UpdateRankText(int rank)
 	{
 		// For example, rank 3 shows as "3.".
-		rankText.SetText(string.Format("{0}.", rank.ToString()), true);
+		rankText.SetText(string.Format(RANK_TEXT_FORMAT, rank.ToString()), true);
 	}
 
 	public void UpdateNameText(string name)
