@@ -111,7 +111,7 @@ public class SlideButton : SpriteButton
 				DOTween.To(() => SlideValue, delegate(float x)
 				{
 					SlideValue = x;
-				}, 0f, 0.5f * SlideValue).SetEase(Ease.OutCubic).SetId(this);
+				}, 0f, MAX_BOUNCEBACK_DURATION * SlideValue).SetEase(Ease.OutCubic).SetId(this);
 			}
 		}
 	}
@@ -148,27 +148,27 @@ public class SlideButton : SpriteButton
 	private void ScrollToPosition(Vector3 worldPos)
 	{
 		// Converted into parent space, the same space as the start position used by SlideValue.
-		Vector3 vector = buttonTransform.parent.InverseTransformPoint(worldPos);
-		float num = 0f;
+		Vector3 localPos = buttonTransform.parent.InverseTransformPoint(worldPos);
+		float newSlideValue = 0f;
 		switch (slideDirection)
 		{
 		case SlideDirection.Up:
 			// InverseLerp clamps to 0..1. With a start x of 0 and a distance of 100, a Right slide
 			// at x 40 or a Left slide at x -40 both give 0.4. A slideMaxDistance of 0 always gives
 			// 0.
-			num = Mathf.InverseLerp(buttonStartPosition.y, buttonStartPosition.y + slideMaxDistance, vector.y);
+			newSlideValue = Mathf.InverseLerp(buttonStartPosition.y, buttonStartPosition.y + slideMaxDistance, localPos.y);
 			break;
 		case SlideDirection.Down:
-			num = Mathf.InverseLerp(buttonStartPosition.y, buttonStartPosition.y - slideMaxDistance, vector.y);
+			newSlideValue = Mathf.InverseLerp(buttonStartPosition.y, buttonStartPosition.y - slideMaxDistance, localPos.y);
 			break;
 		case SlideDirection.Left:
-			num = Mathf.InverseLerp(buttonStartPosition.x, buttonStartPosition.x - slideMaxDistance, vector.x);
+			newSlideValue = Mathf.InverseLerp(buttonStartPosition.x, buttonStartPosition.x - slideMaxDistance, localPos.x);
 			break;
 		case SlideDirection.Right:
-			num = Mathf.InverseLerp(buttonStartPosition.x, buttonStartPosition.x + slideMaxDistance, vector.x);
+			newSlideValue = Mathf.InverseLerp(buttonStartPosition.x, buttonStartPosition.x + slideMaxDistance, localPos.x);
 			break;
 		}
-		SlideValue = num;
+		SlideValue = newSlideValue;
 		// In OnMove mode the click fires on every input update while the value stays at or above
 		// the threshold.
 		if (triggerClick == ClickTrigger.OnMove && SlideValue >= clickTriggerPercentage)
@@ -180,11 +180,11 @@ public class SlideButton : SpriteButton
 
 	private Vector3 CalculateClickWorldPos(tk2dUIItem objectUiItem)
 	{
-		Camera uICameraForControl = tk2dUIManager.Instance.GetUICameraForControl(objectUiItem.gameObject);
+		Camera uiCamera = tk2dUIManager.Instance.GetUICameraForControl(objectUiItem.gameObject);
 		Vector2 position = objectUiItem.Touch.position;
 		// The depth is the camera-to-button distance, so the screen point lands on the button's
 		// plane.
-		Vector3 result = uICameraForControl.ScreenToWorldPoint(new Vector3(position.x, position.y, buttonTransform.position.z - uICameraForControl.transform.position.z));
+		Vector3 result = uiCamera.ScreenToWorldPoint(new Vector3(position.x, position.y, buttonTransform.position.z - uiCamera.transform.position.z));
 		result.z = buttonTransform.position.z;
 		return result;
 	}
