@@ -69,8 +69,8 @@ public class ShrinkableButton : SpriteButton
 		oriScale = ((!useScaleInstead) ? icon.scale : shrinkContainer.transform.localScale);
 		// With shrinkPercentage 25 the factor is 0.75, so (2, 2, 1) becomes (1.5, 1.5, 1). Z is
 		// never scaled.
-		float num = 1f - (float)shrinkPercentage / 100f;
-		shrinkScale = new Vector3(oriScale.x * num, oriScale.y * num, oriScale.z);
+		float shrinkFactor = 1f - shrinkPercentage / 100f;
+		shrinkScale = new Vector3(oriScale.x * shrinkFactor, oriScale.y * shrinkFactor, oriScale.z);
 		if (shrinkOnClick)
 		{
 			OnClick += Shrink;
