@@ -34,13 +34,13 @@ public class VoltronCrabEffect : VisualEffect
 		// Pose, alpha and claw angles are reset on every play so a reused instance starts from the
 		// same state.
 		base.transform.SetLocalPositionY(-500f);
-		for (int i2 = 0; i2 < clawTransforms.Length; i2++)
+		for (int i = 0; i < clawTransforms.Length; i++)
 		{
-			clawTransforms[i2].localEulerAngles = new Vector3(0f, 0f, 0f);
+			clawTransforms[i].localEulerAngles = new Vector3(0f, 0f, 0f);
 		}
 		// The fade-in waits 0.1 s per co-op helper. With 2 helpers, fade starts at 0.2 s, claws
 		// swing from 0.7 s to 1.3 s, the hit lands at 1.3 s, and the sequence completes at 1.7 s.
-		float time = (float)MonoSingleton<CoopManager>.Instance.CoopHelpersList.Count * 0.1f;
+		float time = MonoSingleton<CoopManager>.Instance.CoopHelpersList.Count * TIME_PER_SPAWN;
 		Sequence s = DOTween.Sequence();
 		s.InsertCallback(0f, delegate
 		{
@@ -60,12 +60,12 @@ public class VoltronCrabEffect : VisualEffect
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.GENETIC_SPLIT_ACTIVATE);
 		});
 		// crabSpawnVisualEffects and crabContainers need at least helper count + 1 entries.
-		for (int i3 = 0; i3 < MonoSingleton<CoopManager>.Instance.CoopHelpersList.Count; i3++)
+		for (int i = 0; i < MonoSingleton<CoopManager>.Instance.CoopHelpersList.Count; i++)
 		{
-			VisualEffect effect = crabSpawnVisualEffects[i3 + 1];
-			Transform container = crabContainers[i3 + 1];
+			VisualEffect effect = crabSpawnVisualEffects[i + 1];
+			Transform container = crabContainers[i + 1];
 			// Copy the index so each callback keeps its own helper number.
-			int index = i3;
+			int index = i;
 			s.InsertCallback(0f, delegate
 			{
 				effect.PlayEffect(null, delegate
@@ -80,9 +80,9 @@ public class VoltronCrabEffect : VisualEffect
 				});
 			});
 		}
-		for (int i4 = 0; i4 < crabSprites.Length; i4++)
+		for (int i = 0; i < crabSprites.Length; i++)
 		{
-			s.Insert(time, crabSprites[i4].DOToAlpha(1f, 0.3f).SetEase(Ease.OutQuart));
+			s.Insert(time, crabSprites[i].DOToAlpha(1f, 0.3f).SetEase(Ease.OutQuart));
 		}
 		// Appended at the current end of the sequence, which is the end of the fade (time + 0.3
 		// s).
@@ -90,15 +90,15 @@ public class VoltronCrabEffect : VisualEffect
 		{
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.COLOSSAL_CRAB_COMMANDER);
 		});
-		for (int i5 = 0; i5 < clawTransforms.Length; i5++)
+		for (int i = 0; i < clawTransforms.Length; i++)
 		{
-			Transform clawTransform = clawTransforms[i5];
+			Transform clawTransform = clawTransforms[i];
 			s.Insert(time + 0.5f, clawTransform.DOLocalRotate(new Vector3(0f, 0f, -40f), 0.6f).SetEase(Ease.InBack, 15f));
 		}
 		s.AppendCallback(delegate
 		{
 			// Damage is player crab damage × 10 × the slot's critical damage multiplier.
-			MonoSingleton<CoopGameManager>.Instance.ActiveMonster.ReceiveDamage(MonoSingleton<CustomCreatureManager>.Instance.PlayerCustomCreatureDamage * (BigNumber)10 * (BigNumber)MonoSingleton<CustomCreatureManager>.Instance.PlayerCustomCreatureSlot.FinalCriticalDamageMultiplier);
+			MonoSingleton<CoopGameManager>.Instance.ActiveMonster.ReceiveDamage(MonoSingleton<CustomCreatureManager>.Instance.PlayerCustomCreatureDamage * (BigNumber)DAMAGE_MULTIPLIER * (BigNumber)MonoSingleton<CustomCreatureManager>.Instance.PlayerCustomCreatureSlot.FinalCriticalDamageMultiplier);
 			MonoSingleton<CoopGameManager>.Instance.ShakeCamera(0.5f, 240f, 60, 40f, 3);
 			MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.COLOSSAL_CRAB_HIT);
 		});
@@ -110,11 +110,11 @@ public class VoltronCrabEffect : VisualEffect
 			base.gameObject.SetActiveWithCheck(false);
 			// Spawned crabs are killed and handed back their parent and collider. The list is then
 			// cleared so the next play starts empty.
-			for (int i6 = 0; i6 < customCreatures.Count; i6++)
+			for (int i = 0; i < customCreatures.Count; i++)
 			{
-				customCreatures[i6].Die();
-				customCreatures[i6].ResetParent();
-				customCreatures[i6].CrabCollider.enabled = true;
+				customCreatures[i].Die();
+				customCreatures[i].ResetParent();
+				customCreatures[i].CrabCollider.enabled = true;
 			}
 			customCreatures.Clear();
 		});
