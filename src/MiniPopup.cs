@@ -168,17 +168,17 @@ public class MiniPopup : MonoBehaviour
 
     void Init()
     {
-        float x = background.dimensions.x;
-        float y = background.dimensions.y;
-        Dimensions = new Vector2(x, y);
+        float width = background.dimensions.x;
+        float height = background.dimensions.y;
+        Dimensions = new Vector2(width, height);
         CalculateBorders();
         Vector3 pos = arrow.transform.localPosition;
         // Uses the arrow's current sprite bounds, so swapping the arrow sprite after Awake leaves
         // PointerDis stale.
-        PointerDis = (y / 2) + arrow.CurrentSprite.GetBounds().size.y + bgInvisibleOffset;
+        PointerDis = (height / 2) + arrow.CurrentSprite.GetBounds().size.y + bgInvisibleOffset;
         // With the numbers above, the arrow rests at -(100 / 2) - 20 / 2 + 9 = -51, overlapping
         // the bottom edge of the background.
-        InitialArrowLocalPos = new Vector3(pos.x, -(y / 2f) - arrow.CurrentSprite.GetBounds().size.y/2 + bgInvisibleOffset, pos.z);
+        InitialArrowLocalPos = new Vector3(pos.x, -(height / 2f) - arrow.CurrentSprite.GetBounds().size.y/2 + bgInvisibleOffset, pos.z);
         arrow.transform.SetLocalPositionY(InitialArrowLocalPos.y);
     }
 
