@@ -12,7 +12,7 @@ public class WordWrapByLayout : MonoBehaviour
         uiLayout.OnReshape += LayoutReshapeHandler;
 	}
 
-    private void LayoutReshapeHandler(Vector3 arg1, Vector3 arg2)
+    private void LayoutReshapeHandler(Vector3 dMin, Vector3 dMax)
     {
         ResetWordWrap();
     }
