@@ -118,7 +118,7 @@ public class ShadowCreatureSlot : PlayerCreatureSlot
         RecalculateStats();
     }
 
-    private void BaseCreatureSlotUnlockedHandler(CreatureSlot obj)
+    private void BaseCreatureSlotUnlockedHandler(CreatureSlot slot)
     {
         Unlock();
     }
