@@ -75,12 +75,12 @@ public class StatisticsPopUp : PopUp
 		base.PrepareBeforeShowPopUp();
 		// The percent values are shown as stored, with no scaling here: 25 becomes "25%", and 0.25
 		// would become "0.25%".
-		string arg = "{0}%";
+		string percentFormat = "{0}%";
 		totalQueenLevelsText.SetText(AutoCreatureSystem.Instance.GetTotalLevels().ToString());
-		allDamageIncreaseText.SetText(arg.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllCreatureDamageIncrease));
-		allAmethystDamageIncreaseText.SetText(arg.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllKrillDamageIncrease));
-		allEmeraldDamageIncreaseText.SetText(arg.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllCrabDamageIncrease));
-		allGarnetDamageIncreaseText.SetText(arg.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllLobsterDamageIncrease));
+		allDamageIncreaseText.SetText(percentFormat.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllCreatureDamageIncrease));
+		allAmethystDamageIncreaseText.SetText(percentFormat.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllKrillDamageIncrease));
+		allEmeraldDamageIncreaseText.SetText(percentFormat.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllCrabDamageIncrease));
+		allGarnetDamageIncreaseText.SetText(percentFormat.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.AllLobsterDamageIncrease));
 		// Before the first prestige there is no last prestige to measure from, so a dash is shown
 		// instead.
 		if (PlayerSystem.Instance.PrestigeCount < 1)
@@ -93,7 +93,7 @@ public class StatisticsPopUp : PopUp
 			// converted to float seconds for formatting.
 			timeSinceLastEcdysisText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle((MonoSingleton<TimeManager>.Instance.ServerUtcTime - PlayerSystem.Instance.LastPrestigeDate).TotalSeconds)));
 		}
-		goldDropMultiplierText.SetText(arg.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.GoldDropped));
+		goldDropMultiplierText.SetText(percentFormat.FormatWith(MonoSingleton<GlobalStatSystem>.Instance.GoldDropped));
 		totalGoldText.SetText(MonoSingleton<StatisticsManager>.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedGold).ToGameDisplayString());
 		totalClicksText.SetText(MonoSingleton<StatisticsManager>.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedClicks).ToGameDisplayString());
 		totalMonsterKillsText.SetText(MonoSingleton<StatisticsManager>.Instance.GetStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedMonsterKills).ToGameDisplayString());
