@@ -35,16 +35,15 @@ public class SkillTreeMenuTabButton : SpriteButton
 			{
 				backgroundSprite.color = enabledTint;
 				iconSprite.color = enabledTint;
-				// These literals have the same values as the constants above.
-				base.transform.SetLocalPositionY(-44f);
-				((Component)iconSprite).transform.SetLocalPositionY(-44f);
+				base.transform.SetLocalPositionY(ENABLED_POSITION);
+				iconSprite.transform.SetLocalPositionY(ENABLED_ICON_POSITION);
 			}
 			else
 			{
 				backgroundSprite.color = disabledTint;
 				iconSprite.color = disabledTint;
-				base.transform.SetLocalPositionY(-52f);
-				((Component)iconSprite).transform.SetLocalPositionY(-40f);
+				base.transform.SetLocalPositionY(DISABLED_POSITION);
+				iconSprite.transform.SetLocalPositionY(DISABLED_ICON_POSITION);
 			}
 		}
 	}
