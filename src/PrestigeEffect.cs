@@ -16,7 +16,7 @@ public class PrestigeEffect : VisualEffect
     this.gameObject.SetActive(true);
     // Kills the sequence tagged with this object's id, so a replay restarts from the reset state
     // instead of running alongside the old one.
-    DOTween.Kill((object) this, false);
+    DOTween.Kill(this, false);
     this.vacuumEffectPrefab.SetActive(false);
     this.explodeEffectPrefab.SetActive(false);
     for (int index = 0; index < this.crabSprite.Length; ++index)
@@ -24,8 +24,8 @@ public class PrestigeEffect : VisualEffect
       this.crabSprite[index].SetAlpha(0.0f);
       this.crabSprite[index].gameObject.SetActive(true);
     }
-    Sequence s = DOTween.Sequence().SetId<Sequence>((object) this);
-    s.AppendCallback((TweenCallback) (() =>
+    Sequence s = DOTween.Sequence().SetId<Sequence>(this);
+    s.AppendCallback(() =>
     {
       if (this.tuneDownVolume)
       {
@@ -33,39 +33,39 @@ public class PrestigeEffect : VisualEffect
         MonoSingleton<AudioManager>.Instance.TuneSFX(0.1f, 0.5f);
       }
       MonoSingleton<AudioManager>.Instance.PlaySoundEffect(Audio.PRESTIGE, true);
-    }));
+    });
     // Sprite 0 fades in alone. The loop below covers only the middle sprites, because the last two
     // are reserved for the explosion. The array needs at least two sprites.
-    s.Append((Tween) this.crabSprite[0].DOToAlpha(1f, 0.2f));
-    s.AppendCallback((TweenCallback) (() => this.vacuumEffectPrefab.SetActive(true)));
+    s.Append(this.crabSprite[0].DOToAlpha(1f, 0.2f));
+    s.AppendCallback(() => this.vacuumEffectPrefab.SetActive(true));
     for (int index = 1; index < this.crabSprite.Length - 1; ++index)
     {
       s.AppendInterval(0.3f);
-      s.Append((Tween) this.crabSprite[index].DOToAlpha(1f, 0.2f));
-      s.AppendCallback((TweenCallback) (() => this.crabSpriteTransform.DOShakePosition(0.2f, 10f, 20)));
+      s.Append(this.crabSprite[index].DOToAlpha(1f, 0.2f));
+      s.AppendCallback(() => this.crabSpriteTransform.DOShakePosition(0.2f, 10f, 20));
     }
     s.AppendInterval(1f);
-    s.AppendCallback((TweenCallback) (() => this.vacuumEffectPrefab.GetComponent<ParticleSystem>().Stop()));
+    s.AppendCallback(() => this.vacuumEffectPrefab.GetComponent<ParticleSystem>().Stop());
     // The trigger waits for this 2s shake.
-    s.Append((Tween) DOTween.Shake((DOGetter<Vector3>) (() => this.crabSpriteTransform.position), (DOSetter<Vector3>) (x => this.crabSpriteTransform.position = x), 2f, 30f, 30));
-    s.AppendCallback((TweenCallback) (() =>
+    s.Append(DOTween.Shake(() => this.crabSpriteTransform.position, x => this.crabSpriteTransform.position = x, 2f, 30f, 30));
+    s.AppendCallback(() =>
     {
       this.explodeEffectPrefab.SetActive(true);
       this.InvokeTriggerEvent();
-    }));
+    });
     s.AppendInterval(0.1f);
     // Sprites 0 to Length-3 vanish, the last sprite shows at once and the second-to-last fades, so
     // the final sprite replaces the build-up.
-    s.AppendCallback((TweenCallback) (() =>
+    s.AppendCallback(() =>
     {
       for (int index = 0; index < this.crabSprite.Length - 2; ++index)
         this.crabSprite[index].SetAlpha(0.0f);
       this.crabSprite[this.crabSprite.Length - 1].SetAlpha(1f);
       this.crabSprite[this.crabSprite.Length - 2].DOToAlpha(0.0f, 0.2f);
-    }));
+    });
     s.AppendInterval(1f);
-    s.Append((Tween) this.crabSprite[this.crabSprite.Length - 1].DOToAlpha(0.0f, 1f));
-    s.OnComplete((TweenCallback) (() =>
+    s.Append(this.crabSprite[this.crabSprite.Length - 1].DOToAlpha(0.0f, 1f));
+    s.OnComplete(() =>
     {
       // Audio is raised back only if it was lowered at the start.
       if (this.tuneDownVolume)
@@ -75,7 +75,7 @@ public class PrestigeEffect : VisualEffect
       }
       this.gameObject.SetActive(false);
       this.InvokeCompleteEvent();
-    }));
+    });
     s.Play<Sequence>();
   }
 }
