@@ -22,23 +22,23 @@ public class QueenFrenzyEffect : VisualEffect
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
     // Tweens tagged with this id are removed first, so repeated enables don't stack looping
     // sequences.
-    if (DOTween.IsTweening((object) this))
+    if (DOTween.IsTweening(this))
       this.DOKill();
     Sequence s = DOTween.Sequence();
     for (int index = 0; index < this.sprites.Length; ++index)
     {
       this.sprites[index].SetAlpha(this.minAlpha);
-      s.Insert(0.0f, (Tween) this.sprites[index].DOToAlpha(this.maxAlpha, this.tweenDuration));
+      s.Insert(0.0f, this.sprites[index].DOToAlpha(this.maxAlpha, this.tweenDuration));
     }
     // This loops forever, easing every sprite minAlpha→maxAlpha→minAlpha, and is tagged so
     // StopEffect can find it.
-    s.SetEase<Sequence>(Ease.InOutSine).SetLoops<Sequence>(-1, LoopType.Yoyo).SetId<Sequence>((object) this).SetRecyclable<Sequence>();
+    s.SetEase<Sequence>(Ease.InOutSine).SetLoops<Sequence>(-1, LoopType.Yoyo).SetId<Sequence>(this).SetRecyclable<Sequence>();
   }
 
   public override void StopEffect()
   {
     base.StopEffect();
-    if (!DOTween.IsTweening((object) this))
+    if (!DOTween.IsTweening(this))
       return;
     this.DOKill();
   }
