@@ -17,14 +17,14 @@ public class QueenUnlockEffect : VisualEffect
     this.gameObject.SetActive(true);
     // On landing, the trigger fires with a camera shake, then the sprite narrows from 280 to 80
     // while fading out over 0.3s; a second later it hides and completes.
-    DOTween.Sequence().Append((Tween) this.gameObject.transform.DOLocalMoveY(-1800f, 0.3f).SetRelative<Tweener>()).AppendCallback((TweenCallback) (() =>
+    DOTween.Sequence().Append(this.gameObject.transform.DOLocalMoveY(-1800f, 0.3f).SetRelative<Tweener>()).AppendCallback(() =>
     {
       this.InvokeTriggerEvent();
       MonoSingleton<GameManager>.Instance.ShakeCamera(0.2f, 15f, 20, 40f, 2);
-    })).Append((Tween) DOTween.To((DOGetter<float>) (() => this.sprite.dimensions.x), (DOSetter<float>) (x => this.sprite.dimensions = new Vector2(x, this.sprite.dimensions.y)), 80f, 0.3f)).Join((Tween) this.sprite.DOToAlpha(0.0f, 0.3f)).AppendInterval(1f).AppendCallback((TweenCallback) (() =>
+    }).Append(DOTween.To(() => this.sprite.dimensions.x, x => this.sprite.dimensions = new Vector2(x, this.sprite.dimensions.y), 80f, 0.3f)).Join(this.sprite.DOToAlpha(0.0f, 0.3f)).AppendInterval(1f).AppendCallback(() =>
     {
       this.gameObject.SetActive(false);
       this.InvokeCompleteEvent();
-    }));
+    });
   }
 }
