@@ -35,11 +35,11 @@ public class ReceiveGemEffect : VisualEffect
     this.glowTransform.localScale = Vector3.zero;
     // The sprite pops in, the glow follows 0.1s later, then comes the delay, the sprite swap, the
     // gem burst, and finally a scale-out of both.
-    DOTween.Sequence().Append((Tween) this.sprite.transform.DOScale(1f, 0.2f)).Insert(0.1f, (Tween) this.glowTransform.DOScale(1f, 0.2f)).AppendInterval(this.delay).AppendCallback((TweenCallback) (() => this.sprite.SetSprite(this.spriteData2))).AppendInterval(0.2f).Append((Tween) this.DoExplosionTween()).AppendInterval(0.2f).Append((Tween) this.sprite.transform.DOScale(0.0f, 0.2f)).Append((Tween) this.glowTransform.DOScale(0.0f, 0.2f)).OnComplete<Sequence>((TweenCallback) (() =>
+    DOTween.Sequence().Append(this.sprite.transform.DOScale(1f, 0.2f)).Insert(0.1f, this.glowTransform.DOScale(1f, 0.2f)).AppendInterval(this.delay).AppendCallback(() => this.sprite.SetSprite(this.spriteData2)).AppendInterval(0.2f).Append(this.DoExplosionTween()).AppendInterval(0.2f).Append(this.sprite.transform.DOScale(0.0f, 0.2f)).Append(this.glowTransform.DOScale(0.0f, 0.2f)).OnComplete<Sequence>(() =>
     {
       this.gameObject.SetActive(false);
       this.glowTransform.DOKill();
-    }));
+    });
     // The glow turns 180° over 4s. Completion kills it in case the sequence outlasts it.
     this.glowTransform.DORotate(new Vector3(0.0f, 0.0f, -180f), 4f, RotateMode.WorldAxisAdd);
     this.gameObject.SetActive(true);
@@ -62,7 +62,7 @@ public class ReceiveGemEffect : VisualEffect
       // Copying i gives each callback its own index instead of the shared loop variable.
       int j = i;
       // Launches are staggered 0.05s apart.
-      s.InsertCallback((float) i * 0.05f, (TweenCallback) (() =>
+      s.InsertCallback(i * 0.05f, () =>
       {
         GameObject particleObject = this.particlePool.RequestObject();
         ExplosionParticle explosionParticle = particleObject.GetComponent<ExplosionParticle>();
@@ -79,7 +79,7 @@ public class ReceiveGemEffect : VisualEffect
         Vector3 direction = rotation * Vector3.up;
         explosionParticle.SetExplosion(direction, this.explosionForce + Random.Range(-this.explosionForceVariance, this.explosionForceVariance));
         particleObject.SetActive(true);
-      }));
+      });
     }
     return s;
   }
