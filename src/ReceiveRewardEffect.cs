@@ -40,7 +40,7 @@ public class ReceiveRewardEffect : VisualEffect
   {
     base.PlayEffect(onCompleteHandler, onTriggerHandler);
     // Reset everything that a previous play may have left visible before the reveal.
-    Debug.Log((object) this.rewardData.type.ToString());
+    Debug.Log(this.rewardData.type.ToString());
     this.sprite.SetSprite(this.spriteData1);
     this.sprite.transform.localScale = Vector3.zero;
     this.glowTransform.localScale = Vector3.zero;
@@ -50,7 +50,7 @@ public class ReceiveRewardEffect : VisualEffect
     this.goldRewardObject.SetActiveWithCheck(false);
     this.gemRewardObject.SetActiveWithCheck(false);
     this.crystalRewardObject.SetActiveWithCheck(false);
-    DOTween.Sequence().Append((Tween) this.sprite.transform.DOScale(1f, 0.2f)).Insert(0.1f, (Tween) this.glowTransform.DOScale(1f, 0.2f)).AppendCallback((TweenCallback) (() =>
+    DOTween.Sequence().Append(this.sprite.transform.DOScale(1f, 0.2f)).Insert(0.1f, this.glowTransform.DOScale(1f, 0.2f)).AppendCallback(() =>
     {
       this.sprite.SetSprite(this.spriteData2);
       this.shadowObject.gameObject.SetActiveWithCheck(true);
@@ -79,7 +79,7 @@ public class ReceiveRewardEffect : VisualEffect
           this.crystalRewardSprite.SetSprite(MonoSingleton<CrystalManager>.Instance.GetCrystalSprite(crystalDataList[0]));
           break;
       }
-    })).OnComplete<Sequence>((TweenCallback) (() => this.isWaitingTap = true));
+    }).OnComplete<Sequence>(() => this.isWaitingTap = true);
     // The glow spins endlessly. Only the DOKill in StopEffect's completion ends it.
     this.glowTransform.DORotate(new Vector3(0.0f, 0.0f, -180f), 4f, RotateMode.WorldAxisAdd).SetLoops<Tweener>(-1, LoopType.Incremental);
     this.gameObject.SetActive(true);
@@ -96,12 +96,12 @@ public class ReceiveRewardEffect : VisualEffect
     this.crystalRewardObject.SetActiveWithCheck(false);
     // The trigger fires as closing begins. The complete event waits until both scale-outs finish.
     this.InvokeTriggerEvent();
-    DOTween.Sequence().Append((Tween) this.sprite.transform.DOScale(0.0f, 0.2f)).Append((Tween) this.glowTransform.DOScale(0.0f, 0.2f)).OnComplete((TweenCallback) (() =>
+    DOTween.Sequence().Append(this.sprite.transform.DOScale(0.0f, 0.2f)).Append(this.glowTransform.DOScale(0.0f, 0.2f)).OnComplete(() =>
     {
       this.gameObject.SetActive(false);
       this.glowTransform.DOKill();
       this.rewardTextContainer.DOKill();
       this.InvokeCompleteEvent();
-    }));
+    });
   }
 }
