@@ -42,30 +42,30 @@ public class SkillButton : SpriteButton
 			if (value)
 			{
 				cooldownOverlay.SetAlpha(0.5f);
-				((Component)cooldownOverlay).gameObject.SetActiveWithCheck(false);
-				((Component)skillIconSprite).gameObject.SetActiveWithCheck(true);
-				((Component)borderSprite).gameObject.SetActiveWithCheck(true);
+				cooldownOverlay.gameObject.SetActiveWithCheck(false);
+				skillIconSprite.gameObject.SetActiveWithCheck(true);
+				borderSprite.gameObject.SetActiveWithCheck(true);
 				normalGroup.SetActiveWithCheck(true);
 				activeGroup.SetActiveWithCheck(false);
-				((Component)borderDarkSprite).gameObject.SetActiveWithCheck(true);
-				((Component)timeText).gameObject.SetActiveWithCheck(true);
-				((Collider)buttonCollider).enabled = true;
+				borderDarkSprite.gameObject.SetActiveWithCheck(true);
+				timeText.gameObject.SetActiveWithCheck(true);
+				buttonCollider.enabled = true;
 			}
 			else
 			{
 				// The disabled look hides the icon, timer and radial and turns off the collider,
 				// so no touches reach the button.
 				cooldownOverlay.SetAlpha(0.32f);
-				((Component)cooldownOverlay).gameObject.SetActiveWithCheck(true);
-				((Component)skillIconSprite).gameObject.SetActiveWithCheck(false);
-				((Component)borderSprite).gameObject.SetActiveWithCheck(false);
+				cooldownOverlay.gameObject.SetActiveWithCheck(true);
+				skillIconSprite.gameObject.SetActiveWithCheck(false);
+				borderSprite.gameObject.SetActiveWithCheck(false);
 				normalGroup.SetActiveWithCheck(true);
 				activeGroup.SetActiveWithCheck(false);
 				borderDarkSprite.VisibleAmount = 0f;
-				((Component)borderDarkSprite).gameObject.SetActiveWithCheck(false);
+				borderDarkSprite.gameObject.SetActiveWithCheck(false);
 				timeText.SetText(string.Empty);
-				((Component)timeText).gameObject.SetActiveWithCheck(false);
-				((Collider)buttonCollider).enabled = false;
+				timeText.gameObject.SetActiveWithCheck(false);
+				buttonCollider.enabled = false;
 			}
 		}
 	}
@@ -105,7 +105,7 @@ public class SkillButton : SpriteButton
 		}
 		if (powerUp.IsActive)
 		{
-			((Component)cooldownOverlay).gameObject.SetActiveWithCheck(false);
+			cooldownOverlay.gameObject.SetActiveWithCheck(false);
 			activeGroup.SetActiveWithCheck(true);
 			normalGroup.SetActiveWithCheck(false);
 			borderDarkSprite.RotationDirection = tk2dRadialSprite.Direction.CounterClockwise;
@@ -113,25 +113,25 @@ public class SkillButton : SpriteButton
 			borderDarkSprite.VisibleAmount = 1f - powerUp.NormalizedDurationRemaining;
 			if (borderDarkSprite.VisibleAmount <= 0f)
 			{
-				((Component)borderDarkSprite).gameObject.SetActiveWithCheck(false);
+				borderDarkSprite.gameObject.SetActiveWithCheck(false);
 			}
 			else
 			{
-				((Component)borderDarkSprite).gameObject.SetActiveWithCheck(true);
+				borderDarkSprite.gameObject.SetActiveWithCheck(true);
 			}
 			timeText.SetText(DateTimeEx.SecondsToMinutesString(powerUp.DurationRemaining));
-			((Component)timeText).gameObject.SetActiveWithCheck(true);
+			timeText.gameObject.SetActiveWithCheck(true);
 			return;
 		}
 		borderDarkSprite.RotationDirection = tk2dRadialSprite.Direction.Clockwise;
 		borderDarkSprite.VisibleAmount = powerUp.NormalizedCooldownRemaining;
 		if (borderDarkSprite.VisibleAmount <= 0f)
 		{
-			((Component)borderDarkSprite).gameObject.SetActiveWithCheck(false);
+			borderDarkSprite.gameObject.SetActiveWithCheck(false);
 		}
 		else
 		{
-			((Component)borderDarkSprite).gameObject.SetActiveWithCheck(true);
+			borderDarkSprite.gameObject.SetActiveWithCheck(true);
 		}
 		activeGroup.SetActiveWithCheck(false);
 		normalGroup.SetActiveWithCheck(true);
@@ -139,14 +139,14 @@ public class SkillButton : SpriteButton
 		if (powerUp.CooldownRemaining > 0f)
 		{
 			timeText.SetText(DateTimeEx.SecondsToMinutesString(powerUp.CooldownRemaining));
-			((Component)timeText).gameObject.SetActiveWithCheck(true);
-			((Component)cooldownOverlay).gameObject.SetActiveWithCheck(true);
+			timeText.gameObject.SetActiveWithCheck(true);
+			cooldownOverlay.gameObject.SetActiveWithCheck(true);
 		}
 		else
 		{
 			timeText.SetText(string.Empty);
-			((Component)timeText).gameObject.SetActiveWithCheck(false);
-			((Component)cooldownOverlay).gameObject.SetActiveWithCheck(false);
+			timeText.gameObject.SetActiveWithCheck(false);
+			cooldownOverlay.gameObject.SetActiveWithCheck(false);
 		}
 	}
 
