@@ -33,12 +33,12 @@ public class SkinSelectionButton : SpriteButton
 			base.IsEnabled = value;
 			if (value)
 			{
-				((Component)skinThumbnailSprite).gameObject.SetActiveWithCheck(true);
+				skinThumbnailSprite.gameObject.SetActiveWithCheck(true);
 			}
 			else
 			{
-				((Component)skinThumbnailSprite).gameObject.SetActiveWithCheck(false);
-				((Component)priceText).gameObject.SetActiveWithCheck(false);
+				skinThumbnailSprite.gameObject.SetActiveWithCheck(false);
+				priceText.gameObject.SetActiveWithCheck(false);
 			}
 		}
 	}
@@ -74,6 +74,6 @@ public class SkinSelectionButton : SpriteButton
 
 	public void TogglePrice(bool isShowPrice)
 	{
-		((Component)priceText).gameObject.SetActiveWithCheck(isShowPrice);
+		priceText.gameObject.SetActiveWithCheck(isShowPrice);
 	}
 }
