@@ -636,7 +636,7 @@ public class PlayerSystem : ISaveGameDataHandler
             // PrestigeStartProgress is in thousandths, and the result is rounded up to a multiple
             // of 10. With 250 and Progress 347: 0.25 × 347 / 10 = 8.675, which rounds up to 9,
             // giving 90.
-            float prestigeMultiplier = (float)MonoSingleton<GlobalStatSystem>.Instance.PrestigeStartProgress / 1000.0f;
+            float prestigeMultiplier = MonoSingleton<GlobalStatSystem>.Instance.PrestigeStartProgress / 1000.0f;
 
             prestigeStartProgress = Mathf.CeilToInt(prestigeMultiplier * (int)Progress / 10f) * 10;
         }
