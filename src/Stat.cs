@@ -41,7 +41,7 @@ public class Stat
     {
         object[] objs = new object[3];
 
-        float v = 0;
+        float v;
         switch (this.type)
         {
             case Type.AllPlayerCreatureBonusFromAutoDamage:
@@ -56,13 +56,13 @@ public class Stat
             case Type.CustomCreatureSpeedIncrease:
                 // The amount is in hundredths, always with one decimal: 150 shows "1.5", 1234
                 // shows "12.3".
-                v = (float)this.amount / 100f;
+                v = this.amount / 100f;
                 objs[0] = v.ToString("0.0");
                 break;
             case Type.CustomCreatureCriticalDamageIncrease:
             case Type.CoopEXPMultiplier:
             case Type.CoopAllyEXPMultiplier:
-                v = (float)this.amount / 100f;
+                v = this.amount / 100f;
                 // The amount is in hundredths, but "0.#" drops a trailing zero: 200 shows "2", 150
                 // shows "1.5".
                 objs[0] = v.ToString("0.#");
