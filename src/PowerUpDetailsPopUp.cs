@@ -48,7 +48,7 @@ public class PowerUpDetailsPopUp : PopUp
             talentItems = new PowerUpDetailsPopUpTalentItem[TALENT_ITEM_COUNT];
             for (int i = 0; i < TALENT_ITEM_COUNT; i++)
             {
-                GameObject talentItemObject = (GameObject)GameObject.Instantiate(talentItemPrefab);
+                GameObject talentItemObject = GameObject.Instantiate(talentItemPrefab);
                 talentItemObject.transform.SetParent(talentItemContainer);
                 talentItemObject.transform.localPosition = new Vector3(0, i * -TALENT_ITEM_GAP, 0);
                 PowerUpDetailsPopUpTalentItem talentItem = talentItemObject.GetComponent<PowerUpDetailsPopUpTalentItem>();
