@@ -39,7 +39,7 @@ public class PowerUpUpgradeList : MonoBehaviour {
 
     void InitListItems() {
         for (int i = 0; i < PowerUpManager.Instance.powerUps.Length; ++i) {
-            var newListItem = Instantiate(listItemTemplate) as PowerUpUpgradeListItem;
+            var newListItem = Instantiate(listItemTemplate);
             // Inserting at the current ItemCount appends each row, which keeps the rows in array
             // order.
             scrollableArea.ContentLayoutContainer.AddLayoutAtIndex(newListItem.uiLayout, tk2dUILayoutItem.FixedSizeLayoutItem(), scrollableArea.ContentLayoutContainer.ItemCount);
