@@ -42,7 +42,7 @@ public class ShopMenuList : MonoBehaviour {
         }
 
         for (int i = 0; i < ShopManager.Instance.Items.Count; ++i) {
-            var newListItem = Instantiate(listItemTemplate) as ShopMenuListItem;
+            var newListItem = Instantiate(listItemTemplate);
             // Inserting at i + 1 places the rows in order after the first kept entry. This pushes
             // the second kept entry to after the last shop item.
             scrollableArea.ContentLayoutContainer.AddLayoutAtIndex(newListItem.uiLayout, tk2dUILayoutItem.FixedSizeLayoutItem(), i + 1);
