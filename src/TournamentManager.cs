@@ -314,7 +314,7 @@ public class TournamentManager : MonoSingleton<TournamentManager>, ISaveGameData
 
 	private IEnumerator CheckTimeLeftToJoinTournamentCoroutine(Action<ServerResult> callback)
 	{
-		Task<string> task = ParseCloud.CallFunctionAsync<string>("getTournamentJoinTime", (IDictionary<string, object>)null);
+		Task<string> task = ParseCloud.CallFunctionAsync<string>("getTournamentJoinTime", null);
 		while (!task.IsCompleted)
 		{
 			yield return null;
