@@ -281,7 +281,7 @@ public class TestParse : MonoBehaviour
     private IEnumerator CheckServerDate()
     {
         // The cast gives null a type so the compiler can pick an overload.
-        var task = ParseCloud.CallFunctionAsync<string>("getServerDateTime", (IDictionary<string, object>)null);
+        var task = ParseCloud.CallFunctionAsync<string>("getServerDateTime", null);
 
         while (!task.IsCompleted)
         {
@@ -300,7 +300,7 @@ public class TestParse : MonoBehaviour
 
     private IEnumerator TestGetHelpers()
     {
-        var task = ParseCloud.CallFunctionAsync<string>("getHelpers", (IDictionary<string, object>)null);
+        var task = ParseCloud.CallFunctionAsync<string>("getHelpers", null);
 
         while (!task.IsCompleted)
         {
@@ -319,7 +319,7 @@ public class TestParse : MonoBehaviour
 
     private IEnumerator TestGetThanks()
     {
-        var task = ParseCloud.CallFunctionAsync<string>("getThanks", (IDictionary<string, object>)null);
+        var task = ParseCloud.CallFunctionAsync<string>("getThanks", null);
 
         while (!task.IsCompleted)
         {
@@ -410,7 +410,7 @@ public class TestParse : MonoBehaviour
 
     private IEnumerator TestGetCurrentTotalContribution()
     {
-        var task = ParseCloud.CallFunctionAsync<string>("getCurrentTotalContribution", (IDictionary<string, object>)null);
+        var task = ParseCloud.CallFunctionAsync<string>("getCurrentTotalContribution", null);
 
         while (!task.IsCompleted)
         {
