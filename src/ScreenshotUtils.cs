@@ -10,7 +10,7 @@ public class ScreenshotUtils
         Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 
         // The camera keeps this aspect after the call.
-        targetCamera.aspect = (float)width / (float)height;
+        targetCamera.aspect = (float)width / height;
         targetCamera.targetTexture = rt;
         targetCamera.Render();
         // Detached right after rendering, so the camera draws to the screen again.
@@ -35,7 +35,7 @@ public class ScreenshotUtils
         RenderTexture rt = new RenderTexture(width, height, 24);
         Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 
-        targetCamera.aspect = (float)width / (float)height;
+        targetCamera.aspect = (float)width / height;
         targetCamera.targetTexture = rt;
         targetCamera.Render();
         targetCamera.targetTexture = null; 
