@@ -146,30 +146,30 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	public void SpawnFairy(Fairy.Type fairyType = Fairy.Type.Normal)
 	{
 		FairyManager.FairyDirection fairyDirection = (!RandomEx.SplitChance()) ? FairyManager.FairyDirection.Right : FairyManager.FairyDirection.Left;
-		bool flag = false;
+		bool isOfferFairyDue = false;
 		// A forced offer fairy is due once offerFairyMaxUnseenTime minutes have passed since the
 		// last one. Otherwise there is a random offerFairyBaseChance percent roll, gated by
 		// offerFairyCooldown. Both paths need synced server time.
-		if (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && this.lastOfferFairyDate.AddMinutes((double)this.settings.offerFairyMaxUnseenTime).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0)
+		if (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && this.lastOfferFairyDate.AddMinutes(this.settings.offerFairyMaxUnseenTime).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0)
 		{
-			flag = true;
+			isOfferFairyDue = true;
 		}
-		else if (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && RandomEx.Chance(this.settings.offerFairyBaseChance, 100) && this.lastOfferFairyDate.AddMinutes((double)this.settings.offerFairyCooldown).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0)
+		else if (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && RandomEx.Chance(this.settings.offerFairyBaseChance, 100) && this.lastOfferFairyDate.AddMinutes(this.settings.offerFairyCooldown).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0)
 		{
-			flag = true;
+			isOfferFairyDue = true;
 		}
-		bool flag2 = false;
+		bool isEventFairyDue = false;
 		// The event timer is reset only in PickUpFairy, when the event pop-up is shown. Until
 		// then, every spawn past the cooldown qualifies for an event fairy.
-		flag2 = (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && this.lastEventFairyDate.AddMinutes((double)this.settings.eventFairyCooldown).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0);
+		isEventFairyDue = (MonoSingleton<TimeManager>.Instance.IsServerTimeSync && this.lastEventFairyDate.AddMinutes(this.settings.eventFairyCooldown).CompareTo(MonoSingleton<TimeManager>.Instance.ServerUtcTime) < 0);
 		// The event fairy takes priority over the offer fairy. A spawn that qualifies for both
 		// produces only the event fairy, and the offer timer is left untouched.
-		if ((fairyType == Fairy.Type.Event || flag2) && MonoSingleton<EventsManager>.Instance.CheckIsEventActive("EASTER2018_BFLY", true) && MonoSingleton<EventsManager>.Instance.GetEventByEventCode("EASTER2018_BFLY").CheckIsUnlocked((int)PlayerSystem.Instance.Progress, PlayerSystem.Instance.PrestigeCount))
+		if ((fairyType == Fairy.Type.Event || isEventFairyDue) && MonoSingleton<EventsManager>.Instance.CheckIsEventActive("EASTER2018_BFLY", true) && MonoSingleton<EventsManager>.Instance.GetEventByEventCode("EASTER2018_BFLY").CheckIsUnlocked((int)PlayerSystem.Instance.Progress, PlayerSystem.Instance.PrestigeCount))
 		{
 			fairyType = Fairy.Type.Event;
 			this.SpawnFairyInternal(fairyType, fairyDirection);
 		}
-		else if (fairyType == Fairy.Type.Offer || (flag && Time.time > 210f && ((int)PlayerSystem.Instance.Progress > this.settings.offerFairyUnlockProgressRequirement || PlayerSystem.Instance.PrestigeCount > 0)))
+		else if (fairyType == Fairy.Type.Offer || (isOfferFairyDue && Time.time > 210f && ((int)PlayerSystem.Instance.Progress > this.settings.offerFairyUnlockProgressRequirement || PlayerSystem.Instance.PrestigeCount > 0)))
 		{
 			fairyType = Fairy.Type.Offer;
 			this.SpawnFairyInternal(fairyType, fairyDirection);
@@ -203,8 +203,8 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 		}
 		// A second fairy is sent from the opposite side. It is never an offer or event fairy, and
 		// it is never premium when the first one was.
-		bool flag3 = RandomEx.Chance(MonoSingleton<GlobalStatSystem>.Instance.DoubleFairyChanceIncrease, 100);
-		if (flag3)
+		bool spawnSecondFairy = RandomEx.Chance(MonoSingleton<GlobalStatSystem>.Instance.DoubleFairyChanceIncrease, 100);
+		if (spawnSecondFairy)
 		{
 			if (fairyType == Fairy.Type.Premium)
 			{
@@ -225,16 +225,16 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 			{
 				fairyType = Fairy.Type.Normal;
 			}
-			FairyManager.FairyDirection fairyDirection2;
+			FairyManager.FairyDirection oppositeDirection;
 			if (fairyDirection == FairyManager.FairyDirection.Left)
 			{
-				fairyDirection2 = FairyManager.FairyDirection.Right;
+				oppositeDirection = FairyManager.FairyDirection.Right;
 			}
 			else
 			{
-				fairyDirection2 = FairyManager.FairyDirection.Left;
+				oppositeDirection = FairyManager.FairyDirection.Left;
 			}
-			fairyDirection = fairyDirection2;
+			fairyDirection = oppositeDirection;
 			this.SpawnFairyInternal(fairyType, fairyDirection);
 		}
 	}
@@ -244,61 +244,61 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	/// </summary>
 	private Fairy SpawnFairyInternal(Fairy.Type fairyType, FairyManager.FairyDirection direction)
 	{
-		GameObject gameObject = null;
+		GameObject fairyObject = null;
 		switch (fairyType)
 		{
 		case Fairy.Type.Normal:
 		case Fairy.Type.Premium:
-			gameObject = this.FairyPool.RequestObject();
+			fairyObject = this.FairyPool.RequestObject();
 			break;
 		case Fairy.Type.Offer:
-			gameObject = this.OfferFairyPool.RequestObject();
+			fairyObject = this.OfferFairyPool.RequestObject();
 			break;
 		case Fairy.Type.Event:
-			gameObject = this.EventFairyPool.RequestObject();
+			fairyObject = this.EventFairyPool.RequestObject();
 			break;
 		}
-		Fairy component = gameObject.GetComponent<Fairy>();
-		component.type = fairyType;
-		component.Init();
-		gameObject.SetActive(true);
-		Transform transform = gameObject.transform;
-		int num;
+		Fairy fairy = fairyObject.GetComponent<Fairy>();
+		fairy.type = fairyType;
+		fairy.Init();
+		fairyObject.SetActive(true);
+		Transform transform = fairyObject.transform;
+		int directionSign;
 		if (direction == FairyManager.FairyDirection.Right)
 		{
-			num = 1;
+			directionSign = 1;
 		}
 		else
 		{
-			num = -1;
+			directionSign = -1;
 		}
 		// The path is mirrored by the direction sign. Right starts at x = 450 and ends at x =
 		// -450, and Left does the reverse.
-		Vector3[] array = new Vector3[]
+		Vector3[] path = new Vector3[]
 		{
-			new Vector3(450f * (float)num, 100f, 0f),
-			new Vector3(100f * (float)num, -700f, 0f),
-			new Vector3(-300f * (float)num, -900f, 0f),
-			new Vector3(-400f * (float)num, -800f, 0f),
-			new Vector3(0f * (float)num, -300f, 0f),
-			new Vector3(400f * (float)num, -800f, 0f),
-			new Vector3(300f * (float)num, -900f, 0f),
-			new Vector3(-100f * (float)num, -700f, 0f),
-			new Vector3(-450f * (float)num, 100f, 0f)
+			new Vector3(450f * directionSign, 100f, 0f),
+			new Vector3(100f * directionSign, -700f, 0f),
+			new Vector3(-300f * directionSign, -900f, 0f),
+			new Vector3(-400f * directionSign, -800f, 0f),
+			new Vector3(0f * directionSign, -300f, 0f),
+			new Vector3(400f * directionSign, -800f, 0f),
+			new Vector3(300f * directionSign, -900f, 0f),
+			new Vector3(-100f * directionSign, -700f, 0f),
+			new Vector3(-450f * directionSign, 100f, 0f)
 		};
-		transform.localPosition = array[0];
+		transform.localPosition = path[0];
 		// The path takes 25 s at constant speed, and the fairy is killed when it ends. The tween
 		// id is the transform, so tweens can be looked up or killed by that transform.
-		transform.DOLocalPath(array, 25f, PathType.CatmullRom, PathMode.TopDown2D, 10, null).SetLookAt(0.01f, Vector3.back, Vector3.right).SetEase(Ease.Linear).OnComplete(delegate
+		transform.DOLocalPath(path, 25f, PathType.CatmullRom, PathMode.TopDown2D, 10, null).SetLookAt(0.01f, Vector3.back, Vector3.right).SetEase(Ease.Linear).OnComplete(delegate
 		{
-			component.Kill();
+			fairy.Kill();
 		}).SetId(transform);
 		MonoSingleton<AudioManager>.Instance.PlayLoopSound(LoopAudio.FAIRY_LOOP, 0f);
 		if (this.OnFairySpawned != null)
 		{
 			this.OnFairySpawned();
 		}
-		return component;
+		return fairy;
 	}
 	/// <summary>
 	/// Returns numberOfPoints + 1 points. The first is the centre and the rest lie at random angles
@@ -317,7 +317,7 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	public void PickUpFairy(Fairy fairy)
 	{
 		// While a premium burst is running, reward and event pop-ups are suppressed.
-		bool flag = !MonoSingleton<EventBugManager>.Instance.IsPremiumSpawning;
+		bool showPopUps = !MonoSingleton<EventBugManager>.Instance.IsPremiumSpawning;
 		if (fairy.type == Fairy.Type.Normal || fairy.type == Fairy.Type.Premium)
 		{
 			// The first advanced fairy only triggers the tutorial. No bonus is rolled, and the
@@ -335,7 +335,7 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 			// suppressed during a burst.
 			if (MonoSingleton<RewardManager>.Instance.ShouldAskForRating)
 			{
-				if (flag)
+				if (showPopUps)
 				{
 					MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.RATE_APP, false);
 				}
@@ -350,35 +350,35 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 			{
 				if (fairy.type == Fairy.Type.Premium)
 				{
-					Fairy.Bonus[] array;
+					Fairy.Bonus[] bonuses;
 					int[] weights;
-					this.settings.GetPremiumBonuses(out array, out weights);
-					fairyBonus = this.GetRandomFairyBonus(array, weights);
+					this.settings.GetPremiumBonuses(out bonuses, out weights);
+					fairyBonus = this.GetRandomFairyBonus(bonuses, weights);
 					// The pity counter resets when the premium bonus is rolled, before any ad is
 					// watched.
 					this.normalFairyCount = 0;
 				}
 				else
 				{
-					Fairy.Bonus[] array2;
-					int[] weights2;
-					this.settings.GetNormalBonuses(out array2, out weights2);
-					fairyBonus = this.GetRandomFairyBonus(array2, weights2);
+					Fairy.Bonus[] bonuses;
+					int[] weights;
+					this.settings.GetNormalBonuses(out bonuses, out weights);
+					fairyBonus = this.GetRandomFairyBonus(bonuses, weights);
 					this.normalFairyCount++;
 				}
 			}
 			else
 			{
 				// Basic bonuses leave normalFairyCount unchanged.
-				Fairy.Bonus[] array3;
-				int[] weights3;
-				this.settings.GetBasicBonuses(out array3, out weights3);
-				fairyBonus = this.GetRandomFairyBonus(array3, weights3);
+				Fairy.Bonus[] bonuses;
+				int[] weights;
+				this.settings.GetBasicBonuses(out bonuses, out weights);
+				fairyBonus = this.GetRandomFairyBonus(bonuses, weights);
 			}
 			if (fairy.type == Fairy.Type.Premium)
 			{
 				// During a burst a premium fairy shows nothing and grants nothing.
-				if (flag)
+				if (showPopUps)
 				{
 					MonoSingleton<UIManager>.Instance.ShowFairyAdPopUp(fairyBonus, delegate
 					{
@@ -421,15 +421,15 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 		{
 			if (!MonoSingleton<EventBugManager>.Instance.IsPremiumSpawning)
 			{
-				Fairy.Offer[] array4;
-				int[] weights4;
-				this.settings.GetOffers(out array4, out weights4);
-				Fairy.Offer randomFairyOffer = this.GetRandomFairyOffer(array4, weights4);
+				Fairy.Offer[] offers;
+				int[] weights;
+				this.settings.GetOffers(out offers, out weights);
+				Fairy.Offer randomFairyOffer = this.GetRandomFairyOffer(offers, weights);
 				MonoSingleton<UIManager>.Instance.ShowFairyOfferPopUp(randomFairyOffer, this.GetFairyOfferData(randomFairyOffer).popUpType);
 				GameAnalytics.NewDesignEvent("Offer:Fairy:" + this.GetFairyOfferData(randomFairyOffer).analyticsName + ":Shown");
 			}
 		}
-		else if (fairy.type == Fairy.Type.Event && flag)
+		else if (fairy.type == Fairy.Type.Event && showPopUps)
 		{
 			MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.SNOWFLAKE_AD, false);
 			this.lastEventFairyDate = MonoSingleton<TimeManager>.Instance.ServerUtcTime;
@@ -441,113 +441,113 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	}
 	public void GiveFairyBonus(Fairy fairy, Fairy.Bonus bonus)
 	{
-		string arg = string.Empty;
+		string valueText = string.Empty;
 		System.Func<float> getTimeFunc = null;
 		FairyBonusData bonusData = this.settings.GetBonusData(bonus);
-		string text = string.Empty;
+		string infoText = string.Empty;
 		switch (bonus)
 		{
 		case Fairy.Bonus.Player_GoldSmall:
 		{
 			// The multiplier is a percentage of the current level's monster gold, so 250 gives
 			// 2.5×. The int cast drops any fraction.
-			float num = (int)this.settings.smallGoldMultiplier / 100f;
-			BigNumber bigNumber = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num;
-			PlayerSystem.Instance.AddGold(bigNumber);
-			MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(bigNumber, 10, new Vector3?(fairy.transform.position));
-			arg = NumberUtils.ToGameDisplayString(bigNumber);
-			text = string.Format("+{0}", arg);
+			float goldMultiplier = (int)this.settings.smallGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			PlayerSystem.Instance.AddGold(goldAmount);
+			MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(goldAmount, 10, fairy.transform.position);
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
+			infoText = string.Format("+{0}", valueText);
 			break;
 		}
 		case Fairy.Bonus.Player_GoldLarge:
 		{
-			float num2 = (int)this.settings.largeGoldMultiplier / 100f;
-			BigNumber bigNumber2 = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num2;
-			PlayerSystem.Instance.AddGold(bigNumber2);
-			MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(bigNumber2, 20, new Vector3?(fairy.transform.position));
-			arg = NumberUtils.ToGameDisplayString(bigNumber2);
-			text = string.Format("+{0}", arg);
+			float goldMultiplier = (int)this.settings.largeGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			PlayerSystem.Instance.AddGold(goldAmount);
+			MonoSingleton<CoinManager>.Instance.CreateCoinExplosion(goldAmount, 20, fairy.transform.position);
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
+			infoText = string.Format("+{0}", valueText);
 			break;
 		}
 		case Fairy.Bonus.Player_GemSmall:
 		{
-			int num3 = (int)this.settings.smallGemAmount;
+			int gemAmount = (int)this.settings.smallGemAmount;
 			// Any positive PearlDropsFromFairies doubles the amount, so 5 becomes 10. The doubling
 			// does not scale with the stat.
 			if (MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0)
 			{
-				num3 *= 2;
+				gemAmount *= 2;
 			}
-			MonoSingleton<CoinManager>.Instance.CreateGemExplosion(num3, new Vector3?(fairy.transform.position));
-			PlayerSystem.Instance.AddGems(num3);
-			arg = num3.ToString();
-			text = string.Format("+{0}", arg);
-			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Source, "Pearl", num3, "FairyReward", "SmallGemReward");
+			MonoSingleton<CoinManager>.Instance.CreateGemExplosion(gemAmount, fairy.transform.position);
+			PlayerSystem.Instance.AddGems(gemAmount);
+			valueText = gemAmount.ToString();
+			infoText = string.Format("+{0}", valueText);
+			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Source, "Pearl", gemAmount, "FairyReward", "SmallGemReward");
 			break;
 		}
 		case Fairy.Bonus.Player_GemLarge:
 		{
-			int num4 = (int)this.settings.largeGemAmount;
+			int gemAmount = (int)this.settings.largeGemAmount;
 			if (MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0)
 			{
-				num4 *= 2;
+				gemAmount *= 2;
 			}
-			MonoSingleton<CoinManager>.Instance.CreateGemExplosion(num4, new Vector3?(fairy.transform.position));
-			PlayerSystem.Instance.AddGems(num4);
-			arg = num4.ToString();
-			text = string.Format("+{0}", arg);
-			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Source, "Pearl", num4, "FairyReward", "LargeGemReward");
+			MonoSingleton<CoinManager>.Instance.CreateGemExplosion(gemAmount, fairy.transform.position);
+			PlayerSystem.Instance.AddGems(gemAmount);
+			valueText = gemAmount.ToString();
+			infoText = string.Format("+{0}", valueText);
+			AnalyticsManager.SendResourceEvent(AnalyticsManager.ResourceFlowType.Source, "Pearl", gemAmount, "FairyReward", "LargeGemReward");
 			break;
 		}
 		case Fairy.Bonus.Skill_AutoSpawn:
 			MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.AutoSpawn);
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.Skill_Critical:
 			MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.Critical);
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.Skill_ExtraAutoCreature:
 			MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.ExtraAutoCreature);
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.Skill_ExtraPlayerCreature:
 			MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.ExtraPlayerCreature);
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.Skill_Gold:
 			MonoSingleton<PowerUpManager>.Instance.ActivatePowerUpSpecial(PowerUpManager.PowerUpType.Gold);
-			arg = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
+			valueText = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold).DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.StatBoost_Speed:
 			MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.ActivateSpecial();
-			arg = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.DurationRemaining);
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		case Fairy.Bonus.Modifier_GoldenMonster:
 			MonoSingleton<PowerUpManager>.Instance.goldenMonsterBoostPowerUp.ActivateSpecial();
 			getTimeFunc = (() => MonoSingleton<PowerUpManager>.Instance.goldenMonsterBoostPowerUp.DurationRemaining);
-			// A normal monster is swapped immediately. In that case arg stays empty, so the format
+			// A normal monster is swapped immediately. In that case valueText stays empty, so the format
 			// receives an empty string.
 			if (MonsterSystem.Instance.ActiveMonster.type == Monster.Type.Normal)
 			{
 				MonoSingleton<GameManager>.Instance.SwapGoldenMonster();
 			}
-			text = string.Format(bonusData.InfoTextFormat, arg);
+			infoText = string.Format(bonusData.InfoTextFormat, valueText);
 			break;
 		}
-		MonoSingleton<UIManager>.Instance.ShowDisplayText(text, bonusData.icon, getTimeFunc);
+		MonoSingleton<UIManager>.Instance.ShowDisplayText(infoText, bonusData.icon, getTimeFunc);
 	}
 	/// <summary>
 	/// Rejection sampling. The tables must always hold at least one positive-weight bonus that
@@ -555,14 +555,14 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	/// </summary>
 	private Fairy.Bonus GetRandomFairyBonus(Fairy.Bonus[] bonuses, int[] weights)
 	{
-		bool flag = false;
+		bool isValid = false;
 		Fairy.Bonus result;
 		do
 		{
 			result = RandomEx.WeightedChoice<Fairy.Bonus>(bonuses, weights);
-			flag = this.IsBonusValid(result);
+			isValid = this.IsBonusValid(result);
 		}
-		while (!flag);
+		while (!isValid);
 		return result;
 	}
 	private bool IsBonusValid(Fairy.Bonus bonus)
@@ -627,51 +627,51 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	}
 	public string GetFairyBonusText(Fairy.Bonus bonus)
 	{
-		string arg = string.Empty;
+		string valueText = string.Empty;
 		switch (bonus)
 		{
 		case Fairy.Bonus.Player_GoldSmall:
 		{
-			float num = (int)this.settings.smallGoldMultiplier / 100f;
-			BigNumber bigNumber = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num;
-			arg = NumberUtils.ToGameDisplayString(bigNumber);
+			float goldMultiplier = (int)this.settings.smallGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
 			break;
 		}
 		case Fairy.Bonus.Player_GoldLarge:
 		{
-			float num2 = (int)this.settings.largeGoldMultiplier / 100f;
-			BigNumber bigNumber2 = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num2;
-			arg = NumberUtils.ToGameDisplayString(bigNumber2);
+			float goldMultiplier = (int)this.settings.largeGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
 			break;
 		}
 		case Fairy.Bonus.Player_GemSmall:
-			arg = ((int)this.settings.smallGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
+			valueText = ((int)this.settings.smallGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
 			break;
 		case Fairy.Bonus.Player_GemLarge:
-			arg = ((int)this.settings.largeGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
+			valueText = ((int)this.settings.largeGemAmount * ((MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0) ? 2 : 1)).ToString();
 			break;
 		case Fairy.Bonus.Skill_AutoSpawn:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_Critical:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_ExtraAutoCreature:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_ExtraPlayerCreature:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_Gold:
-			arg = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
+			valueText = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
 			break;
 		case Fairy.Bonus.StatBoost_Speed:
-			arg = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Modifier_GoldenMonster:
 			break;
 		}
-		return string.Format(this.settings.GetBonusData(bonus).InfoTextFormat, arg);
+		return string.Format(this.settings.GetBonusData(bonus).InfoTextFormat, valueText);
 	}
 	public string GetFairyBonusAdTitle(Fairy.Bonus bonus)
 	{
@@ -679,75 +679,75 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	}
 	public string GetFairyBonusAdDescription(Fairy.Bonus bonus)
 	{
-		string arg = string.Empty;
+		string valueText = string.Empty;
 		switch (bonus)
 		{
 		case Fairy.Bonus.Player_GoldSmall:
 		{
-			float num = (int)this.settings.smallGoldMultiplier / 100f;
-			BigNumber bigNumber = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num;
-			arg = NumberUtils.ToGameDisplayString(bigNumber);
+			float goldMultiplier = (int)this.settings.smallGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
 			break;
 		}
 		case Fairy.Bonus.Player_GoldLarge:
 		{
-			float num2 = (int)this.settings.largeGoldMultiplier / 100f;
-			BigNumber bigNumber2 = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * (BigNumber)num2;
-			arg = NumberUtils.ToGameDisplayString(bigNumber2);
+			float goldMultiplier = (int)this.settings.largeGoldMultiplier / 100f;
+			BigNumber goldAmount = PlayerSystem.Instance.GetCurrentLevelMonsterGold() * goldMultiplier;
+			valueText = NumberUtils.ToGameDisplayString(goldAmount);
 			break;
 		}
 		case Fairy.Bonus.Player_GemSmall:
 		{
-			int num3 = (int)this.settings.smallGemAmount;
+			int gemAmount = (int)this.settings.smallGemAmount;
 			if (MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0)
 			{
-				num3 *= 2;
+				gemAmount *= 2;
 				// The doubled value is wrapped in highlight and white colour codes so only the
 				// number is tinted.
-				arg = MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor2.ToTk2dTextColorCode() + num3 + Color.white.ToTk2dTextColorCode();
+				valueText = MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor2.ToTk2dTextColorCode() + gemAmount + Color.white.ToTk2dTextColorCode();
 			}
 			else
 			{
-				arg = num3.ToString();
+				valueText = gemAmount.ToString();
 			}
 			break;
 		}
 		case Fairy.Bonus.Player_GemLarge:
 		{
-			int num4 = (int)this.settings.largeGemAmount;
+			int gemAmount = (int)this.settings.largeGemAmount;
 			if (MonoSingleton<GlobalStatSystem>.Instance.PearlDropsFromFairies > 0)
 			{
-				num4 *= 2;
-				arg = MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor2.ToTk2dTextColorCode() + num4 + Color.white.ToTk2dTextColorCode();
+				gemAmount *= 2;
+				valueText = MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor2.ToTk2dTextColorCode() + gemAmount + Color.white.ToTk2dTextColorCode();
 			}
 			else
 			{
-				arg = num4.ToString();
+				valueText = gemAmount.ToString();
 			}
 			break;
 		}
 		case Fairy.Bonus.Skill_AutoSpawn:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.AutoSpawn).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_Critical:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Critical).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_ExtraAutoCreature:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraAutoCreature).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_ExtraPlayerCreature:
-			arg = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.ExtraPlayerCreature).GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Skill_Gold:
-			arg = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
+			valueText = NumberUtils.ToGameDisplayString(((GoldPowerUp)MonoSingleton<PowerUpManager>.Instance.GetPowerUp(PowerUpManager.PowerUpType.Gold)).GetCurrentGoldPerTap(PowerUp.State.ActiveSpecial));
 			break;
 		case Fairy.Bonus.StatBoost_Speed:
-			arg = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
+			valueText = MonoSingleton<PowerUpManager>.Instance.speedBoostPowerUp.GetDescriptionDynamicValueString();
 			break;
 		case Fairy.Bonus.Modifier_GoldenMonster:
 			break;
 		}
-		return string.Format(this.settings.GetBonusData(bonus).AdDescriptionFormat, arg);
+		return string.Format(this.settings.GetBonusData(bonus).AdDescriptionFormat, valueText);
 	}
 	public void BuyFairyOffer(Fairy.Offer offer)
 	{
@@ -814,14 +814,14 @@ public class FairyManager : MonoSingleton<FairyManager>, ISaveGameDataHandler
 	/// </summary>
 	private Fairy.Offer GetRandomFairyOffer(Fairy.Offer[] offerChoices, int[] weights)
 	{
-		bool flag = false;
+		bool isValid = false;
 		Fairy.Offer result;
 		do
 		{
 			result = RandomEx.WeightedChoice<Fairy.Offer>(offerChoices, weights);
-			flag = this.IsOfferValid(result);
+			isValid = this.IsOfferValid(result);
 		}
-		while (!flag);
+		while (!isValid);
 		return result;
 	}
 	/// <summary>
