@@ -87,18 +87,18 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 			if (ObscuredPrefs.HasKey("CACHE_EVENT"))
 			{
 				string json = ObscuredPrefs.GetString("CACHE_EVENT");
-				List<EventsManager.CachedEvent> list = JsonConvert.DeserializeObject<List<EventsManager.CachedEvent>>(json);
+				List<EventsManager.CachedEvent> cachedEvents = JsonConvert.DeserializeObject<List<EventsManager.CachedEvent>>(json);
 				// Device UTC is used until server time is synced. Cached events whose end has
 				// already passed are discarded.
-				DateTime dateTime = DateTime.UtcNow;
+				DateTime now = DateTime.UtcNow;
 				if (MonoSingleton<TimeManager>.Instance.IsServerTimeSync)
 				{
-					dateTime = MonoSingleton<TimeManager>.Instance.ServerUtcTime;
+					now = MonoSingleton<TimeManager>.Instance.ServerUtcTime;
 				}
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < cachedEvents.Count; i++)
 				{
-					EventsManager.CachedEvent cachedEvent = list[i];
-					if (cachedEvent.endDate.CompareTo(dateTime) > 0)
+					EventsManager.CachedEvent cachedEvent = cachedEvents[i];
+					if (cachedEvent.endDate.CompareTo(now) > 0)
 					{
 						EventsManager.Event evt = new EventsManager.Event(cachedEvent);
 						AddActiveEvent(evt);
@@ -140,21 +140,21 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 		}
 		if (ParseUtils.CheckTaskSuccess("LoadEventsAsync", task, timeout))
 		{
-			List<JsonObject> list = SecureUtils.DecryptParseObjectList(task.Result);
-			List<EventsManager.CachedEvent> list2 = new List<EventsManager.CachedEvent>(list.Count);
+			List<JsonObject> serverEvents = SecureUtils.DecryptParseObjectList(task.Result);
+			List<EventsManager.CachedEvent> eventsToCache = new List<EventsManager.CachedEvent>(serverEvents.Count);
 			activeEventsList.Clear();
 			activeEventsByEventCode.Clear();
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < serverEvents.Count; i++)
 			{
-				EventsManager.Event evt = new EventsManager.Event(list[i]);
+				EventsManager.Event evt = new EventsManager.Event(serverEvents[i]);
 				AddActiveEvent(evt);
 				EventsManager.CachedEvent item = new EventsManager.CachedEvent(evt);
-				list2.Add(item);
+				eventsToCache.Add(item);
 			}
 			isEventLoadedFromServer = true;
 			// The cache is overwritten with exactly this server list. CachedEvent has no
 			// eventData; AddActiveEvent resolves it again on restore.
-			string value = JsonConvert.SerializeObject(list2);
+			string value = JsonConvert.SerializeObject(eventsToCache);
 			ObscuredPrefs.SetString("CACHE_EVENT", value);
 			RecalculateTimeout();
 		}
@@ -418,11 +418,11 @@ public class EventsManager : MonoSingleton<EventsManager>, ISaveGameDataHandler
 	public string GetSaveGameData()
 	{
 		// Active and future events are not saved. They come back from the server or the cache.
-		EventsManagerSaveData obj = new EventsManagerSaveData
+		EventsManagerSaveData saveData = new EventsManagerSaveData
 		{
 			completedEvents = new List<string>(completedEventsList)
 		};
-		return JsonConvert.SerializeObject(obj);
+		return JsonConvert.SerializeObject(saveData);
 	}
 
 	public void LoadSaveGameData(int versionNumber, string dataString)
