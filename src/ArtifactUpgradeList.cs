@@ -89,16 +89,16 @@ public class ArtifactUpgradeList : MonoBehaviour
 		}
 		for (int j = 0; j < MonoSingleton<ArtifactManager>.Instance.OrderedOwnedArtifactSetsList.Count; j++)
 		{
-			bool flag = false;
+			bool isListed = false;
 			for (int k = 0; k < allListItems.Count; k++)
 			{
 				if (allListItems[k].AssignedArtifactSet == MonoSingleton<ArtifactManager>.Instance.OrderedOwnedArtifactSetsList[j])
 				{
-					flag = true;
+					isListed = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!isListed)
 			{
 				// Passing j places the new row at container position j + 2, after the two leading
 				// entries.
@@ -156,12 +156,12 @@ public class ArtifactUpgradeList : MonoBehaviour
 			if (layoutContainerSizer.layoutItems[i].gameObj.GetComponent<ArtifactUpgradeListItem>() != null && layoutContainerSizer.layoutItems[i].gameObj.GetComponent<ArtifactUpgradeListItem>().AssignedArtifactSet == artifact.parentSet)
 			{
 				scrollableArea.ScrollTo(layoutContainerSizer.layoutItems[i].gameObj.transform);
-				ArtifactUpgradeListItem component = layoutContainerSizer.layoutItems[i].gameObj.GetComponent<ArtifactUpgradeListItem>();
-				for (int j = 0; j < component.ArtifactItems.Length; j++)
+				ArtifactUpgradeListItem listItem = layoutContainerSizer.layoutItems[i].gameObj.GetComponent<ArtifactUpgradeListItem>();
+				for (int j = 0; j < listItem.ArtifactItems.Length; j++)
 				{
-					if (component.ArtifactItems[j].AssignedArtifact == artifact)
+					if (listItem.ArtifactItems[j].AssignedArtifact == artifact)
 					{
-						return component.ArtifactItems[j];
+						return listItem.ArtifactItems[j];
 					}
 				}
 			}
