@@ -22,14 +22,14 @@ public class AutoCreatureUpgradeList : MonoBehaviour
 		{
 			return;
 		}
-		// Finds the last unlocked slot. With six slots and slots 0–2 unlocked, num is 2 and rows
-		// 0–3 are added. With every slot locked, num is -1 and only slot 0 is added.
-		int num = AutoCreatureSystem.Instance.CreatureSlots.Length - 1;
-		while (num >= 0 && AutoCreatureSystem.Instance.CreatureSlots[num].IsLocked)
+		// Finds the last unlocked slot. With six slots and slots 0–2 unlocked, lastUnlockedIndex is 2 and rows
+		// 0–3 are added. With every slot locked, lastUnlockedIndex is -1 and only slot 0 is added.
+		int lastUnlockedIndex = AutoCreatureSystem.Instance.CreatureSlots.Length - 1;
+		while (lastUnlockedIndex >= 0 && AutoCreatureSystem.Instance.CreatureSlots[lastUnlockedIndex].IsLocked)
 		{
-			num--;
+			lastUnlockedIndex--;
 		}
-		for (int i = 0; i <= num + 1; i++)
+		for (int i = 0; i <= lastUnlockedIndex + 1; i++)
 		{
 			// Guards the extra slot when the last slot is already unlocked.
 			if (AutoCreatureSystem.Instance.CreatureSlots.HasIndex(i))
