@@ -539,11 +539,11 @@ public class KingMount : MonoBehaviour {
         int doneDamageCount = 0;
         int count = 0;
 
-        // currentLasers / 6 is integer division, so this factor is 1 for 0 to 5 lasers and 2 only
+        // currentLasers / MAX_LASER_NUMBER is integer division, so this factor is 1 for 0 to 5 lasers and 2 only
         // at 6 lasers. Example: with 4 lasers it is 1 + Clamp01(0) = 1.
         int currentLasers = currentLaserCount;
         // changes with laser counthere
-        float damageMultiplier = 1 + Mathf.Clamp01(currentLasers / 6);
+        float damageMultiplier = 1 + Mathf.Clamp01(currentLasers / MAX_LASER_NUMBER);
 
         Sequence indicatorSq = null;
 
@@ -793,12 +793,12 @@ public class KingMount : MonoBehaviour {
 
     void ToggleAttackModeGraphics(bool toggle)
     {
-        int num = toggle ? 1 : 0;
+        int alpha = toggle ? 1 : 0;
         for (int i = 0; i < glowSprites.Length; i++)
         {
-            glowSprites[i].DOToAlpha(num, 0.1f);
+            glowSprites[i].DOToAlpha(alpha, 0.1f);
         }
-        specialGlowSprite.DOToAlpha(num, 0.1f);
+        specialGlowSprite.DOToAlpha(alpha, 0.1f);
     }
 
 
