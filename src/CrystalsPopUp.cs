@@ -43,23 +43,23 @@ public class CrystalsPopUp : PopUp
         {
             for (int i = 0; i < set1Items.Length; i++)
             {
-                CrystalData[] data1 = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Amethyst);
+                CrystalData[] amethystCrystals = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Amethyst);
                 set1Items[i].Init();
                 // Dictionary.Add throws on a repeated key, so crystal indexes must be unique
                 // across the three types and Init must run only once.
-                items.Add(data1[i].crystalIndex, set1Items[i]);
+                items.Add(amethystCrystals[i].crystalIndex, set1Items[i]);
             }
             for (int i = 0; i < set2Items.Length; i++)
             {
-                CrystalData[] data2 = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Emerald);
+                CrystalData[] emeraldCrystals = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Emerald);
                 set2Items[i].Init();
-                items.Add(data2[i].crystalIndex, set2Items[i]);
+                items.Add(emeraldCrystals[i].crystalIndex, set2Items[i]);
             }
             for (int i = 0; i < set3Items.Length; i++)
             {
-                CrystalData[] data3 = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Garnet);
+                CrystalData[] garnetCrystals = MonoSingleton<CrystalManager>.Instance.GetCrystalDataByType(CrystalManager.CrystalType.Garnet);
                 set3Items[i].Init();
-                items.Add(data3[i].crystalIndex, set3Items[i]);
+                items.Add(garnetCrystals[i].crystalIndex, set3Items[i]);
             }
 
             UpdateDisplay();
