@@ -216,10 +216,10 @@ public class EventBug : Drop
                     max = BOUND_Y_RANGE - offset;
                 }
 
-                float _toended_y = UnityEngine.Random.Range(min, max);
-                float _toended_x = UnityEngine.Random.Range(-BOUND_X_RANGE, BOUND_X_RANGE);
+                float targetY = UnityEngine.Random.Range(min, max);
+                float targetX = UnityEngine.Random.Range(-BOUND_X_RANGE, BOUND_X_RANGE);
                 
-                newTarget = new Vector3(_toended_x, _toended_y, currentPos.z);
+                newTarget = new Vector3(targetX, targetY, currentPos.z);
 
                 // Dodge speed is 1700 units/s, so a distance of 850 takes 0.5 s.
                 inDuration = (currentPos - newTarget).magnitude / 1700;
