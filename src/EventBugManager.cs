@@ -289,12 +289,12 @@ public class EventBugManager : MonoSingleton<EventBugManager>, ISaveGameDataHand
     private EventBug SpawnBugInternal(int count, EventBug.Types types, float lifeTime = 0.0f) {
 
         // Any type other than SPECIAL or ADS takes a bug from the normal pool.
-        var e = (types == EventBug.Types.NORMAL) ? BugPool.RequestObject() :
+        var bugObject = (types == EventBug.Types.NORMAL) ? BugPool.RequestObject() :
             (types == EventBug.Types.SPECIAL) ? SpecialBugPool.RequestObject() :
             (types == EventBug.Types.ADS) ? AdBugPool.RequestObject() :
             BugPool.RequestObject();
 
-        var bug = e.GetComponent<EventBug>();
+        var bug = bugObject.GetComponent<EventBug>();
 
         if (types == EventBug.Types.NORMAL) {
             bug.OnTap += LightningBugTapHandler;
