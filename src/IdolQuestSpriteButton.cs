@@ -105,7 +105,7 @@ public class IdolQuestSpriteButton : SpriteButton
     /// The unused parameter lets the method match OnReceiveIdolQuest. The quest is read from the
     /// manager instead, and any quest outside the three cases, such as None, subscribes nothing.
     /// </summary>
-    public void AssignDelegates(IdolQuestManager.IdolQuests dummy = IdolQuestManager.IdolQuests.None)
+    public void AssignDelegates(IdolQuestManager.IdolQuests receivedQuest = IdolQuestManager.IdolQuests.None)
     {   
         switch (MonoSingleton<IdolQuestManager>.Instance.CurrentIdolQuest)
         {
