@@ -222,11 +222,11 @@ public class ArtifactManager : MonoSingleton<ArtifactManager>, ISaveGameDataHand
                 artifactSet.artifacts = new Artifact[artifactSetData.artifacts.Length];
                 for (int index = 0; index < artifactSetData.artifacts.Length; ++index)
                 {
-                    Artifact artifast = new Artifact();
-                    artifast.data = artifactSetData.artifacts[index];
-                    artifast.parentSet = artifactSet;
-                    allArtifacts.Add(artifast.Id, artifast);
-                    artifactSet.artifacts[index] = artifast;
+                    Artifact artifact = new Artifact();
+                    artifact.data = artifactSetData.artifacts[index];
+                    artifact.parentSet = artifactSet;
+                    allArtifacts.Add(artifact.Id, artifact);
+                    artifactSet.artifacts[index] = artifact;
                 }
                 allArtifactSets.Add(artifactSet);
             }
