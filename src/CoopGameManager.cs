@@ -321,15 +321,14 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 		coopUiContainer.SetActiveWithCheck(true);
 		voltronBarObject.SetActiveWithCheck(true);
 
-		// Attack times and bar markers use 30 while the countdown uses COOP_BATTLE_DURATION. Both
-		// must stay equal, or the markers and the real attack moments drift apart.
-		attackTimes = GetRandomBossAttackTimes(30f);
-		SetMonsterTimerBar(attackTimes, 30f);
+		// Attack times and bar markers use COOP_BATTLE_DURATION, as the countdown does.
+		attackTimes = GetRandomBossAttackTimes(COOP_BATTLE_DURATION);
+		SetMonsterTimerBar(attackTimes, COOP_BATTLE_DURATION);
 
 		monsterLevelText.SetLanguageFormatText("ui_textformat_reptilelevel", "Game", CoopManager.Instance.SelectedDifficulty);
 		UpdateMonsterHealthUI(null);
 		UpdateMonsterTimerBar(1f);
-		UpdateMonsterTimerText(30f);
+		UpdateMonsterTimerText(COOP_BATTLE_DURATION);
 		UpdateVoltronProgressBar(voltronCharges);
 
 		// Hide blocking popups
@@ -480,13 +479,13 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 			helperCustomCreatures[i].DisableMovement();
 		}
 
-		attackTimes = GetRandomBossAttackTimes(30f);
-		SetMonsterTimerBar(attackTimes, 30f);
+		attackTimes = GetRandomBossAttackTimes(COOP_BATTLE_DURATION);
+		SetMonsterTimerBar(attackTimes, COOP_BATTLE_DURATION);
 
 		monsterLevelText.SetLanguageFormatText("ui_textformat_reptilelevel", "Game", CoopManager.Instance.SelectedDifficulty);
 		UpdateMonsterHealthUI(null);
 		UpdateMonsterTimerBar(1f);
-		UpdateMonsterTimerText(30f);
+		UpdateMonsterTimerText(COOP_BATTLE_DURATION);
 		UpdateVoltronProgressBar(voltronCharges);
 		UIManager.Instance.HideProcessingOverlay();
 
@@ -1091,8 +1090,8 @@ public class CoopGameManager : MonoSingleton<CoopGameManager> {
 		}
 
 		// A revive draws fresh attack times and restarts the timer at COOP_REVIVE_DURATION.
-		attackTimes = GetRandomBossAttackTimes(30f);
-		SetMonsterTimerBar(attackTimes, 30f);
+		attackTimes = GetRandomBossAttackTimes(COOP_REVIVE_DURATION);
+		SetMonsterTimerBar(attackTimes, COOP_REVIVE_DURATION);
 
 		PopUpManager.Instance.ShowPopUp(PopUpManager.PopUpType.COOP_BATTLE_START, true);
 		var coopBattleStartPopUp = PopUpManager.Instance.GetPopUp(PopUpManager.PopUpType.COOP_BATTLE_START) as CoopBattleStartPopUp;
