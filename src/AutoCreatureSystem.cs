@@ -8,8 +8,8 @@ public class AutoCreatureSystem : CreatureSystem {
 
     public event System.Action OnTotalAutoCreatureDPSRecalculated;
 
-    public BigNumber TotalAutoCreatureDPSBeforeSkill = default(BigNumber);
-    public BigNumber TotalAutoCreatureDPS = default(BigNumber);
+    public BigNumber TotalAutoCreatureDPSBeforeSkill;
+    public BigNumber TotalAutoCreatureDPS;
 
     private static AutoCreatureSystem instance;
 
@@ -103,8 +103,8 @@ public class AutoCreatureSystem : CreatureSystem {
             s.FinalDPSBeforeSkill = FormulaCalculations.CalculateCreatureDamage(s, s.Level, false);
             s.FinalDPS = s.FinalDPSBeforeSkill * (1f + skillDamageBonusPercent/100f);
         } else {
-            s.FinalDPSBeforeSkill = new BigNumber(0);
-            s.FinalDPS = new BigNumber(0);
+            s.FinalDPSBeforeSkill = BigNumber.ZERO;
+            s.FinalDPS = BigNumber.ZERO;
         }
         s.FinalSpawnInterval = FormulaCalculations.CalculateSpawnInterval(s);
         s.FinalDamage = s.FinalDPS * s.SpawnInterval;
