@@ -113,7 +113,7 @@ public class GoldPowerUp : PowerUp
 		// floor.
 		currentGoldPerTap = GetCurrentGoldPerTap (currentState);
 		previousTapTime = 0f;
-		totalGold = (BigNumber)0;
+		totalGold = BigNumber.ZERO;
 
 		goldCreature.Activate ();
 
