@@ -376,9 +376,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
     }
 
 	private IEnumerator SignInAsAnonymousInternal2(Action<CloudResult> callback) {
-		Task<Dictionary<string, object>> tskGetLogin = null;
-
-		tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("registerAnonymous2", null);
+		Task<Dictionary<string, object>> tskGetLogin = ParseCloud.CallFunctionAsync<Dictionary<string, object>>("registerAnonymous2", null);
 
 		while (!tskGetLogin.IsCompleted)
 			yield return null;
@@ -1754,7 +1752,7 @@ public class CloudSaveManager : MonoSingleton<CloudSaveManager> {
 						ServerGiftData data = new ServerGiftData();
 						data.id = parseResults[i]["objectId"].ToString();
 						Newtonsoft.Json.Linq.JObject giftDate = (Newtonsoft.Json.Linq.JObject)parseResults[i]["startDate"];
-						data.giftDate = Convert.ToDateTime(((object)giftDate["iso"]).ToString());
+						data.giftDate = Convert.ToDateTime(giftDate["iso"].ToString());
 						data.message = giftLanguageCode;
 						data.giftDataList = JsonConvert.DeserializeObject<List<GiftData>>(parseResults[i]["giftData"].ToString());
 						giftDataList.Add(data);
