@@ -448,7 +448,7 @@ public class CoopReptilePopUp : PopUp
                 // 4 each animate and the statistic ends at 5.
                 if (i <= highestDefeatedLevel)
                 {
-                    MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestCoopLevelUnlocked, (double)(i + 1));
+                    MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.HighestCoopLevelUnlocked, i + 1);
                     coopLevelSelector[i].PlayUnlockAnimation();
                 }
             }
