@@ -365,18 +365,18 @@ public class TournamentPopUp : PopUp
 				{
 					// Shows "0" when the mission has no skill-point reward. If several rewards are
 					// skill points, the last one found is shown.
-					string newText = "0";
+					string skillPointRewardText = "0";
 					for (int i = 0; i < tournamentMission.Rewards.Length; i++)
 					{
 						if (tournamentMission.Rewards[i].type == RewardItemData.RewardType.SkillPoint)
 						{
-							newText = tournamentMission.Rewards[i].GetRewardAmount().ToString();
+							skillPointRewardText = tournamentMission.Rewards[i].GetRewardAmount().ToString();
 						}
 					}
 					// Format slots are {2} the highlight color code, {0} the amount, {3} the white
 					// color code and {1} the localized label. For an amount of 5 the result is the
 					// highlight code, "5", the white code, then a space and the skill point label.
-					missionRewardIconText.SetText(string.Format("{2}{0}{3} {1}", newText, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
+					missionRewardIconText.SetText(string.Format("{2}{0}{3} {1}", skillPointRewardText, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 					missionCompleteText.SetText(Language.Get("ui_popup_achievements_completed"));
 					missionInProgressGroup.SetActiveWithCheck(false);
 					missionCompleteRewardGroup.SetActiveWithCheck(true);
@@ -423,7 +423,7 @@ public class TournamentPopUp : PopUp
 				MonoSingleton<MissionManager>.Instance.CreateTournamentMission(MonoSingleton<TournamentManager>.Instance.TournamentDate);
 				tournamentMission = MonoSingleton<MissionManager>.Instance.TournamentMission;
 			}
-			TournamentMissionData tournamentMissionData2 = (TournamentMissionData)tournamentMission.Data;
+			TournamentMissionData tournamentMissionData = (TournamentMissionData)tournamentMission.Data;
 			missionProgressBar.Value = tournamentMission.ProgressRatio;
 			// The player's own run has ended but the whole tournament has not. The mission
 			// therefore gets the same completed-or-failed display as the result view, and the
@@ -432,15 +432,15 @@ public class TournamentPopUp : PopUp
 			{
 				if (tournamentMission.IsTargetComplete)
 				{
-					string newText2 = "0";
+					string skillPointRewardText = "0";
 					for (int k = 0; k < tournamentMission.Rewards.Length; k++)
 					{
 						if (tournamentMission.Rewards[k].type == RewardItemData.RewardType.SkillPoint)
 						{
-							newText2 = tournamentMission.Rewards[k].GetRewardAmount().ToString();
+							skillPointRewardText = tournamentMission.Rewards[k].GetRewardAmount().ToString();
 						}
 					}
-					missionRewardIconText.SetText(string.Format("{2}{0}{3} {1}", newText2, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
+					missionRewardIconText.SetText(string.Format("{2}{0}{3} {1}", skillPointRewardText, Language.Get("ui_text_skillpoint"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 					missionCompleteText.SetText(Language.Get("ui_popup_achievements_completed"));
 					missionInProgressGroup.SetActiveWithCheck(false);
 					missionCompleteRewardGroup.SetActiveWithCheck(true);
@@ -448,8 +448,8 @@ public class TournamentPopUp : PopUp
 				else
 				{
 					missionProgressBar.Value = tournamentMission.ProgressRatio;
-					missionProgressText.SetText(string.Format(tournamentMissionData2.descriptionKey.GetText(), string.Format("{0} / {1}", tournamentMission.CurrentProgress, tournamentMission.Target)));
-					missionIconSprite.SetSprite(tournamentMissionData2.icon);
+					missionProgressText.SetText(string.Format(tournamentMissionData.descriptionKey.GetText(), string.Format("{0} / {1}", tournamentMission.CurrentProgress, tournamentMission.Target)));
+					missionIconSprite.SetSprite(tournamentMissionData.icon);
 					missionProgressBarToggleSprite.IsEnabled = false;
 					for (int l = 0; l < tournamentMission.Rewards.Length; l++)
 					{
@@ -474,9 +474,9 @@ public class TournamentPopUp : PopUp
 			}
 			else
 			{
-				missionProgressText.SetText(string.Format(tournamentMissionData2.descriptionKey.GetText(), string.Format("{0} / {1}", tournamentMission.CurrentProgress, tournamentMission.Target)));
+				missionProgressText.SetText(string.Format(tournamentMissionData.descriptionKey.GetText(), string.Format("{0} / {1}", tournamentMission.CurrentProgress, tournamentMission.Target)));
 			}
-			missionIconSprite.SetSprite(tournamentMissionData2.icon);
+			missionIconSprite.SetSprite(tournamentMissionData.icon);
 			missionProgressBarToggleSprite.IsEnabled = true;
 			for (int m = 0; m < tournamentMission.Rewards.Length; m++)
 			{
@@ -512,11 +512,10 @@ public class TournamentPopUp : PopUp
 		leaderboardItems = new TournamentLeaderboardItem[9];
 		for (int i = 0; i < leaderboardItems.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(leaderboardItemPrefab);
-			gameObject.SetActiveWithCheck(true);
-			gameObject.transform.SetParent(leaderboardItemContainer);
-			TournamentLeaderboardItem component = gameObject.GetComponent<TournamentLeaderboardItem>();
-			leaderboardItems[i] = component;
+			GameObject itemObject = UnityEngine.Object.Instantiate(leaderboardItemPrefab);
+			itemObject.SetActiveWithCheck(true);
+			itemObject.transform.SetParent(leaderboardItemContainer);
+			leaderboardItems[i] = itemObject.GetComponent<TournamentLeaderboardItem>();
 		}
 	}
 
@@ -641,42 +640,42 @@ public class TournamentPopUp : PopUp
 		// and otherwise takes the bracket just before the first lower bound that exceeds the rank.
 		// Example: with lower bounds 1, 2, 4 and 11, rank 3 gives bracket 1 (ranks 2 to 3), and
 		// rank 20 gives bracket 3.
-		int num = prizes.Length - 1;
+		int prizeIndex = prizes.Length - 1;
 		for (int k = 1; k < prizes.Length; k++)
 		{
 			TournamentPrizeSettings tournamentPrizeSettings = prizes[k];
 			if (tournamentRankingData.rank < tournamentPrizeSettings.rankLowerBound)
 			{
-				num = k - 1;
+				prizeIndex = k - 1;
 				break;
 			}
 		}
 		currentRankingPrizeItem.gameObject.SetActiveWithCheck(true);
 		// A bracket ends one rank before the next bracket's lower bound. The last bracket ends at
 		// defaultMaxPlayersPerRoom from the formula settings.
-		if (prizes.HasIndex(num + 1))
+		if (prizes.HasIndex(prizeIndex + 1))
 		{
-			currentRankingPrizeItem.UpdateRankText((int)prizes[num].rankLowerBound, (int)prizes[num + 1].rankLowerBound - 1);
+			currentRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex].rankLowerBound, (int)prizes[prizeIndex + 1].rankLowerBound - 1);
 		}
 		else
 		{
-			currentRankingPrizeItem.UpdateRankText((int)prizes[num].rankLowerBound, tournamentVars.defaultMaxPlayersPerRoom);
+			currentRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex].rankLowerBound, tournamentVars.defaultMaxPlayersPerRoom);
 		}
-		currentRankingPrizeItem.UpdateTrophyText((int)prizes[num].trophyRewardAmount);
-		currentRankingPrizeItem.UpdateGemText((int)prizes[num].gemRewardAmount);
-		currentRankingPrizeItem.UpdateCrystalText((int)prizes[num].crystalRewardAmount);
-		currentRankingPrizeItem.UpdateSkillPointText((int)prizes[num].skillPointRewardAmount);
+		currentRankingPrizeItem.UpdateTrophyText((int)prizes[prizeIndex].trophyRewardAmount);
+		currentRankingPrizeItem.UpdateGemText((int)prizes[prizeIndex].gemRewardAmount);
+		currentRankingPrizeItem.UpdateCrystalText((int)prizes[prizeIndex].crystalRewardAmount);
+		currentRankingPrizeItem.UpdateSkillPointText((int)prizes[prizeIndex].skillPointRewardAmount);
 		// The next item shows the bracket before the current one, which covers better ranks.
 		// Example: rank 3 in bracket 1 shows bracket 0 as ranks 1 to 1. For the top bracket there
 		// is nothing better, so the item is hidden.
-		if (num > 0)
+		if (prizeIndex > 0)
 		{
 			nextRankingPrizeItem.gameObject.SetActiveWithCheck(true);
-			nextRankingPrizeItem.UpdateRankText((int)prizes[num - 1].rankLowerBound, (int)prizes[num].rankLowerBound - 1);
-			nextRankingPrizeItem.UpdateTrophyText((int)prizes[num - 1].trophyRewardAmount);
-			nextRankingPrizeItem.UpdateGemText((int)prizes[num - 1].gemRewardAmount);
-			nextRankingPrizeItem.UpdateCrystalText((int)prizes[num - 1].crystalRewardAmount);
-			nextRankingPrizeItem.UpdateSkillPointText((int)prizes[num - 1].skillPointRewardAmount);
+			nextRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex - 1].rankLowerBound, (int)prizes[prizeIndex].rankLowerBound - 1);
+			nextRankingPrizeItem.UpdateTrophyText((int)prizes[prizeIndex - 1].trophyRewardAmount);
+			nextRankingPrizeItem.UpdateGemText((int)prizes[prizeIndex - 1].gemRewardAmount);
+			nextRankingPrizeItem.UpdateCrystalText((int)prizes[prizeIndex - 1].crystalRewardAmount);
+			nextRankingPrizeItem.UpdateSkillPointText((int)prizes[prizeIndex - 1].skillPointRewardAmount);
 		}
 		else
 		{
@@ -719,14 +718,14 @@ public class TournamentPopUp : PopUp
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		TournamentPrizeSettings prizeSetting = MonoSingleton<TournamentManager>.Instance.GetPrizeSetting(MonoSingleton<TournamentManager>.Instance.PlayerTier, tournamentRankingData.rank);
 		PlayerSystem.Instance.AddGems((int)prizeSetting.gemRewardAmount);
-		List<CrystalData> list = new List<CrystalData>();
+		List<CrystalData> crystals = new List<CrystalData>();
 		for (int i = 0; i < (int)prizeSetting.crystalRewardAmount; i++)
 		{
 			CrystalData randomNewCrystal = MonoSingleton<CrystalManager>.Instance.GetRandomNewCrystal();
 			MonoSingleton<CrystalManager>.Instance.AcquireCrystal(randomNewCrystal);
-			list.Add(randomNewCrystal);
+			crystals.Add(randomNewCrystal);
 		}
-		int num = 0;
+		int missionSkillPoints = 0;
 		MissionManager.Mission tournamentMission = MonoSingleton<MissionManager>.Instance.TournamentMission;
 		// Adds every skill-point reward of a completed mission to the prize's skill points. The
 		// mission is removed whether or not it was completed.
@@ -738,30 +737,30 @@ public class TournamentPopUp : PopUp
 				{
 					if (tournamentMission.Rewards[j].type == RewardItemData.RewardType.SkillPoint)
 					{
-						num += tournamentMission.Rewards[j].GetRewardAmount();
+						missionSkillPoints += tournamentMission.Rewards[j].GetRewardAmount();
 					}
 				}
 			}
 			MonoSingleton<MissionManager>.Instance.RemoveTournamentMission();
 		}
-		MonoSingleton<SkillManager>.Instance.AddSkillPoints((int)prizeSetting.skillPointRewardAmount + num);
-		MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedSkillPointsCollected, (int)prizeSetting.skillPointRewardAmount + num);
+		MonoSingleton<SkillManager>.Instance.AddSkillPoints((int)prizeSetting.skillPointRewardAmount + missionSkillPoints);
+		MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedSkillPointsCollected, (int)prizeSetting.skillPointRewardAmount + missionSkillPoints);
 		// AddTrophy's return value decides whether the tier-promotion popup is chained after the
 		// reward effect.
-		bool flag = MonoSingleton<TournamentManager>.Instance.AddTrophy((int)prizeSetting.trophyRewardAmount);
+		bool isTierPromoted = MonoSingleton<TournamentManager>.Instance.AddTrophy((int)prizeSetting.trophyRewardAmount);
 		// Everything the effect call needs (gem amount, crystal list, skill points, trophies) is
 		// taken from locals read before the reset.
 		MonoSingleton<TournamentManager>.Instance.ResetTournament();
 		HidePopUp();
 		Action callback = null;
-		if (flag)
+		if (isTierPromoted)
 		{
 			callback = delegate
 			{
 				MonoSingleton<PopUpManager>.Instance.ShowPopUp(PopUpManager.PopUpType.TOURNAMENT_TIER_PROMOTION);
 			};
 		}
-		MonoSingleton<UIManager>.Instance.ShowReceiveTournamentRewardEffect((int)prizeSetting.gemRewardAmount, 50, list, (int)prizeSetting.skillPointRewardAmount + num, (int)prizeSetting.trophyRewardAmount, callback);
+		MonoSingleton<UIManager>.Instance.ShowReceiveTournamentRewardEffect((int)prizeSetting.gemRewardAmount, 50, crystals, (int)prizeSetting.skillPointRewardAmount + missionSkillPoints, (int)prizeSetting.trophyRewardAmount, callback);
 	}
 
 	/// <summary>
@@ -771,7 +770,7 @@ public class TournamentPopUp : PopUp
 	/// </summary>
 	private void UpdateTournamentJoinEndTime()
 	{
-		double num = 0.0;
+		double secondsLeft;
 		if (MonoSingleton<TournamentManager>.Instance.IsTournamentAvailableForJoin)
 		{
 			joinEndTimeLabelObject.SetActiveWithCheck(true);
@@ -784,7 +783,7 @@ public class TournamentPopUp : PopUp
 			{
 				HandleRetriveData();
 			}
-			num = (MonoSingleton<TournamentManager>.Instance.TournamentJoinEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
+			secondsLeft = (MonoSingleton<TournamentManager>.Instance.TournamentJoinEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
 		}
 		else
 		{
@@ -795,9 +794,9 @@ public class TournamentPopUp : PopUp
 			{
 				HandleRetriveData();
 			}
-			num = (MonoSingleton<TournamentManager>.Instance.TournamentJoinStartTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
+			secondsLeft = (MonoSingleton<TournamentManager>.Instance.TournamentJoinStartTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
 		}
-		timeLeftToJoinText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(num)), false);
+		timeLeftToJoinText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(secondsLeft)), false);
 	}
 
 	/// <summary>
@@ -838,15 +837,15 @@ public class TournamentPopUp : PopUp
 		{
 			if (!MonoSingleton<TournamentManager>.Instance.HasPlayerTournamentEnded && MonoSingleton<TournamentManager>.Instance.CurrentPlayerStatus != TournamentManager.PlayerStatus.Left)
 			{
-				double num = (MonoSingleton<TournamentManager>.Instance.TournamentPlayerEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
+				double secondsLeft = (MonoSingleton<TournamentManager>.Instance.TournamentPlayerEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
 				timeUntilEndLabel.SetText(Language.Get("ui_popup_tournament_text_endsin"));
-				timeUntilEndText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(num)), false);
+				timeUntilEndText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(secondsLeft)), false);
 			}
 			else if (MonoSingleton<TournamentManager>.Instance.HasValueForTournamentEndTime)
 			{
-				double num2 = (MonoSingleton<TournamentManager>.Instance.TournamentEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
+				double secondsLeft = (MonoSingleton<TournamentManager>.Instance.TournamentEndTime - MonoSingleton<TimeManager>.Instance.ServerUtcTime).TotalSeconds;
 				timeUntilEndLabel.SetText(Language.Get("ui_popup_tournament_text_waitingplayers"));
-				timeUntilEndText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(num2)), false);
+				timeUntilEndText.SetText(DateTimeEx.SecondsToHourMinutesString(Convert.ToSingle(secondsLeft)), false);
 			}
 			else
 			{
@@ -876,9 +875,9 @@ public class TournamentPopUp : PopUp
 				return;
 			}
 			double totalMinutes = (MonoSingleton<TimeManager>.Instance.ServerUtcTime - MonoSingleton<TournamentManager>.Instance.LastRankingUpdateTime.Value).TotalMinutes;
-			string empty = string.Empty;
-			empty = ((!(totalMinutes < 0.5)) ? ((totalMinutes < 1.0) ? ("<" + string.Format(Language.Get("ui_textformat_minutesago"), 1)) : string.Format(Language.Get("ui_textformat_minutesago"), Convert.ToInt32(Math.Floor(totalMinutes)))) : Language.Get("ui_popup_tournament_leaderboard_justnow"));
-			lastUpdatedText.SetText(string.Format(Language.Get("ui_popup_tournament_textformat_lastupdated"), empty));
+			string timeAgoText;
+			timeAgoText = ((!(totalMinutes < 0.5)) ? ((totalMinutes < 1.0) ? ("<" + string.Format(Language.Get("ui_textformat_minutesago"), 1)) : string.Format(Language.Get("ui_textformat_minutesago"), Convert.ToInt32(Math.Floor(totalMinutes)))) : Language.Get("ui_popup_tournament_leaderboard_justnow"));
+			lastUpdatedText.SetText(string.Format(Language.Get("ui_popup_tournament_textformat_lastupdated"), timeAgoText));
 		}
 		else
 		{
@@ -898,18 +897,18 @@ public class TournamentPopUp : PopUp
 		{
 			TournamentPrizeSettings tournamentPrizeSettings = prizes[i];
 			int rankLowerBound = tournamentPrizeSettings.rankLowerBound;
-			int num;
+			int rankUpperBound;
 			if (prizes.HasIndex(i + 1))
 			{
-				num = prizes[i + 1].rankLowerBound - 1;
+				rankUpperBound = prizes[i + 1].rankLowerBound - 1;
 			}
 			else
 			{
-				num = MonoSingleton<TournamentManager>.Instance.defaultMaxPlayersPerRoom;
+				rankUpperBound = MonoSingleton<TournamentManager>.Instance.defaultMaxPlayersPerRoom;
 			}
 			if (prizeItems.HasIndex(i))
 			{
-				prizeItems[i].UpdateRankText(rankLowerBound, num);
+				prizeItems[i].UpdateRankText(rankLowerBound, rankUpperBound);
 				prizeItems[i].UpdateTrophyText((int)tournamentPrizeSettings.trophyRewardAmount);
 				prizeItems[i].UpdateGemText((int)tournamentPrizeSettings.gemRewardAmount);
 				prizeItems[i].UpdateCrystalText((int)tournamentPrizeSettings.crystalRewardAmount);
@@ -917,7 +916,7 @@ public class TournamentPopUp : PopUp
 			}
 			if (joinPrizeItems.HasIndex(i))
 			{
-				joinPrizeItems[i].UpdateRankText(rankLowerBound, num);
+				joinPrizeItems[i].UpdateRankText(rankLowerBound, rankUpperBound);
 				joinPrizeItems[i].UpdateTrophyText((int)tournamentPrizeSettings.trophyRewardAmount);
 				joinPrizeItems[i].UpdateGemText((int)tournamentPrizeSettings.gemRewardAmount);
 				joinPrizeItems[i].UpdateCrystalText((int)tournamentPrizeSettings.crystalRewardAmount);
