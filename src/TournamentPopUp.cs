@@ -509,7 +509,7 @@ public class TournamentPopUp : PopUp
 	private void CreateLeaderboardItems()
 	{
 		leaderboardItemContainer.ClearChildren();
-		leaderboardItems = new TournamentLeaderboardItem[9];
+		leaderboardItems = new TournamentLeaderboardItem[LEADERBOARD_MAX_ITEMS];
 		for (int i = 0; i < leaderboardItems.Length; i++)
 		{
 			GameObject itemObject = UnityEngine.Object.Instantiate(leaderboardItemPrefab);
@@ -586,7 +586,7 @@ public class TournamentPopUp : PopUp
 		// are hidden.
 		if (MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex < 7)
 		{
-			for (int i = 0; i < 9; i++)
+			for (int i = 0; i < LEADERBOARD_MAX_ITEMS; i++)
 			{
 				if (MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(i))
 				{
@@ -607,15 +607,15 @@ public class TournamentPopUp : PopUp
 			// around the player at the bottom. Example: with 3 adjacent entries the cutoff is 9 -
 			// 3 - 1 = 5. Rows 0 to 4 show rankings 0 to 4, row 5 holds the ellipsis, and rows 6 to
 			// 8 show adjacent entries 0 to 2.
-			for (int j = 0; j < 9; j++)
+			for (int j = 0; j < LEADERBOARD_MAX_ITEMS; j++)
 			{
-				if (j < 9 - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count - 1)
+				if (j < LEADERBOARD_MAX_ITEMS - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count - 1)
 				{
 					leaderboardItems[j].transform.localPosition = new Vector3(0f, (float)j * -75f, 0f);
 					leaderboardItems[j].gameObject.SetActiveWithCheck(true);
 					leaderboardItems[j].UpdateItem(MonoSingleton<TournamentManager>.Instance.RankingsList[j]);
 				}
-				else if (j == 9 - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count - 1)
+				else if (j == LEADERBOARD_MAX_ITEMS - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count - 1)
 				{
 					leaderboardItems[j].gameObject.SetActiveWithCheck(false);
 					// The ellipsis is placed in world space, at the container's world height plus
@@ -629,7 +629,7 @@ public class TournamentPopUp : PopUp
 					leaderboardItems[j].gameObject.SetActiveWithCheck(true);
 					// Example: with Count 3, row j maps to adjacent index j - 6, so rows 6 to 8
 					// take entries 0 to 2.
-					leaderboardItems[j].UpdateItem(MonoSingleton<TournamentManager>.Instance.AdjacentRankingList[j - (9 - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count)]);
+					leaderboardItems[j].UpdateItem(MonoSingleton<TournamentManager>.Instance.AdjacentRankingList[j - (LEADERBOARD_MAX_ITEMS - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count)]);
 				}
 			}
 		}
