@@ -591,7 +591,7 @@ public class TournamentPopUp : PopUp
 				if (MonoSingleton<TournamentManager>.Instance.RankingsList.HasIndex(i))
 				{
 					// Rows are stacked 75 units apart, going down from the container's origin.
-					leaderboardItems[i].transform.localPosition = new Vector3(0f, (float)i * -75f, 0f);
+					leaderboardItems[i].transform.localPosition = new Vector3(0f, i * -75f, 0f);
 					leaderboardItems[i].gameObject.SetActiveWithCheck(true);
 					leaderboardItems[i].UpdateItem(MonoSingleton<TournamentManager>.Instance.RankingsList[i]);
 				}
@@ -611,7 +611,7 @@ public class TournamentPopUp : PopUp
 			{
 				if (j < LEADERBOARD_MAX_ITEMS - MonoSingleton<TournamentManager>.Instance.AdjacentRankingList.Count - 1)
 				{
-					leaderboardItems[j].transform.localPosition = new Vector3(0f, (float)j * -75f, 0f);
+					leaderboardItems[j].transform.localPosition = new Vector3(0f, j * -75f, 0f);
 					leaderboardItems[j].gameObject.SetActiveWithCheck(true);
 					leaderboardItems[j].UpdateItem(MonoSingleton<TournamentManager>.Instance.RankingsList[j]);
 				}
@@ -620,12 +620,12 @@ public class TournamentPopUp : PopUp
 					leaderboardItems[j].gameObject.SetActiveWithCheck(false);
 					// The ellipsis is placed in world space, at the container's world height plus
 					// the row offset and at world x 0. The rows themselves use local positions.
-					ellipsisObject.transform.position = new Vector3(0f, leaderboardItemContainer.position.y + (float)j * -75f, leaderboardItemContainer.position.z);
+					ellipsisObject.transform.position = new Vector3(0f, leaderboardItemContainer.position.y + j * -75f, leaderboardItemContainer.position.z);
 					ellipsisObject.SetActiveWithCheck(true);
 				}
 				else
 				{
-					leaderboardItems[j].transform.localPosition = new Vector3(0f, (float)j * -75f, 0f);
+					leaderboardItems[j].transform.localPosition = new Vector3(0f, j * -75f, 0f);
 					leaderboardItems[j].gameObject.SetActiveWithCheck(true);
 					// Example: with Count 3, row j maps to adjacent index j - 6, so rows 6 to 8
 					// take entries 0 to 2.
@@ -655,11 +655,11 @@ public class TournamentPopUp : PopUp
 		// defaultMaxPlayersPerRoom from the formula settings.
 		if (prizes.HasIndex(prizeIndex + 1))
 		{
-			currentRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex].rankLowerBound, (int)prizes[prizeIndex + 1].rankLowerBound - 1);
+			currentRankingPrizeItem.UpdateRankText(prizes[prizeIndex].rankLowerBound, prizes[prizeIndex + 1].rankLowerBound - 1);
 		}
 		else
 		{
-			currentRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex].rankLowerBound, tournamentVars.defaultMaxPlayersPerRoom);
+			currentRankingPrizeItem.UpdateRankText(prizes[prizeIndex].rankLowerBound, tournamentVars.defaultMaxPlayersPerRoom);
 		}
 		currentRankingPrizeItem.UpdateTrophyText((int)prizes[prizeIndex].trophyRewardAmount);
 		currentRankingPrizeItem.UpdateGemText((int)prizes[prizeIndex].gemRewardAmount);
@@ -671,7 +671,7 @@ public class TournamentPopUp : PopUp
 		if (prizeIndex > 0)
 		{
 			nextRankingPrizeItem.gameObject.SetActiveWithCheck(true);
-			nextRankingPrizeItem.UpdateRankText((int)prizes[prizeIndex - 1].rankLowerBound, (int)prizes[prizeIndex].rankLowerBound - 1);
+			nextRankingPrizeItem.UpdateRankText(prizes[prizeIndex - 1].rankLowerBound, prizes[prizeIndex].rankLowerBound - 1);
 			nextRankingPrizeItem.UpdateTrophyText((int)prizes[prizeIndex - 1].trophyRewardAmount);
 			nextRankingPrizeItem.UpdateGemText((int)prizes[prizeIndex - 1].gemRewardAmount);
 			nextRankingPrizeItem.UpdateCrystalText((int)prizes[prizeIndex - 1].crystalRewardAmount);
