@@ -158,17 +158,17 @@ public class TournamentClaimOldPopUp : PopUp
 				if (tournamentMission.IsTargetComplete)
 				{
 					// Shown as "0" when the mission carries no skill point reward.
-					string empty = "0";
+					string skillPointRewardText = "0";
 					foreach (RewardItemData rewardItem in tournamentMission.Rewards)
 					{
 						if (rewardItem.type == RewardItemData.RewardType.SkillPoint)
 						{
-							empty = rewardItem.GetRewardAmount().ToString();
+							skillPointRewardText = rewardItem.GetRewardAmount().ToString();
 						}
 					}
 					// {2} and {3} wrap the amount in the highlight colour, then switch back to
 					// white for the label.
-					missionRewardIconText.SetText("{2}{0}{3} {1}".FormatWith(empty, Language.Get("ui_text_skillpoint", "Game"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
+					missionRewardIconText.SetText("{2}{0}{3} {1}".FormatWith(skillPointRewardText, Language.Get("ui_text_skillpoint", "Game"), MonoSingleton<ColorSettingManager>.Instance.uiStatHighlightColor.ToTk2dTextColorCode(), Color.white.ToTk2dTextColorCode()));
 					missionCompleteText.SetText(Language.Get("ui_popup_achievements_completed", "Game"));
 					missionInProgressGroup.SetActiveWithCheck(false);
 					missionCompleteRewardGroup.SetActiveWithCheck(true);
@@ -208,11 +208,10 @@ public class TournamentClaimOldPopUp : PopUp
 		leaderboardItems = new TournamentLeaderboardItem[LEADERBOARD_MAX_ITEMS];
 		for (int i = 0; i < leaderboardItems.Length; i++)
 		{
-			GameObject gameObject = Object.Instantiate(leaderboardItemPrefab);
-			gameObject.SetActiveWithCheck(true);
-			gameObject.transform.SetParent(leaderboardItemContainer);
-			TournamentLeaderboardItem component = gameObject.GetComponent<TournamentLeaderboardItem>();
-			leaderboardItems[i] = component;
+			GameObject itemObject = Object.Instantiate(leaderboardItemPrefab);
+			itemObject.SetActiveWithCheck(true);
+			itemObject.transform.SetParent(leaderboardItemContainer);
+			leaderboardItems[i] = itemObject.GetComponent<TournamentLeaderboardItem>();
 		}
 	}
 
@@ -341,16 +340,16 @@ public class TournamentClaimOldPopUp : PopUp
 		TournamentManager.TournamentRankingData tournamentRankingData = MonoSingleton<TournamentManager>.Instance.RankingsList[MonoSingleton<TournamentManager>.Instance.PlayerCurrentRankingIndex];
 		TournamentPrizeSettings prizeSetting = MonoSingleton<TournamentManager>.Instance.GetPrizeSetting(MonoSingleton<TournamentManager>.Instance.PlayerTier, tournamentRankingData.rank);
 		PlayerSystem.Instance.AddGems((int)prizeSetting.gemRewardAmount);
-		List<CrystalData> list = new List<CrystalData>();
+		List<CrystalData> crystals = new List<CrystalData>();
 		// One random new crystal is acquired per prize count; they are collected for the reward
 		// effect.
 		for (int i = 0; i < (int)prizeSetting.crystalRewardAmount; i++)
 		{
 			CrystalData randomNewCrystal = MonoSingleton<CrystalManager>.Instance.GetRandomNewCrystal();
 			MonoSingleton<CrystalManager>.Instance.AcquireCrystal(randomNewCrystal);
-			list.Add(randomNewCrystal);
+			crystals.Add(randomNewCrystal);
 		}
-		int num = 0;
+		int missionSkillPoints = 0;
 		MissionManager.Mission tournamentMission = MonoSingleton<MissionManager>.Instance.TournamentMission;
 		if (tournamentMission != null)
 		{
@@ -360,7 +359,7 @@ public class TournamentClaimOldPopUp : PopUp
 				{
 					if (rewardItem.type == RewardItemData.RewardType.SkillPoint)
 					{
-						num += rewardItem.GetRewardAmount();
+						missionSkillPoints += rewardItem.GetRewardAmount();
 					}
 				}
 			}
@@ -368,10 +367,10 @@ public class TournamentClaimOldPopUp : PopUp
 			MonoSingleton<MissionManager>.Instance.RemoveTournamentMission();
 		}
 		// Example: a prize of 10 skill points plus a mission reward of 5 adds and records 15.
-		MonoSingleton<SkillManager>.Instance.AddSkillPoints((int)prizeSetting.skillPointRewardAmount + num);
-		MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedSkillPointsCollected, (int)prizeSetting.skillPointRewardAmount + num);
+		MonoSingleton<SkillManager>.Instance.AddSkillPoints((int)prizeSetting.skillPointRewardAmount + missionSkillPoints);
+		MonoSingleton<StatisticsManager>.Instance.UpdateStatistic(StatisticsManager.AllTimeStatisticsType.AccumulatedSkillPointsCollected, (int)prizeSetting.skillPointRewardAmount + missionSkillPoints);
 		MonoSingleton<TournamentManager>.Instance.ResetTournament();
 		HidePopUp();
-		MonoSingleton<UIManager>.Instance.ShowReceiveTournamentRewardEffect((int)prizeSetting.gemRewardAmount, 50, list, (int)prizeSetting.skillPointRewardAmount + num);
+		MonoSingleton<UIManager>.Instance.ShowReceiveTournamentRewardEffect((int)prizeSetting.gemRewardAmount, 50, crystals, (int)prizeSetting.skillPointRewardAmount + missionSkillPoints);
 	}
 }
