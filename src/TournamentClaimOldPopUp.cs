@@ -300,7 +300,7 @@ public class TournamentClaimOldPopUp : PopUp
 				leaderboardItems[j].gameObject.SetActiveWithCheck(false);
 				// The ellipsis is placed in world space using the container's y and z, with x
 				// fixed at 0.
-				ellipsisObject.transform.position = new Vector3(0f, leaderboardItemContainer.position.y + (float)j * -75f, leaderboardItemContainer.position.z);
+				ellipsisObject.transform.position = new Vector3(0f, leaderboardItemContainer.position.y + j * -75f, leaderboardItemContainer.position.z);
 				ellipsisObject.SetActiveWithCheck(true);
 			}
 			else
