@@ -218,32 +218,32 @@ public class MiniPopupController : MonoBehaviour
 
     bool CheckInBoundary(Vector4 borders)
     {
-        float x = borders.x;
+        float minX = borders.x;
         float maxX = borders.y;
-        float y = borders.z;
+        float maxY = borders.z;
         float minY = borders.w;
 
-        if (x < this.minX) { return false; }
+        if (minX < this.minX) { return false; }
         if (maxX > this.maxX) { return false; }
-        if (y > this.maxY) { return false; }
+        if (maxY > this.maxY) { return false; }
         if (minY < this.minY) { return false; }
         return true;
     }
 
     Vector3 ReadjustPopupPos(Vector4 borders, Vector3 pos)
     {
-        float x = borders.x;
+        float minX = borders.x;
         float maxX = borders.y;
-        float y = borders.z;
+        float maxY = borders.z;
         float minY = borders.w;
 
-        float popupWidth = maxX - x;
-        float popupHeight = y - minY;
+        float popupWidth = maxX - minX;
+        float popupHeight = maxY - minY;
 
         Vector3 returnOffset = pos;
         // The popup is recentred so its edge sits on the bound. With minX -500 and width 200, x
         // becomes -400. A popup wider than the bounds gets only the left clamp.
-        if (x < this.minX)
+        if (minX < this.minX)
         {
             returnOffset.x = this.minX + (popupWidth / 2);
         }
@@ -252,7 +252,7 @@ public class MiniPopupController : MonoBehaviour
             returnOffset.x = this.maxX - (popupWidth / 2);
         }
 
-        if (y > this.maxY)
+        if (maxY > this.maxY)
         {
             returnOffset.y = this.maxY - (popupHeight / 2);
         }
