@@ -46,7 +46,7 @@ public class NukePowerUp : PowerUp
     private Stat talentCommanderDamageBuff;
 
     private Stat talentGuardianShieldBuff;
-    private Stat talentGuardianShieldBuff2;
+    private Stat talentGuardianAutoShieldBuff;
 
     private Stat activatedCount;
 
@@ -90,9 +90,9 @@ public class NukePowerUp : PowerUp
             talentGuardianShieldBuff.type = Stat.Type.BubbleShieldOn;
             talentGuardianShieldBuff.amount = 1;
 
-            talentGuardianShieldBuff2 = new Stat();
-            talentGuardianShieldBuff2.type = Stat.Type.AutoBubbleShieldOn;
-            talentGuardianShieldBuff2.amount = 1;
+            talentGuardianAutoShieldBuff = new Stat();
+            talentGuardianAutoShieldBuff.type = Stat.Type.AutoBubbleShieldOn;
+            talentGuardianAutoShieldBuff.amount = 1;
 
             activatedCount = new Stat();
             activatedCount.type = Stat.Type.ActivatedSkillCount;
@@ -140,7 +140,7 @@ public class NukePowerUp : PowerUp
         if (currentInstanceTalent == Talent.Guardian)
         {
             MonoSingleton<GlobalStatSystem>.Instance.AddStat(talentGuardianShieldBuff);
-            MonoSingleton<GlobalStatSystem>.Instance.AddStat(talentGuardianShieldBuff2);
+            MonoSingleton<GlobalStatSystem>.Instance.AddStat(talentGuardianAutoShieldBuff);
 
             // Only creatures without a shield get one. Both creature types use the same effect
             // key, but each draws from its own pool. Deactivate removes the two stats but leaves
@@ -208,7 +208,7 @@ public class NukePowerUp : PowerUp
         if (currentInstanceTalent == Talent.Guardian)
         {
             MonoSingleton<GlobalStatSystem>.Instance.RemoveStat(talentGuardianShieldBuff);
-            MonoSingleton<GlobalStatSystem>.Instance.RemoveStat(talentGuardianShieldBuff2);
+            MonoSingleton<GlobalStatSystem>.Instance.RemoveStat(talentGuardianAutoShieldBuff);
         }
         else if (currentInstanceTalent == Talent.Commander)
         {
@@ -230,19 +230,19 @@ public class NukePowerUp : PowerUp
     /// </summary>
     public override float CalculateActualDuration()
     {
-        float ACTUAL_DURATION = 0;
+        float actualDuration;
 
         switch (selectedTalent)
         {
             case Talent.Mother:
-                ACTUAL_DURATION = 3.75f*(1 + MonoSingleton<GlobalStatSystem>.Instance.SkillNukeEnhance);
+                actualDuration = 3.75f*(1 + MonoSingleton<GlobalStatSystem>.Instance.SkillNukeEnhance);
                 break;
             default:
-                ACTUAL_DURATION = defaultDuration*(1 + MonoSingleton<GlobalStatSystem>.Instance.SkillNukeEnhance);
+                actualDuration = defaultDuration*(1 + MonoSingleton<GlobalStatSystem>.Instance.SkillNukeEnhance);
                 break;
         }
         
-        return ACTUAL_DURATION;
+        return actualDuration;
     }
 
     public override float CalculateActualCooldown ()
