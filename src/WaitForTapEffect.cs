@@ -19,7 +19,7 @@ public class WaitForTapEffect : VisualEffect
 		MonoSingleton<InputManager>.Instance.OnTap += TapHandler;
 	}
 
-	private void TapHandler(Vector3 obj)
+	private void TapHandler(Vector3 tapPosition)
 	{
 		// The first five taps are only counted. The sixth tap stops the effect.
 		if (tapCount < 5)
