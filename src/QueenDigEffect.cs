@@ -17,7 +17,7 @@ public class QueenDigEffect : VisualEffect
     this.sprite.SetAlpha(1f);
     this.animator.Play();
     // The 3s fade ends by calling StopEffect, which hides the object.
-    this.sprite.DOToAlpha(0.0f, 3f).OnComplete((TweenCallback) (() => this.StopEffect()));
+    this.sprite.DOToAlpha(0.0f, 3f).OnComplete(() => this.StopEffect());
     this.gameObject.SetActive(true);
   }
 
