@@ -653,13 +653,13 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
             {
                 // If the first creature already has an evolution selected, the tutorial is marked
                 // done without being shown.
-                if (((PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[0]).EvolutionSelections.Count > 0)
+                if (PlayerCreatureSystem.Instance.CreatureSlots[0].EvolutionSelections.Count > 0)
                 {
                     //Was evolving, skip directly to evolved
                     HasFirstEvolution = true;
                     PlayerCreatureSystem.Instance.OnCreatureLevelUpgraded -= CheckFirstEvolutionCondition;
                 }
-                else if (PlayerCreatureSystem.Instance.GetCrabUpgradeLevel() >= ((PlayerCreatureSlotBaseSetting)((PlayerCreatureSlot)PlayerCreatureSystem.Instance.CreatureSlots[0]).BaseSetting).evolutions.tiers[0].levelRequirement)
+                else if (PlayerCreatureSystem.Instance.GetCrabUpgradeLevel() >= ((PlayerCreatureSlotBaseSetting)PlayerCreatureSystem.Instance.CreatureSlots[0].BaseSetting).evolutions.tiers[0].levelRequirement)
                 {
                     isTutorialRunning = true;
                     StartCoroutine(StartTutorial_FirstEvolution());
