@@ -990,7 +990,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         //Tab bar
         if (!UIManager.Instance.uiAutoCreatureList.activeSelf)
         {
-            previousZ = BringToFront(openQueenTabButton);
+            BringToFront(openQueenTabButton);
             ShowTutorialArrow(openQueenTabButton, new Vector3(120.0f, -70.0f, -1.0f), 0, 0);
 
             yield return StartCoroutine(new WaitForClick(openQueenTabButton.GetComponent<tk2dUIItem>()));
@@ -1049,7 +1049,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         //Tab bar
         if (!UIManager.Instance.uiPowerUpList.activeSelf)
         {
-            previousZ = BringToFront(openPowerUpTabButton);
+            BringToFront(openPowerUpTabButton);
             ShowTutorialArrow(openPowerUpTabButton, new Vector3(120.0f, -70.0f, -1.0f), 0, 0);
 
             yield return StartCoroutine(new WaitForClick(openPowerUpTabButton.GetComponent<tk2dUIItem>()));
@@ -1303,7 +1303,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         //Tab bar
         if (!UIManager.Instance.uiShop.activeSelf)
         {
-            previousZ = BringToFront(openShopTabButton);
+            BringToFront(openShopTabButton);
 
             ShowTutorialArrow(openShopTabButton, new Vector3(120.0f, -70.0f, -1.0f), 0, 0);
 
@@ -1405,7 +1405,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>, ISaveGameDataHand
         //Open artifact menu bar
         if (!UIManager.Instance.uiArtifactList.activeSelf)
         {
-            previousZ = BringToFront(artifactsTabButton);
+            BringToFront(artifactsTabButton);
 
             ShowTutorialArrow(artifactsTabButton, new Vector3(120.0f, -70.0f, -1.0f), 0, 0);
 
