@@ -189,12 +189,15 @@ public class MiniPopupController : MonoBehaviour
         }
 
         Vector3 finalPos;
-        // Packed as x = left edge, y = right edge, z = top edge, w = bottom edge.
-        Vector4 borders = popup.GetPreCalculatedBorders(pos);
+        // RelocatePopup lifts the popup from its target by the pointer distance and the button's
+        // offset, so the bounds are checked where it lands and the lift is taken off again.
+        Vector3 lift = Vector3.up * ((button.miniPopupType == MiniPopup.PopupTypes.INVERTED ? -popup.PointerDis : popup.PointerDis) + button.offsetY);
+        // Packed as x = left edge, y = right edge, z = bottom edge, w = top edge.
+        Vector4 borders = popup.GetPreCalculatedBorders(pos + lift);
 
         if (!CheckInBoundary(borders))
         {
-            finalPos = ReadjustPopupPos(borders, pos);
+            finalPos = ReadjustPopupPos(borders, pos + lift) - lift;
         }
         else
         {
@@ -220,8 +223,8 @@ public class MiniPopupController : MonoBehaviour
     {
         float minX = borders.x;
         float maxX = borders.y;
-        float maxY = borders.z;
-        float minY = borders.w;
+        float minY = borders.z;
+        float maxY = borders.w;
 
         if (minX < this.minX) { return false; }
         if (maxX > this.maxX) { return false; }
@@ -234,8 +237,8 @@ public class MiniPopupController : MonoBehaviour
     {
         float minX = borders.x;
         float maxX = borders.y;
-        float maxY = borders.z;
-        float minY = borders.w;
+        float minY = borders.z;
+        float maxY = borders.w;
 
         float popupWidth = maxX - minX;
         float popupHeight = maxY - minY;

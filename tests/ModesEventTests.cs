@@ -148,6 +148,11 @@ public class ModesEventTests
 		Assert.Single(MonthlySkillManager.Instance.MonthlyBingoCard.Items, skill => skill.IsCompleted);
 		Player.Command("click NewBingoItem/overlay");
 		Player.RunSeconds(3f);
+		// A cell's mini pop-up lands inside the board's bounds.
+		Player.Command("click bingoItems[0]/miniPopupButton");
+		MiniPopupController miniPopups = UnityEngine.Object.FindObjectOfType<AncientBingoUI>().miniPopupController;
+		float popUpY = miniPopups.activePopupList.Single().transform.position.y;
+		Assert.InRange(popUpY, miniPopups.bottomRightBoundTrans.position.y, miniPopups.topLeftBoundTrans.position.y);
 		Player.Command("click bingoContent/backButton");
 		Player.RunSeconds(3f);
 		Player.Command("click AncientScarabPopup(Clone)/closeButton");
