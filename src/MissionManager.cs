@@ -265,12 +265,22 @@ public class MissionManager : MonoSingleton<MissionManager>, ISaveGameDataHandle
             this.eventCode = eventCode;
         }
 
+        /// <summary>
+        /// The saved id is in place before the restore, so a check during it compares the server's
+        /// event with the saved one, and a restore is checked again even after an earlier check.
+        /// When the check finds another event, the saved progress stored after it is cleared too.
+        /// </summary>
         public override void SetProgress(MissionSaveData saveData)
         {
-            base.SetProgress(saveData);
             if (saveData != null)
             {
                 eventId = saveData.Id;
+                isEventChecked = false;
+            }
+            base.SetProgress(saveData);
+            if (saveData != null && eventId != saveData.Id)
+            {
+                ResetProgress();
             }
         }
 

@@ -295,6 +295,14 @@ public class ModesCoopTests
 		Player.RunSeconds(6f);
 		Assert.Equal(parts + 3, CustomCreatureManager.Instance.TotalPartLevels);
 		Assert.Equal(0, CoopManager.Instance.UnopenedEventChests);
+
+		// A save made in an earlier run of the event, loaded while this one runs, starts the mission over.
+		JObject missions = JObject.Parse(MissionManager.Instance.GetSaveGameData());
+		missions["CoopEvent"]["Id"] = "earlierEvent";
+		MissionManager.Instance.LoadSaveGameData(46, missions.ToString());
+		Assert.Equal(0, MissionManager.Instance.CoopEventMission.CompletedRounds);
+		Assert.Equal(0, MissionManager.Instance.CoopEventMission.CurrentProgress);
+		Assert.NotEqual("earlierEvent", MissionManager.Instance.CoopEventMission.Id);
 	}
 
 	[Fact]
