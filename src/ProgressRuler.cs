@@ -94,10 +94,12 @@ public class ProgressRuler : MonoBehaviour {
         // seconds each.
         float tweenDurationEach = tweenDuration / moveProgress;
 
+        // Jumps any running sequence with this id to its end first, so the top label's height is read
+        // where that move leaves it. Its trim callback does not run here; the new sequence's trim
+        // removes those labels too, and the count below includes them.
+        this.DOComplete();
         float startPositionY = rulerTextList[rulerTextList.Count - 1].transform.position.y;
         int startRulerTextListCount = rulerTextList.Count;
-        // Jumps any running sequence with this id to its end, which also runs its trim callback.
-        this.DOComplete();
 
         sequence = DOTween.Sequence();
         sequence.SetEase(Ease.InOutSine);
