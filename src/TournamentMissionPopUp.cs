@@ -15,6 +15,18 @@ public class TournamentMissionPopUp : PopUp
 		base.PrepareBeforeShowPopUp();
 		// Must only be shown while a tournament mission exists, because TournamentMission is read
 		// without a null check.
-		missionProgressBar.Value = MonoSingleton<MissionManager>.Instance.TournamentMission.ProgressRatio;
+		MissionManager.Mission tournamentMission = MonoSingleton<MissionManager>.Instance.TournamentMission;
+		missionProgressBar.Value = tournamentMission.ProgressRatio;
+		// The description's placeholder takes the target here, as the counter beside it shows the
+		// progress, as in "3 / 10".
+		missionDescriptionText.SetText(string.Format(((TournamentMissionData)tournamentMission.Data).descriptionKey.GetText(), tournamentMission.Target));
+		missionProgressText.SetText(string.Format("{0} / {1}", tournamentMission.CurrentProgress, tournamentMission.Target));
+		for (int i = 0; i < tournamentMission.Rewards.Length; i++)
+		{
+			if (tournamentMission.Rewards[i].type == RewardItemData.RewardType.SkillPoint)
+			{
+				missionRewardAmountText.SetText(tournamentMission.Rewards[i].GetRewardAmount().ToString());
+			}
+		}
 	}
 }
