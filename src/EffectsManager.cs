@@ -274,6 +274,14 @@ public class EffectsManager : MonoSingleton<EffectsManager>
             }
             return objectsList[counter++];
         }
+
+        /// <summary>
+        /// The instance GetNext handed out last, or null before the first.
+        /// </summary>
+        public VisualEffect GetCurrent()
+        {
+            return counter > 0 ? objectsList[counter - 1] : null;
+        }
     }
 
     public List<EffectEditorSetting> effectEditorSettings;
@@ -478,8 +486,16 @@ public class EffectsManager : MonoSingleton<EffectsManager>
     {
         if (effectSettingsList.ContainsKey(effectType))
         {
-            VisualEffect visualEffect = effectSettingsList[effectType].GetVisualEffect();
-            visualEffect.StopEffect();
+            EffectSetting effectSetting = effectSettingsList[effectType];
+            PooledEffectSetting pooledEffectSetting = effectSetting as PooledEffectSetting;
+            LoadOnDemandEffectSetting loadOnDemandEffectSetting = effectSetting as LoadOnDemandEffectSetting;
+            // A pool stops the instance it handed out last without handing out another, and an
+            // effect loaded on demand is stopped only while it is loaded.
+            VisualEffect visualEffect = pooledEffectSetting != null ? pooledEffectSetting.pool.GetCurrent() : loadOnDemandEffectSetting != null ? loadOnDemandEffectSetting.GetLoadedEffect() : effectSetting.GetVisualEffect();
+            if (visualEffect != null)
+            {
+                visualEffect.StopEffect();
+            }
         }
     }
 }
