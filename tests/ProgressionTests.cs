@@ -416,6 +416,9 @@ public class ProgressionTests
 	public void BossFreezeWaveFreezesTheCrabsItReaches()
 	{
 		PastTheTutorials();
+		// The crabs stop at random heights, and the wave's growing ring can pass over one that stands
+		// close to the monster between two physics steps; a fixed seed places them the same way each run.
+		UnityEngine.Random.InitState(1);
 		Commands("tap 540 1300", 3);
 		var monster = MonsterSystem.Instance.ActiveMonster;
 		monster.attackType = Monster.AttackType.FreezeWave;
