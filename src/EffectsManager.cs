@@ -137,6 +137,15 @@ public class EffectsManager : MonoSingleton<EffectsManager>
         public abstract void Initialize();
 
         public abstract VisualEffect GetVisualEffect();
+
+        /// <summary>
+        /// The instance last handed out, without handing out or loading another; null when there is
+        /// none.
+        /// </summary>
+        public virtual VisualEffect GetCurrentVisualEffect()
+        {
+            return GetVisualEffect();
+        }
     }
 
     public class SceneObjectEffectSetting : EffectSetting
@@ -165,6 +174,11 @@ public class EffectsManager : MonoSingleton<EffectsManager>
         public override VisualEffect GetVisualEffect()
         {
             return pool.GetNext();
+        }
+
+        public override VisualEffect GetCurrentVisualEffect()
+        {
+            return pool.GetCurrent();
         }
     }
 
@@ -224,6 +238,11 @@ public class EffectsManager : MonoSingleton<EffectsManager>
         public VisualEffect GetLoadedEffect()
         {
             return loadedEffect;
+        }
+
+        public override VisualEffect GetCurrentVisualEffect()
+        {
+            return GetLoadedEffect();
         }
     }
 
@@ -486,12 +505,9 @@ public class EffectsManager : MonoSingleton<EffectsManager>
     {
         if (effectSettingsList.ContainsKey(effectType))
         {
-            EffectSetting effectSetting = effectSettingsList[effectType];
-            PooledEffectSetting pooledEffectSetting = effectSetting as PooledEffectSetting;
-            LoadOnDemandEffectSetting loadOnDemandEffectSetting = effectSetting as LoadOnDemandEffectSetting;
-            // A pool stops the instance it handed out last without handing out another, and an
-            // effect loaded on demand is stopped only while it is loaded.
-            VisualEffect visualEffect = pooledEffectSetting != null ? pooledEffectSetting.pool.GetCurrent() : loadOnDemandEffectSetting != null ? loadOnDemandEffectSetting.GetLoadedEffect() : effectSetting.GetVisualEffect();
+            // A pool stops the instance it handed out last, and an effect loaded on demand is
+            // stopped only while it is loaded.
+            VisualEffect visualEffect = effectSettingsList[effectType].GetCurrentVisualEffect();
             if (visualEffect != null)
             {
                 visualEffect.StopEffect();
