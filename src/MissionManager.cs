@@ -276,11 +276,11 @@ public class MissionManager : MonoSingleton<MissionManager>, ISaveGameDataHandle
             {
                 eventId = saveData.Id;
                 isEventChecked = false;
-            }
-            base.SetProgress(saveData);
-            if (saveData != null && eventId != saveData.Id)
-            {
-                ResetProgress();
+                base.SetProgress(saveData);
+                if (eventId != saveData.Id)
+                {
+                    ResetProgress();
+                }
             }
         }
 
